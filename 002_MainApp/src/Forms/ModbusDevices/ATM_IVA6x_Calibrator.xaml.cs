@@ -1,0 +1,17 @@
+using Xceed.Wpf.Toolkit;
+using System.Windows.Controls;
+using HartMaster = Hart.HartMaster;
+
+namespace MainApp.Forms.ModbusDevices
+{
+    public partial class Calibrator_IDS_QMK_NSA2860
+    {
+        /// <summary>
+        /// This only loads the XAML. The layout is an empty Grid.
+        /// </summary>
+        public Calibrator_IDS_QMK_NSA2860()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using MainApp;
+using System.Windows.Forms;
+
+namespace MainApp.Forms.PI002Devices
+{
+    interface IHidDevice
+    {
+        /// <summary>
+        /// Typed as object, so users must cast it to the concrete HID device type.
+        /// </summary>
+        object Device { get; set; }
+    }
+}
