@@ -4,6 +4,7 @@
  * fills the pairs in order, and GetSorted returns copies ordered by X.
  */
 using System;
+using HIDDevice;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

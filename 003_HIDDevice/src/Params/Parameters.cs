@@ -1,4 +1,4 @@
-using HIDDevice.Enums;
+using static HIDDevice.Params.Enums;
 using System;
 using System.Collections;
 using System.ComponentModel;
