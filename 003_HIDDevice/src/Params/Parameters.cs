@@ -1,6 +1,6 @@
 using static HIDDevice.Params.Enums;
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -49,11 +49,11 @@ namespace HIDDevice.Params
                 OnPropertyChanged();
             }
         }
-        protected ArrayList _archiveRecords = new ArrayList();
-        public ArrayList ArchiveRecords
+        protected List<ArchiveRecord> _archiveRecords = new List<ArchiveRecord>();
+        public List<ArchiveRecord> ArchiveRecords
         {
             get => _archiveRecords;
-            // Replacing the list raises no PropertyChanged, and ArrayList raises no events when
+            // Replacing the list raises no PropertyChanged, and List raises no events when
             // its items change, so neither refreshes a binding.
             protected set
             {
