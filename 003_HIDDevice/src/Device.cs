@@ -137,6 +137,8 @@ namespace HIDDevice
                     }
                     catch (TimeoutException)
                     {
+                        if (token.IsCancellationRequested)
+                            return;
                         ErrorMessage?.Invoke(string.Format("ПИ-002 не ответил на команду #{0}", (int)cmd.CommandNumber));
                         if (cmd.CommandNumber == PI002_Commands.HID008_READ_ARCHIVE_BLOCK)
                             StopReadingArchive();
