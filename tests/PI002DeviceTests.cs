@@ -148,6 +148,22 @@ namespace Tests
         }
 
         [Fact]
+        public void NoReply_ReportsAnErrorAndEndsTheArchiveRead()
+        {
+            var error = new BlockingCollection<string>();
+            _device.ErrorMessage += error.Add;
+            _pi002.Silent = true;
+            _pi002.ReadTimeout = 50;
+
+            _device.StartReadingArchive(true);
+
+            Assert.True(error.TryTake(out _, 3000));
+            Assert.False(_device.IsArchiveReading);
+            _pi002.Silent = false;
+            Assert.True(Run(_device.HID002_GetErrorStatus()).Item2);
+        }
+
+        [Fact]
         public void Unplug_RaisesDeviceDisconnected()
         {
             var disconnected = new System.Threading.ManualResetEventSlim();

@@ -23,7 +23,7 @@ namespace HIDDevice
             Data = data ?? Array.Empty<byte>();
         }
 
-        public Command(PI002_Commands cmd, PI002_CommandsStatus status, byte[] data) : this(cmd, data)
+        internal Command(PI002_Commands cmd, PI002_CommandsStatus status, byte[] data) : this(cmd, data)
         {
             CommandStatus = status;
         }

@@ -139,9 +139,9 @@ namespace HIDDevice
                     {
                         if (token.IsCancellationRequested)
                             return;
-                        ErrorMessage?.Invoke(string.Format("ПИ-002 не ответил на команду #{0}", (int)cmd.CommandNumber));
                         if (cmd.CommandNumber == PI002_Commands.HID008_READ_ARCHIVE_BLOCK)
                             StopReadingArchive();
+                        ErrorMessage?.Invoke(string.Format("ПИ-002 не ответил на команду #{0}", (int)cmd.CommandNumber));
                         continue;
                     }
                     Dispatch(reply);

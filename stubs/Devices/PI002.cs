@@ -33,12 +33,14 @@ namespace Devices
         /// <summary>Clock offset from the host clock; HID007 sets it, HID006 reads clock = now + offset.</summary>
         public TimeSpan ClockOffset;
         public int AccessPassword;
-        /// <summary>Variable values by index (HID005); a write stores the payload, a read echoes it.</summary>
+        /// <summary>Variable values by index (HID005): a write stores the payload; both a read and a write reply with the index and the value.</summary>
         public Dictionary<byte, byte[]> Variables = new Dictionary<byte, byte[]>();
         /// <summary>Archive memory: records written so far; cells past them up to the capacity are erased.</summary>
         public List<(DateTime Time, float Humidity, float Temperature, float TemperatureDP, float Pressure, float TemperatureADC)> Archive
             = new List<(DateTime, float, float, float, float, float)>();
         public int ArchiveCapacity = 8;
+        /// <summary>When set, requests get no reply (a read then times out).</summary>
+        public bool Silent;
         /// <summary>Requests received, in order.</summary>
         public List<PI002_Commands> Requests = new List<PI002_Commands>();
 
@@ -57,6 +59,7 @@ namespace Devices
             var payload = new byte[buffer[offset + 2]];
             Array.Copy(buffer, offset + 3, payload, 0, payload.Length);
             Requests.Add(cmd);
+            if (Silent) return;
             var data = new List<byte>();
             var status = Answer(cmd, payload, data);
             var reply = new byte[ReportLength];
@@ -106,7 +109,7 @@ namespace Devices
                     }
                     if (!Variables.TryGetValue(p[0], out var value)) return PI002_CommandsStatus.HID_ERROR_INVALID_SELECTION;
                     data.Add(p[0]);
-                    if (p[1] == 0) data.AddRange(value);
+                    data.AddRange(value);
                     break;
                 case PI002_Commands.HID006_READ_TIME:
                     data.AddRange(Seconds(DateTime.Now + ClockOffset));
