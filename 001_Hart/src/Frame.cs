@@ -157,7 +157,7 @@ namespace Hart
 		public static bool TryParse(List<Tuple<int, bool>> buf, out Frame msg)
 		{
 			// Walks the whole buffer; a later frame overwrites an earlier one, and only the
-			// outcome of the last completed frame is returned.
+			// outcome of the last frame is returned.
 			msg = new Frame();
 
 			DECODE_RESULT result = DECODE_RESULT.NONE;
@@ -193,6 +193,10 @@ namespace Hart
 						if (!CheckStart(msg.Start))
 							break;
 
+						// новый кадр: то, что осталось от прежнего, сбрасывается
+						msg.Adress.Clear();
+						msg.Data.Clear();
+						result = DECODE_RESULT.NONE;
 						state = DECODE_STATE.ADDRESS;
 						break;
 					case DECODE_STATE.ADDRESS:
@@ -231,8 +235,6 @@ namespace Hart
 						if (prt)
 						{
 							state = DECODE_STATE.START;
-							// Unlike other parity errors the frame is not cleared here, so
-							// leftover fields carry into the next search.
 							result = DECODE_RESULT.ERROR_FRAME_PARITY;
 							break;
 						}

@@ -48,7 +48,7 @@ namespace Hart
             for (int i = 0; i < builder.Length; i++)
             {
                 //If this char isn't from spec, space it out.
-                if (!alphabet.Contains((byte)builder[i]))
+                if (builder[i] > 0x7F || !alphabet.Contains((byte)builder[i]))
                 {
                     builder[i] = ' ';
                 }
