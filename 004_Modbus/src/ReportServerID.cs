@@ -34,7 +34,8 @@ namespace Modbus
         /// </summary>
         public ReportServerID(byte[] data)
         {
-            int index = 0;
+            // data[0] is the byte count of the reply, the records follow it.
+            int index = 1;
             while (index < data.Length)
             {
                 // If the id byte matches no case, only that byte is consumed and scanning resumes
