@@ -34,8 +34,13 @@ public static class alglib
         foreach (var v in x) { xa = Math.Min(xa, v); xb = Math.Max(xb, v); }
         double mid = (xa + xb) / 2, half = xb > xa ? (xb - xa) / 2 : 1;
 
+        // y is fitted about its mean, so where the points allow a lower degree than m the
+        // minimum-norm solution puts nothing into the higher powers (two points give a line).
+        double mean = 0;
+        foreach (var v in y) mean += v / n;
         var f = Matrix<double>.Build.Dense(n, m, (i, j) => Math.Pow((x[i] - mid) / half, j));
-        var c = f.PseudoInverse() * Vector<double>.Build.DenseOfArray(y);
+        var c = f.PseudoInverse() * Vector<double>.Build.Dense(n, i => y[i] - mean);
+        p.Coefficients[0] = mean;
 
         // Back to powers of x: ((x - mid) / half)^j expanded by the binomial theorem.
         for (int j = 0; j < m; j++)
