@@ -9,7 +9,7 @@
  * data, and in that case change nothing.
  */
 using Hart.UniversalCommands;
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
 
 namespace Hart.CommonCommands
 {
@@ -373,7 +373,7 @@ namespace Hart.CommonCommands
         {
             if (data.Count < 3) return false;
             // The three-byte value from offset 0 is stored in SensorUID.
-            SensorUID = Converter.GetUint24(data.ToArray(), 0);
+            SensorUID = (int)Converter.GetUint24(data.ToArray(), 0);
             return true;
         }
 

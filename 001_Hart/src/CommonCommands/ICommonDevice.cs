@@ -8,7 +8,7 @@
  * observe them but change them only through replies.
  */
 using Hart.UniversalCommands;
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
 
 namespace Hart.CommonCommands
 {
