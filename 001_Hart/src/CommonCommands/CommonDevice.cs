@@ -520,12 +520,10 @@ namespace Hart.CommonCommands
         {
             var data = new List<byte>();
             data.Add(burstMsg);
-            // Both periods are divided by 32 with integer division before encoding, so the
-            // remainder is dropped. For example, 1000 ms becomes 31.
-            data.AddRange(Converter.SetUInt(updatePeriodMs / 32));
-            // The maximum period goes through the same divide-by-32 step, so the payload is 1 + 4
-            // + 4 bytes.
-            data.AddRange(Converter.SetUInt(maximumUpdatePeriodMs / 32));
+            // Both periods go on the wire in units of 1/32 ms, so 1000 ms becomes 32000. The
+            // payload is 1 + 4 + 4 bytes.
+            data.AddRange(Converter.SetUInt(updatePeriodMs * 32));
+            data.AddRange(Converter.SetUInt(maximumUpdatePeriodMs * 32));
             _sendMessages.Enqueue(new Frame(GetLongAdress(), 103, new List<byte>(data)));
             ProcessingCommandCount = _sendMessages.Count;
             return true;
@@ -537,11 +535,9 @@ namespace Hart.CommonCommands
             // change none of the burst properties.
             if (data.Count < 9) return false;
             BurstMessage = data[0];
-            // Multiplying by 32 reverses the division in the request, but the remainder is gone: a
-            // request for 1000 ms reads back as 31 × 32 = 992 ms. In the default unchecked
-            // context, raw values above 134217727 wrap around on this multiplication.
-            BurstUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 1) * 32;
-            BurstMaximumUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 5) * 32;
+            // The reply carries the periods in 1/32 ms as well.
+            BurstUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 1) / 32;
+            BurstMaximumUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 5) / 32;
             return true;
         }
 
