@@ -143,9 +143,9 @@ namespace Tests
         {
             Identify();
             _device.C001_ReadPrimaryVariable();
+            Assert.Equal(Tuple.Create(1, true), Next());
             _device.C034_WritePVDempferValue(2.5f);
             _device.C035_WritePVRangeValue(10f, 250f);
-            Assert.Equal(Tuple.Create(1, true), Next());
             Assert.Equal(Tuple.Create(34, true), Next());
             Assert.Equal(Tuple.Create(35, true), Next());
             Assert.Equal(2.5f, _slave.Damping);
@@ -154,6 +154,27 @@ namespace Tests
             Assert.Equal(2.5f, _device.PVDempferValue);
             Assert.Equal(10f, _device.PVLowerValue);
             Assert.Equal(250f, _device.PVUpperValue);
+
+            _slave.Damping = 1f;
+            _device.C015_ReadDeviceInfo();
+            Assert.Equal(Tuple.Create(15, true), Next());
+            Assert.Equal(UnitsCodes.kPA, _device.PVUpperLowerUnistCode);
+            Assert.Equal(1f, _device.PVDempferValue);
+            Assert.Equal(250f, _device.PVUpperValue);
+            Assert.Equal(WriteProtect.No, _device.WriteProtect);
+        }
+
+        [Fact]
+        public void Commands20And22_ReadAndWriteLongTag()
+        {
+            Identify();
+            _device.C020_ReadLongTag();
+            Assert.Equal(Tuple.Create(20, true), Next());
+            Assert.Equal("Pressure line 1, room 12", _device.LongTag);
+            _device.C022_WriteLongTag("Ofen 3, Zone Ä");
+            Assert.Equal(Tuple.Create(22, true), Next());
+            Assert.Equal("Ofen 3, Zone Ä", System.Text.Encoding.Latin1.GetString(_slave.LongTag).TrimEnd('\0'));
+            Assert.Equal("Ofen 3, Zone Ä", _device.LongTag);
         }
 
         [Fact]
@@ -206,6 +227,28 @@ namespace Tests
             Assert.Equal(Tuple.Create(64771, true), Next());
             Assert.Equal(new List<byte> { 1, 2, 9 }, device.Reply200);
             Assert.Equal(new List<byte> { 7, 9 }, device.Reply64771);
+        }
+
+        [Fact]
+        public void CloseInsideCommandRecieved_DropsQueue_AndNextDeviceTakesPort()
+        {
+            // As the connection form does: on a successful command 0 the generic device is closed
+            // from inside its own event and a device class takes over the same open port.
+            var first = _device;
+            var next = new SpecialTestDevice();
+            first.CommandRecieved += (n, s) =>
+            {
+                first.Close();
+                Attach(next);
+                next.C000_ReadUnicIdentifier();
+            };
+            first.C000_ReadUnicIdentifier();
+            first.C001_ReadPrimaryVariable();
+            Assert.Equal(Tuple.Create(0, true), Next());
+            Assert.Equal(Tuple.Create(0, true), Next());
+            Assert.Equal(0x123456, next.UID);
+            Assert.Equal(0, first.ProcessingCommandCount);
+            Assert.False(_slave.Received.ContainsKey(1));
         }
     }
 }

@@ -60,6 +60,7 @@ namespace Devices
         public byte[] DescriptorPacked = Pack("PRESSURE LINE 1", 16);
         public byte[] MessagePacked = Pack("HELLO FROM THE FIELD", 32);
         public byte Day = 18, Month = 12, Year = 126;
+        public byte[] LongTag = Encoding.Latin1.GetBytes("Pressure line 1, room 12".PadRight(32, '\0'));
         public byte BurstMessage;
         public uint BurstPeriod, BurstMaxPeriod; // 1/32 ms
         public byte DeviceStatus = 0;
@@ -89,13 +90,15 @@ namespace Devices
                 [15] = d => Concat(new[] { AlarmCode, TransferFunction, UnitsCode }, Float(UpperRange), Float(LowerRange), Float(Damping), new byte[] { 0, 250, 0 }),
                 [17] = d => { MessagePacked = d.Take(24).ToArray(); return Commands[12](d); },
                 [18] = d => { TagPacked = d.Take(6).ToArray(); DescriptorPacked = d.Skip(6).Take(12).ToArray(); Day = d[18]; Month = d[19]; Year = d[20]; return Commands[13](d); },
+                [20] = d => LongTag.ToList(),
+                [22] = d => { LongTag = d.Take(32).ToArray(); return LongTag.ToList(); },
                 [34] = d => { Damping = GetFloat(d, 0); return Float(Damping).ToList(); },
                 [35] = d => { UnitsCode = d[0]; UpperRange = GetFloat(d, 1); LowerRange = GetFloat(d, 5); return Concat(new[] { UnitsCode }, Float(UpperRange), Float(LowerRange)); },
                 [48] = d => new List<byte>(new byte[9]),
                 [103] = d => { BurstMessage = d[0]; BurstPeriod = GetUInt(d, 1); BurstMaxPeriod = GetUInt(d, 5); return d.Take(9).ToList(); },
             };
             // Minimum request data per command; less gives response code 5.
-            _minData = new Dictionary<int, int> { [6] = 1, [17] = 24, [18] = 21, [31] = 2, [34] = 4, [35] = 9, [103] = 9 };
+            _minData = new Dictionary<int, int> { [6] = 1, [17] = 24, [18] = 21, [22] = 32, [31] = 2, [34] = 4, [35] = 9, [103] = 9 };
 
             if (openpty(out _master, out _slave, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero) != 0)
                 throw new InvalidOperationException("openpty failed: " + Marshal.GetLastWin32Error());

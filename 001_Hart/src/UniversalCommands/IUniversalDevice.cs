@@ -13,8 +13,8 @@ namespace Hart.UniversalCommands
     public interface IUniversalDevice
     {
         /// <summary>
-        /// Retry count and answer timeout govern every command call; NumberRetries bounds how many
-        /// times an unanswered request is resent before the method returns false.
+        /// Retry count and answer timeout (ms) govern every queued command; NumberRetries bounds how
+        /// many times an unanswered request is resent before CommandNonRecieved is raised.
         /// </summary>
         int NumberRetries { get; set; }
         int AnswerTimeOut { get; set; }

@@ -35,7 +35,7 @@ namespace Hart.UniversalCommands
         protected ConcurrentQueue<Frame> _sendMessages = new ConcurrentQueue<Frame>();
 
         private static readonly ConcurrentDictionary<Tuple<Type, int>, MethodInfo> _handlers = new ConcurrentDictionary<Tuple<Type, int>, MethodInfo>();
-        private SerialDevice _serial;
+        private ISerialDevice _serial;
         private CancellationTokenSource _worker;
 
         public void OnPropertyChanged([CallerMemberName] string prop = "")
@@ -124,7 +124,7 @@ namespace Hart.UniversalCommands
         /// <summary>
         /// Одна передача кадра и ожидание ответа на него
         /// </summary>
-        private Frame Exchange(SerialDevice serial, Frame frame, CancellationToken token)
+        private Frame Exchange(ISerialDevice serial, Frame frame, CancellationToken token)
         {
             Frame send = frame;
             if (frame.Command > 255)
