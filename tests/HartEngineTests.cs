@@ -250,5 +250,14 @@ namespace Tests
             Assert.Equal(0, first.ProcessingCommandCount);
             Assert.False(_slave.Received.ContainsKey(1));
         }
+
+        [Fact]
+        public void OpenPort_OnMissingPort_FailsWithErrorText()
+        {
+            var serial = new SerialDevice { Port = "/dev/pts/nonexistent-hart" };
+            Assert.False(serial.OpenPort());
+            Assert.False(serial.IsOpen);
+            Assert.False(string.IsNullOrEmpty(serial.Error));
+        }
     }
 }
