@@ -21,9 +21,8 @@ namespace Modbus
 
         public ConnectionOverSerial(string comPort, int baudRate, int timeOut, int retryCount)
         {
-            // An empty or null port name, or a name missing from GetPortNames, is logged and the
-            // constructor returns early. The port name, baud rate, retry count and timeout are
-            // then left unset.
+            // An empty or null port name is logged and the constructor returns early. A name
+            // missing from GetPortNames is logged and kept, so Connect fails to open it.
             if (comPort == null || comPort == "")
             {
                 if(Callbacks.LogMessageEvent != null)
@@ -35,7 +34,6 @@ namespace Modbus
             {
                 if (Callbacks.LogMessageEvent != null)
                     Callbacks.LogMessageEvent("Ошибка: Данный COM-порт не существует");
-                return;
             }
             
             _port.PortName = comPort;
@@ -60,7 +58,6 @@ namespace Modbus
                 _timeOutTimer.Elapsed += TimeOutTimer_Elapsed;
                 _queuTimer.Enabled = true;
                 _decodeTimer.Enabled = true;
-                _timeOutTimer.Enabled = true;
                 return true;
             }
             catch (Exception ex)
@@ -101,6 +98,9 @@ namespace Modbus
 
         void Send(Message message)
         {
+            // Bytes left from an earlier reply (stray or failing the CRC) would spoil the next one.
+            lock (_rcvdBuffer)
+                _rcvdBuffer.Clear();
             _port.Write(message.Bytes, 0, message.Bytes.Length);
             _timeOutTimer.Start();
         }
@@ -114,6 +114,7 @@ namespace Modbus
                 return;
             
                 _currentMsg = _queueMessages.Dequeue();
+                _currentRetryCount = _retryCount;
                 Send(_currentMsg);
         }
 
@@ -165,18 +166,22 @@ namespace Modbus
             // Stopped so no further tick fires while this one decodes the buffer.
             _decodeTimer.Stop();
             _decodeTimer.Enabled = false;
-            Message message = Decode(_rcvdBuffer.ToArray());
+            Message message;
+            lock (_rcvdBuffer)
+            {
+                message = Decode(_rcvdBuffer.ToArray());
+                if (message != null)
+                    _rcvdBuffer.Clear();
+            }
 
             // A short or CRC-failing frame keeps the buffer and restarts the timer. Later bytes
-            // are appended and decoding is retried on the longer buffer.
+            // are appended and decoding is retried on the longer buffer; the next Send clears it.
             if (message == null)
             {
                 _decodeTimer.Enabled = true;
                 _decodeTimer.Start();
                 return;
             }
-
-            _rcvdBuffer.Clear();
 
             if (message != null)
             {
@@ -188,8 +193,10 @@ namespace Modbus
                     _timeOutTimer.Stop();
                     Callbacks.CommandsQueueCountEvent?.Invoke(_queueMessages.Count);
                     // Rebuilt from the pending command so the caller gets the request alongside
-                    // the reply.
-                    Message MessageSent = new Message(_currentMsg.SlaveId, _currentMsg.Command, _currentMsg.Data);
+                    // the reply. Cleared before the callbacks, so a throwing handler cannot stall
+                    // the queue.
+                    Message MessageSent = _currentMsg;
+                    _currentMsg = null;
                     if ((message.Command & 0x80) == 0x80)
                     {
                         // Removes the exception flag, so 0x83 becomes 0x03, the function that
@@ -199,9 +206,8 @@ namespace Modbus
                     }
                     else
                     {
-                        Callbacks.MessageRecievedEvent?.Invoke(message, MessageSent);
+                        Callbacks.MessageRecievedEvent?.Invoke(message, new Message(MessageSent.SlaveId, MessageSent.Command, MessageSent.Data));
                     }
-                    _currentMsg = null;
                 }
             }
         }
@@ -221,7 +227,9 @@ namespace Modbus
             }
             else
             {
-                Callbacks.MessageNonRecievedEvent?.Invoke(_currentMsg);
+                Message message = _currentMsg;
+                _currentMsg = null;
+                Callbacks.MessageNonRecievedEvent?.Invoke(message);
                 Callbacks.CommandsQueueCountEvent?.Invoke(_queueMessages.Count);
             }
         }
@@ -238,7 +246,8 @@ namespace Modbus
 
             sp.Read(buf, 0, buf.Length);
 
-            _rcvdBuffer.AddRange(buf);
+            lock (_rcvdBuffer)
+                _rcvdBuffer.AddRange(buf);
 
             _decodeTimer.Start();
         }
