@@ -91,7 +91,7 @@ namespace Modbus
 
             [Description("Калибратор ИД-S, Qмк")] M_ID_CALIBRATOR_S_QMK = 0x9B69D911,
 
-            [Description("Модем ПИ-002М USB-LoRa")] M_PI002_USB_LORA_MODEM = 0xC88D8E46,
+            [Description("Модем ПИ-002М USB-LoRa")] M_PI002_USB_LORA_MODEM = 0xC87EF946,
 
             [Description("ПИ-001 RS485")] M_ID_ZENDAVO_TT106M = 0xFFFFFFFF
         }

@@ -31,6 +31,8 @@ namespace MainApp.Forms
             InitializeComponent();
             // Bindings in the XAML resolve against the device object, not against this control.
             this.DataContext = device;
+            // The buffer is filled on the serial thread while the list shows it.
+            BindingOperations.EnableCollectionSynchronization(device.MsgsBuffer, _lockNothing);
 
             tabFactory.IsEnabled = false;
             tabFactory.Visibility = Visibility.Hidden;
@@ -166,7 +168,7 @@ namespace MainApp.Forms
                 lvArchiveData.ItemsSource = device.MsgsBuffer;
                 // Each call adds one more sort description to the default view, so the count grows
                 // every time a read finishes.
-                CollectionViewSource.GetDefaultView(lvArchiveData.ItemsSource).SortDescriptions.Add(new System.ComponentModel.SortDescription("Time", System.ComponentModel.ListSortDirection.Descending));
+                CollectionViewSource.GetDefaultView(lvArchiveData.ItemsSource).SortDescriptions.Add(new System.ComponentModel.SortDescription("Timestamp", System.ComponentModel.ListSortDirection.Descending));
                 lvArchiveData.Items.Refresh();
                 // This runs only after busy becomes false, so the count is the final size of the
                 // buffer.

@@ -429,6 +429,12 @@ namespace MainApp.ModbusDevices
 
         private void _updateSourceTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            // Polling ends with the connection.
+            if (!_device.IsOpen)
+            {
+                _updateSourceTimer.Stop();
+                return;
+            }
             ReadReg(DeviceRegsId.REG_ADC_SOURCE);
         }
 

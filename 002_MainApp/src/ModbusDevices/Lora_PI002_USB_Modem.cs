@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Modbus;
 using System.Collections.ObjectModel;
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
 
 namespace MainApp.ModbusDevices
 {

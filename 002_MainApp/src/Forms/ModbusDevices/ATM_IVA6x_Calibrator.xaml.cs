@@ -1,6 +1,5 @@
 using Xceed.Wpf.Toolkit;
 using System.Windows.Controls;
-using HartMaster = Hart.HartMaster;
 
 namespace MainApp.Forms.ModbusDevices
 {
