@@ -7,5 +7,9 @@ namespace MainApp
     /// </summary>
     public partial class App : Application
     {
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            AppArgs.Parse(e.Args);
+        }
     }
 }

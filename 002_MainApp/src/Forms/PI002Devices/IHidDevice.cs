@@ -1,5 +1,4 @@
 using MainApp;
-using System.Windows.Forms;
 
 namespace MainApp.Forms.PI002Devices
 {
