@@ -150,6 +150,7 @@ namespace MainApp.Forms
                     return;
                 }
             }
+            Log.Add(Log.LOG_LEVEL_e.ERROR, string.Format("Устройство с идентификатором 0x{0:X8} не поддерживается", _rcvdDeviceType.DeviceID));
         }
 
         private void DisconnectDevice()
@@ -189,6 +190,8 @@ namespace MainApp.Forms
 
         public void Dispose()
         {
+            // Leaving RS-485 mode closes the port.
+            if (isConnected) DisconnectDevice();
         }
     }
 }
