@@ -15,7 +15,7 @@ namespace MainApp
     /// </summary>
     public partial class MainWindow : Window
     {
-        private static object _logEventsLock = new object();
+        private static object _logEventsLock = MainApp.Log.SyncRoot;
         private UserControl deviceForm;
 
         public MainWindow()
@@ -28,7 +28,7 @@ namespace MainApp
             statusMessages.ItemsSource = MainApp.Log.LogEvents;                                                            //занесение очереди сообщений лога в строку состояния
             Log.LogEvents.CollectionChanged += LogEventsChanged;
             // Lets LogEvents change off the UI thread while the ComboBox is bound; WPF takes
-            // _logEventsLock around its own reads.
+            // _logEventsLock, the lock Log.Add holds, around its own reads.
             BindingOperations.EnableCollectionSynchronization(MainApp.Log.LogEvents, _logEventsLock);
             CheckVersion(false);
         }
@@ -45,10 +45,9 @@ namespace MainApp
             string lastVersion = await myUpdate.GetLastVersion(productName); //получение последней версии ПО с сервера
             AddEventInfo("Актуальная версия ПО - " + lastVersion);
 
-            // An empty result skips the comparison, since new Version throws on an empty string.
-            if (lastVersion == "") return;
+            // An empty or malformed result skips the comparison.
+            if (!Version.TryParse(lastVersion, out Version v2)) return;
             Version v1 = new Version(appVersion);
-            Version v2 = new Version(lastVersion);
             int isv2MoreV1 = v1.CompareTo(v2);//результат сравнения версий
 
             if (isv2MoreV1 >= 0) //если версия актуальна
@@ -85,9 +84,9 @@ namespace MainApp
         {
             try
             {
-                // Opens the file with its associated viewer, resolved against the working
-                // directory; a missing file or viewer lands in the catch.
-                Process.Start("help.pdf");
+                // Opens the file beside the program with its associated viewer; a missing file or
+                // viewer lands in the catch.
+                Process.Start(new ProcessStartInfo(System.IO.Path.Combine(AppContext.BaseDirectory, "help.pdf")) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -172,8 +171,8 @@ namespace MainApp
         private void LogEventsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Selects the newest message; on an empty list this gives -1, which clears the
-            // selection.
-            Dispatcher.Invoke(() =>{statusMessages.SelectedIndex = statusMessages.Items.Count - 1;});    
+            // selection. BeginInvoke: the writer holds the log lock that the UI thread may wait on.
+            Dispatcher.BeginInvoke(new Action(() =>{statusMessages.SelectedIndex = statusMessages.Items.Count - 1;}));    
         }
 
     }

@@ -30,11 +30,11 @@ namespace MainApp.Forms
             // This logic for Windows to call an installed browser
             if (e.Uri.IsAbsoluteUri)
             {
-                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             }
             else
             {
-                Process.Start(new ProcessStartInfo(e.Uri.ToString()));
+                Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
             }
             // Marks the navigation request as dealt with so no further handler acts on it.
             e.Handled = true;

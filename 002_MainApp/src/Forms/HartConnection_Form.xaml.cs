@@ -245,6 +245,9 @@ namespace MainApp.Forms
                         }
                         if (bebreak) break;
                     }
+                    // No class matched: the generic device stays, without a panel.
+                    if (HartDevice.GetType() == typeof(Hart.Device))
+                        Log.Add(Log.LOG_LEVEL_e.ERROR, $"Устройство не поддерживается: производитель {HartDevice.Manufactor}, ID {HartDevice.Device_ID}");
                 }
             }
             #endregion Определение устройства
@@ -283,11 +286,12 @@ namespace MainApp.Forms
                 string info = "";
                 var descrStatusCommand = Enums.GetDescription((Enums.CommandError)HartDevice.StatusDevice.CommandStatus);
                 var descrStatusComunication = HartDevice.StatusDevice.CommunicationStatus;
-                // If the PARITY flag is set, the message is built from the communication flags
-                // with PARITY cleared; otherwise the command status description is used.
-                if (descrStatusComunication.HasFlag(Enums.CommunicationErrorFlags.PARITY))
+                // If the communication-error bit (0x80) is set, the message is built from the
+                // communication flags with that bit cleared; otherwise the command status
+                // description is used.
+                if (descrStatusComunication.HasFlag(Enums.CommunicationErrorFlags.Error_Presence))
                 {
-                    descrStatusComunication &= ~Enums.CommunicationErrorFlags.PARITY;
+                    descrStatusComunication &= ~Enums.CommunicationErrorFlags.Error_Presence;
                     var value = Enums.GetDescription(descrStatusComunication);
                     info = $"Ошибка обработки команды #{num} - {desc}, Ошибка: {value}";
                 }

@@ -89,6 +89,8 @@ namespace MainApp.Forms
                         break;
                     }
                 }
+                if (deviceForm is null)
+                    Log.Add(Log.LOG_LEVEL_e.ERROR, string.Format("Устройство не поддерживается: {0}", Enums.GetDescription((PI002Device as Device).PI002Type)));
             }
 
             // Every reply is logged, including the one that triggered detection.

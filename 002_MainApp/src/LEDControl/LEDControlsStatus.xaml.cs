@@ -210,14 +210,14 @@ namespace MainApp.LEDControl
             InitializeComponent();
 
             //set tooltips:
-            led7.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.PVAlertsActive);
-            led6.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.DeviceConfigurationChanged);
-            led5.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.PoorBatteryStatus);
-            led4.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.UseGnraStsWordDevMalfFlags);
-            led3.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.UseGnraStsWord);
-            led2.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.ReceivedErrorParityBytes);
-            led1.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.DeviceReportsEepromFailure);
-            led0.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.DeviceReportsADeviceFailure);
+            led7.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.FieldDeviceMalfunction);
+            led6.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.ConfigurationChanged);
+            led5.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.ColdStart);
+            led4.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.MoreStatusAvailable);
+            led3.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.PrimaryVariableAnalogOutputFixed);
+            led2.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.PrimaryVariableAnalogOutputSaturated);
+            led1.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.NonPrimaryVariableOutOfLimits);
+            led0.ToolTip = Hart.UniversalCommands.Enums.GetDescription(global::Hart.UniversalCommands.Enums.DeviceStatusFlags.PrimaryVariableOutOfLimits);
 
         }
     }
