@@ -90,10 +90,16 @@ namespace HIDDevice
             Close();
         }
 
+        /// <summary>
+        /// Команд в очереди на выполнение (строка состояния).
+        /// </summary>
+        public int ProcessingCommandsCount => _commands.Count;
+
         public void AddCommand(Command cmd)
         {
             if (cmd != null)
                 _commands.Add(cmd);
+            OnPropertyChanged(nameof(ProcessingCommandsCount));
         }
 
         /// <summary>
@@ -130,6 +136,7 @@ namespace HIDDevice
                 while (true)
                 {
                     var cmd = commands.Take(token);
+                    OnPropertyChanged(nameof(ProcessingCommandsCount));
                     Command reply;
                     try
                     {

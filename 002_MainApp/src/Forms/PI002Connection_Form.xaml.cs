@@ -58,11 +58,13 @@ namespace MainApp.Forms
                 foreach (Type type in _typelist)
                 {
                     Enums.PI002Type pi002Type = (PI002Device as Device).PI002Type;
-                    // A module reporting PI002_01 is served by the class whose ClassPi002Type is
-                    // PI002_NONE.
-                    if ((byte)type.GetField("ClassPi002Type").GetValue(null) ==
-                        (byte)((pi002Type == Enums.PI002Type.PI002_01) ? Enums.PI002Type.PI002_NONE : pi002Type))
+                    if (PI002Models.IsModel(type, pi002Type))
                     {
+                        // The generic device that identified the model lets the HID go first.
+                        (PI002Device as Device).CommandRecieved -= CommandRecieved;
+                        (PI002Device as Device).ErrorMessage -= ErrorMessage;
+                        (PI002Device as Device).DeviceDisconnected -= DeviceDisconnected;
+                        (PI002Device as Device).Close();
                         PI002Device = Activator.CreateInstance(Type.GetType(type.FullName));
                         (PI002Device as Device).CommandRecieved += CommandRecieved;
                         (PI002Device as Device).ErrorMessage += ErrorMessage;

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using static HIDDevice.Params;
+using HIDDevice.Params;
 using static MainApp.LEDControl.LEDControl;
 
 namespace MainApp.LEDControl
@@ -193,14 +193,14 @@ namespace MainApp.LEDControl
         public LEDControlsStatusPI002()
         {
             InitializeComponent();
-            led7.ToolTip = (Enums.DeviceStatusFlags.StError4.GetDescription());
-            led6.ToolTip = (Enums.DeviceStatusFlags.FastStop.GetDescription());
-            led5.ToolTip = (Enums.DeviceStatusFlags.EmergencyStop.GetDescription());
-            led4.ToolTip = (Enums.DeviceStatusFlags.ErrorRun.GetDescription());
-            led3.ToolTip = (Enums.DeviceStatusFlags.Error.GetDescription());
-            led2.ToolTip = (Enums.DeviceStatusFlags.Com.GetDescription());
-            led1.ToolTip = (Enums.DeviceStatusFlags.Ready.GetDescription());
-            led0.ToolTip = (Enums.DeviceStatusFlags.Stop.GetDescription());
+            led7.ToolTip = (Enums.DeviceStatusFlags.Malfuunction.GetDescription());
+            led6.ToolTip = (Enums.DeviceStatusFlags.IsCharging.GetDescription());
+            led5.ToolTip = (Enums.DeviceStatusFlags.RadioNotConnected.GetDescription());
+            led4.ToolTip = (Enums.DeviceStatusFlags.WriteProtect.GetDescription());
+            led3.ToolTip = (Enums.DeviceStatusFlags.PressureSaturated.GetDescription());
+            led2.ToolTip = (Enums.DeviceStatusFlags.TemperatureSaturated.GetDescription());
+            led1.ToolTip = (Enums.DeviceStatusFlags.HumiditySaturated.GetDescription());
+            led0.ToolTip = (Enums.DeviceStatusFlags.OK2.GetDescription());
         }
     }
 }

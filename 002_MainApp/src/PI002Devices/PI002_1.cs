@@ -229,7 +229,7 @@ namespace MainApp.PI002Devices
             data[0] = (byte)variable;
             data[1] = (byte)direction;
             Array.Copy(value, 0, data, 2, value.Length);
-            return new Command(PI002_Commands.GENERAL_COMMANDS, data);
+            return new Command(PI002_Commands.HID005_VARIABLE, data);
         }
 
         /// <summary>
@@ -240,14 +240,14 @@ namespace MainApp.PI002Devices
             var data = new byte[2];
             data[0] = (byte)variable;
             data[1] = (byte)direction;
-            return new Command(PI002_Commands.GENERAL_COMMANDS, data);
+            return new Command(PI002_Commands.HID005_VARIABLE, data);
         }
 
         public bool HID005_Variable(Command msg)
         {
             // A failed status returns false before any property is touched, so stale values remain
             // displayed.
-            if (msg.CommandStatus != PI002_CommandsStatus.RESULT_OK) { return false; }
+            if (msg.CommandStatus != PI002_CommandsStatus.HID_ERROR_NO_ERROR) { return false; }
 
             // The first data byte names the variable the reply belongs to; entries not listed,
             // such as PIN_LOCK, are accepted but change nothing.

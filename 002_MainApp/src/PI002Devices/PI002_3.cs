@@ -100,16 +100,16 @@ namespace MainApp.PI002Devices
                 {
                     _pvTypeList = new ObservableCollection<string>()
                     {
-                        Params.Enums.GetDescription(PVType.G_305),
-                        Params.Enums.GetDescription(PVType.G_100Pt),
-                        Params.Enums.GetDescription(PVType.G_100M),
-                        Params.Enums.GetDescription(PVType.Cu_50),
-                        Params.Enums.GetDescription(PVType.Cu_100),
-                        Params.Enums.GetDescription(PVType.P_306),
-                        Params.Enums.GetDescription(PVType.P_350Pt),
-                        Params.Enums.GetDescription(PVType.P_350M),
-                        Params.Enums.GetDescription(PVType.SP),
-                        Params.Enums.GetDescription(PVType.RvGv)
+                        HIDDevice.Params.Enums.GetDescription(PVType.G_305),
+                        HIDDevice.Params.Enums.GetDescription(PVType.G_100Pt),
+                        HIDDevice.Params.Enums.GetDescription(PVType.G_100M),
+                        HIDDevice.Params.Enums.GetDescription(PVType.Cu_50),
+                        HIDDevice.Params.Enums.GetDescription(PVType.Cu_100),
+                        HIDDevice.Params.Enums.GetDescription(PVType.P_306),
+                        HIDDevice.Params.Enums.GetDescription(PVType.P_350Pt),
+                        HIDDevice.Params.Enums.GetDescription(PVType.P_350M),
+                        HIDDevice.Params.Enums.GetDescription(PVType.SP),
+                        HIDDevice.Params.Enums.GetDescription(PVType.RvGv)
                     };
                 }
                 return _pvTypeList;
@@ -159,7 +159,7 @@ namespace MainApp.PI002Devices
             data[0] = (byte)variable;
             data[1] = (byte)direction;
             Array.Copy(value, 0, data, 2, value.Length);
-            return new Command(PI002_Commands.GENERAL_COMMANDS, data);
+            return new Command(PI002_Commands.HID005_VARIABLE, data);
         }
 
         /// <summary>
@@ -170,14 +170,14 @@ namespace MainApp.PI002Devices
             var data = new byte[2];
             data[0] = (byte)variable;
             data[1] = (byte)direction;
-            return new Command(PI002_Commands.GENERAL_COMMANDS, data);
+            return new Command(PI002_Commands.HID005_VARIABLE, data);
         }
 
         public bool HID005_Variable(Command msg)
         {
-            // Any status other than RESULT_OK leaves every property unchanged and reports false to
+            // Any status other than HID_ERROR_NO_ERROR leaves every property unchanged and reports false to
             // the caller.
-            if (msg.CommandStatus != PI002_CommandsStatus.RESULT_OK) { return false; }
+            if (msg.CommandStatus != PI002_CommandsStatus.HID_ERROR_NO_ERROR) { return false; }
 
             // The first data byte echoes the variable index, so the reply is matched by that byte
             // and not by the request order.
@@ -239,7 +239,7 @@ namespace MainApp.PI002Devices
                     }
                     break;
                 case VariablesTable.PERIOD_ADC:
-                    PeriodADC = BitConverter.ToInt16(msg.Data, 1);
+                    PeriodADC = BitConverter.ToUInt16(msg.Data, 1);
                     break;
             }
             return true;

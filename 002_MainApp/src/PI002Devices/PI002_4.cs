@@ -5,11 +5,9 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using HIDDevice;
 using HIDDevice.Params;
-using HIDDevice.Params.Enums;
-using MainApp.Properties;
+using static HIDDevice.Params.Enums;
 using OxyPlot;
 using OxyPlot.Series;
-using HIDDevice.Columns;
 using System.Collections.ObjectModel;
 
 #endregion
@@ -320,7 +318,7 @@ namespace MainApp.PI002Devices
 		/// <returns></returns>
 		public bool HID005_Variable(Command msg)
 		{
-			if (msg.CommandStatus != PI002_CommandsStatus.SUCCESS) return false;
+			if (msg.CommandStatus != PI002_CommandsStatus.HID_ERROR_NO_ERROR) return false;
 
 			#region --variable/value--
 
@@ -382,7 +380,7 @@ namespace MainApp.PI002Devices
 				case VariablesTable.PERIOD_ADC:
 					// A two-byte value in host byte order, unlike the hand-built period fields
 					// above.
-					PeriodADC = BitConverter.ToInt16(msg.Data, 1);
+					PeriodADC = BitConverter.ToUInt16(msg.Data, 1);
 					break;
 				case VariablesTable.IS_COMPENSATION_EN:
 					IsCompensationEn = (msg.Data[1] & 0x1) != 0;

@@ -46,7 +46,13 @@ namespace HIDDevice.Params
             [Description("ТП PP (S)")] PPS,
             [Description("ТП PP (R)")] PPR,
             [Description("ТП MК (T)")] MKT,
-            [Description("ТП ХК (E)")] XKE
+            [Description("ТП ХК (E)")] XKE,
+            // Sensor types listed by PI002_3 (PVTypeList); no description, so the name is shown.
+            G_305, G_100Pt, G_100M, Cu_50, Cu_100, P_306, P_350Pt, P_350M, SP, RvGv,
+            // Sensor types listed by PI002_4 (PVTypeList).
+            PV_TYPE_10K_UKV1, PV_TYPE_100_UKV1, PV_TYPE_10K_950_950_6000_UKV7, PV_TYPE_10K_950_950_6065_UKV7,
+            PV_TYPE_10K_930_1000_6170_UKV7, PV_TYPE_10K_920_1000_6280_UKV7, PV_TYPE_10K_900_1000_6280_UKV7,
+            PV_TYPE_50_4280_UKV7
         }
         public enum SensorType : byte
         {

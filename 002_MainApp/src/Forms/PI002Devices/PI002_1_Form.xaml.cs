@@ -10,7 +10,7 @@ using Xceed.Wpf.Toolkit;
 using Microsoft.Win32;
 using HIDDevice;
 using HIDDevice.Params;
-using HIDDevice.Params.Enums;
+using static HIDDevice.Params.Enums;
 using MainApp.PI002Devices;
 using MainApp.Charts;
 
@@ -243,9 +243,8 @@ namespace MainApp.Forms.PI002Devices
 
         private void BSetTime_Click(object sender, RoutedEventArgs e)
         {
-            // Value is nullable; if the picker is empty, .Value throws here before the year check
-            // runs.
-            DateTime selectedDate = DeviceDateTime.Value.Value;
+            // An empty picker gives DateTime's default, which the year check below rejects.
+            DateTime selectedDate = DeviceDateTime.Value.GetValueOrDefault();
 
             if (selectedDate.Year < 2019)
             {
@@ -379,7 +378,7 @@ namespace MainApp.Forms.PI002Devices
             SaveFileDialog sfd = new SaveFileDialog();
             sfd.Filter = "Файл .CSV (*.csv)|*.csv";
             // _device is dereferenced without a null check, unlike the command handlers.
-            sfd.FileName = $"Архив показаний ПИ-002_11 Зав.№{_device.Params.SerialNumber}.csv";
+            sfd.FileName = $"Архив показаний {((_device.PI002Type == PI002Type.PI002_2) ? "ПИ-002_2М" : "ПИ-002_1М")} Зав.№{_device.SerialNumber}.csv";
 
             if (sfd.ShowDialog() == true)
             {
@@ -460,7 +459,7 @@ namespace MainApp.Forms.PI002Devices
         {
             // Clears the shared record list in place, so the ListView bound to it just needs a
             // Refresh.
-            _device?.Params.ArchiveRecords.Clear();
+            _device?.ArchiveRecords.Clear();
             lvArchiveData.Items.Refresh();
             PI002Chart.Clear();
         }
@@ -473,14 +472,14 @@ namespace MainApp.Forms.PI002Devices
         {
             if (!BYArchive.IsBusy)
             {
-                // Any type other than ONE is titled as the /2M model.
-                if (_device.Params.PI002Type == PI002Type.ONE)
+                // Any type other than PI002_1 is titled as the /2M model.
+                if (_device.PI002Type == PI002Type.PI002_1)
                 {
-                    PI002Chart.SetTitle($"Архивные показания ПИ-002/1М зав.№ {_device.Params.SerialNumber}");
+                    PI002Chart.SetTitle($"Архивные показания ПИ-002/1М зав.№ {_device.SerialNumber}");
                 }
                 else
                 {
-                    PI002Chart.SetTitle($"Архивные показания ПИ-002/2М зав.№ {_device.Params.SerialNumber}");
+                    PI002Chart.SetTitle($"Архивные показания ПИ-002/2М зав.№ {_device.SerialNumber}");
                 }
                 
 
@@ -491,33 +490,33 @@ namespace MainApp.Forms.PI002Devices
 
                 // Points are added to the series keys registered just above; the keys must match
                 // the AddSeries calls exactly.
-                for (int i = 0; i < _device.Params.ArchiveRecords.Count; i++)
+                for (int i = 0; i < _device.ArchiveRecords.Count; i++)
                 {
-                    PI002Chart.AddDataPoint("YPressure", _device.Params.ArchiveRecords[i].Pressure, _device.Params.ArchiveRecords[i].Time);
-                    PI002Chart.AddDataPoint("YTemperatureDP", _device.Params.ArchiveRecords[i].TemperatureDP, _device.Params.ArchiveRecords[i].Time);
-                    PI002Chart.AddDataPoint("YTemperature", _device.Params.ArchiveRecords[i].Temperature, _device.Params.ArchiveRecords[i].Time);
-                    PI002Chart.AddDataPoint("YHumidity", _device.Params.ArchiveRecords[i].Humidity, _device.Params.ArchiveRecords[i].Time);
+                    PI002Chart.AddDataPoint("YPressure", _device.ArchiveRecords[i].Pressure, _device.ArchiveRecords[i].Time);
+                    PI002Chart.AddDataPoint("YTemperatureDP", _device.ArchiveRecords[i].TemperatureDP, _device.ArchiveRecords[i].Time);
+                    PI002Chart.AddDataPoint("YTemperature", _device.ArchiveRecords[i].Temperature, _device.ArchiveRecords[i].Time);
+                    PI002Chart.AddDataPoint("YHumidity", _device.ArchiveRecords[i].Humidity, _device.ArchiveRecords[i].Time);
                 }
 
 
                 // A date range needs a first and a last record; with zero or one record the chart
                 // is only redrawn.
-                if (_device.Params.ArchiveRecords.Count >= 2 )
+                if (_device.ArchiveRecords.Count >= 2 )
                 {
-                    PI002Chart.SetDateRange(_device.Params.ArchiveRecords[0].Time, _device.Params.ArchiveRecords[_device.Params.ArchiveRecords.Count - 1].Time);
+                    PI002Chart.SetDateRange(_device.ArchiveRecords[0].Time, _device.ArchiveRecords[_device.ArchiveRecords.Count - 1].Time);
                 }
                 else
                 {
                     PI002Chart.UpdateChart();
                 }
 
-                lvArchiveData.ItemsSource = _device.Params.ArchiveRecords;
+                lvArchiveData.ItemsSource = _device.ArchiveRecords;
                 // A sort description is added on every completed read, so repeated reads keep
                 // adding the same "Time, Descending" entry to the default view.
                 CollectionViewSource.GetDefaultView(lvArchiveData.ItemsSource).SortDescriptions.Add(new SortDescription("Time", ListSortDirection.Descending));
                 lvArchiveData.Items.Refresh();
 
-                Log.Add(Log.LOG_LEVEL_e.INFO, $"Считывание архива завершено, доступно записей {_device.Params.ArchiveRecords.Count}");
+                Log.Add(Log.LOG_LEVEL_e.INFO, $"Считывание архива завершено, доступно записей {_device.ArchiveRecords.Count}");
             }
         }
 
@@ -540,21 +539,23 @@ namespace MainApp.Forms.PI002Devices
         {
             // The report needs an archive that has already been read; this guard also covers the
             // case where no device is attached.
-            if (_device?.Params.ArchiveRecords == null || _device?.Params.ArchiveRecords.Count == 0)
+            if (_device?.ArchiveRecords == null || _device?.ArchiveRecords.Count == 0)
             {
                 ShowError("Сначала необходимо считать архив измерений");
                 return;
             }
 
-            // Any type other than TWO uses the class default name.
-            string device = (_device.Params.PI002Type == PI002Type.TWO) ? "ПИ-002/2М" : PI002_1.ClassDeviceName;
+#if PI002_REPORT // PI002_Report is not built yet
+            // Any type other than PI002_2 uses the class default name.
+            string device = (_device.PI002Type == PI002Type.PI002_2) ? "ПИ-002/2М" : PI002_1.ClassDeviceName;
 
 
-            PI002_Report window = new PI002_Report(_device.Params.ArchiveRecords, device, _device.Params.SerialNumber);
+            PI002_Report window = new PI002_Report(_device.ArchiveRecords, device, _device.SerialNumber);
             // With an owner set, the modal report is centred over the main window and stays in
             // front of it.
             window.Owner = Application.Current.MainWindow;
             window.ShowDialog();
+#endif
         }
     }
 }

@@ -137,9 +137,8 @@ namespace MainApp.Forms.PI002Devices
 
         private void BSetTime_Click(object sender, RoutedEventArgs e)
         {
-            // Throws if the picker is empty, because Value is a nullable DateTime read without a
-            // check.
-            DateTime date = DeviceDateTime.Value.Value;
+            // An empty picker gives DateTime's default, which the year check below rejects.
+            DateTime date = DeviceDateTime.Value.GetValueOrDefault();
             if (date.Year < 2019)
             {
                 ShowError(string.Format("Выбранное время меньше допустимой настройки прибора {0}", DeviceDateTime.Minimum));
@@ -227,7 +226,7 @@ namespace MainApp.Forms.PI002Devices
             SaveFileDialog sfd = new SaveFileDialog()
             {
                 Filter = "Файл .CSV (*.csv)|*.csv",
-                FileName = string.Format("Архив показаний ПИ-002_11 Зав.№{0}.csv", _device?.SerialNumber),
+                FileName = string.Format("Архив показаний ПИ-002_4М Зав.№{0}.csv", _device?.SerialNumber),
             };
             if (sfd.ShowDialog() == true)
             {
@@ -310,7 +309,7 @@ namespace MainApp.Forms.PI002Devices
                 
                 // _device is dereferenced without a null check here, unlike the lines below, so
                 // this handler assumes a device is bound whenever the indicator goes idle.
-                PI002Chart.SetTitle(string.Format("Архивные показания ПИ-0002/3 зав.№ {0}", _device.SerialNumber));
+                PI002Chart.SetTitle(string.Format("Архивные показания ПИ-002/4М зав.№ {0}", _device.SerialNumber));
 
                 // The series is fixed to the range -245 to 860 on its axis; readings outside it
                 // are still added as points.
@@ -349,8 +348,12 @@ namespace MainApp.Forms.PI002Devices
 
         private void BWritePVType_Click(object sender, RoutedEventArgs e)
         {
-            // The combo's selected text is mapped back through enum descriptions; a null selection
-            // throws here.
+            if (cbPVType.SelectedValue == null)
+            {
+                ShowError("Не выбран тип датчика");
+                return;
+            }
+            // The combo's selected text is mapped back through enum descriptions.
             Enums.PVType selectedPVType = Enums.GetValueFromDescription<Enums.PVType>(cbPVType.SelectedValue.ToString());
             // The sensor type is written as a single byte, so enum values must fit in 0 to 255.
             _device?.AddCommand(_device?.HID005_Variable(MainApp.PI002Devices.PI002_4.VariablesTable.ADC_SENSOR_TYPE, MainApp.PI002Devices.PI002_4.VariablesDirection.WRITE, new byte[] { (byte)selectedPVType }));

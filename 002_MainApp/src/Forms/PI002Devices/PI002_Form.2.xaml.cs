@@ -5,16 +5,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using HIDDevice;
-using static HIDDevice.Params;
+using HIDDevice.Params;
 using Xceed.Wpf.Toolkit;
 using OxyPlot;
 using OxyPlot.Annotations;
-using Hart.StatusCommand;
 using Hart;
 using Microsoft.Win32;
 using System.Windows.Threading;
-using HIDDevice.Structures.Communication;
-using HIDDevice.Structures.Device;
 using static MainApp.Log;
 
 namespace MainApp.Forms.PI002Devices
@@ -47,10 +44,10 @@ namespace MainApp.Forms.PI002Devices
         {
             // Each variable is queued as its own read command, so the four readings arrive as
             // separate responses.
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_CURRENT, (int)PI002_3.VariablesDirection.READ));
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_MIN, (int)PI002_3.VariablesDirection.READ));
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_MAX, (int)PI002_3.VariablesDirection.READ));
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_AVG, (int)PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_CURRENT, PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_MIN, PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_MAX, PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_AVG, PI002_3.VariablesDirection.READ));
         }
         private void ShowError(String msg)
         {
@@ -59,9 +56,9 @@ namespace MainApp.Forms.PI002Devices
 
         private void BReadPeriodsGeneral_Click(object sender, RoutedEventArgs e)
         {
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MINS_ARCHIVE, (int)PI002_3.VariablesDirection.READ));
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MINS_AVG, (int)PI002_3.VariablesDirection.READ));
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.DISPLAY_TIME_OUT, (int)PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MINS_ARCHIVE, PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MINS_AVG, PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.DISPLAY_TIME_OUT, PI002_3.VariablesDirection.READ));
         }
 
         private void BWritePeriodsGeneral_Click(object sender, RoutedEventArgs e)
@@ -89,11 +86,11 @@ namespace MainApp.Forms.PI002Devices
                 // Fractional minutes are cut off by the ushort cast, so 1 min 50 s is sent as 1.
                 // BitConverter uses machine byte order, which is little-endian on the Windows
                 // targets of .NET Framework, so 15 minutes goes out as bytes 0x0F 0x00.
-                _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MINS_ARCHIVE, (int)PI002_3.VariablesDirection.WRITE, BitConverter.GetBytes((ushort)periodArchive.TotalMinutes)));
-                _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MINS_AVG, (int)PI002_3.VariablesDirection.WRITE, BitConverter.GetBytes((ushort)periodAvg.TotalMinutes)));
+                _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MINS_ARCHIVE, PI002_3.VariablesDirection.WRITE, BitConverter.GetBytes((ushort)periodArchive.TotalMinutes)));
+                _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MINS_AVG, PI002_3.VariablesDirection.WRITE, BitConverter.GetBytes((ushort)periodAvg.TotalMinutes)));
                 // The display timeout is sent as a 4-byte Int32 while the two periods above are
                 // 2-byte ushort. Each width must match what the device expects for that variable.
-                _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.DISPLAY_TIME_OUT, (int)PI002_3.VariablesDirection.WRITE, BitConverter.GetBytes((Int32)periodDisplay.TotalMinutes)));
+                _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.DISPLAY_TIME_OUT, PI002_3.VariablesDirection.WRITE, BitConverter.GetBytes((Int32)periodDisplay.TotalMinutes)));
             }
             catch (Exception ex)
             {
@@ -115,9 +112,9 @@ namespace MainApp.Forms.PI002Devices
                 // The reset is queued before the three reads, so the reads return values taken
                 // after the reset. This relies on the command queue keeping insertion order.
                 _device?.AddCommand(_device?.HID009_ResetMeasure());
-                _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_MIN, (int)PI002_3.VariablesDirection.READ));
-                _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_MAX, (int)PI002_3.VariablesDirection.READ));
-                _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.MEASURE_AVG, (int)PI002_3.VariablesDirection.READ));
+                _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_MIN, PI002_3.VariablesDirection.READ));
+                _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_MAX, PI002_3.VariablesDirection.READ));
+                _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.MEASURE_AVG, PI002_3.VariablesDirection.READ));
             }
         }
 
@@ -140,7 +137,7 @@ namespace MainApp.Forms.PI002Devices
 
         private void BSetTime_Click(object sender, RoutedEventArgs e)
         {
-            DateTime datetime = DeviceDateTime.Value.Value;
+            DateTime datetime = DeviceDateTime.Value.GetValueOrDefault();
             if (datetime.Year < 2019)
             {
                 ShowError($"Выбранное время меньше допустимой настройки прибора {DeviceDateTime.Minimum}");
@@ -228,7 +225,7 @@ namespace MainApp.Forms.PI002Devices
         {
             // _device is dereferenced without a null check, so this handler requires a connected
             // device.
-            SaveFileDialog saveFileDialog = new SaveFileDialog { Filter = "Файл .CSV (*.csv)|*.csv", FileName = $"Архив показаний ПИ-002_11 Зав.№{_device.SerialNumber}.csv" };
+            SaveFileDialog saveFileDialog = new SaveFileDialog { Filter = "Файл .CSV (*.csv)|*.csv", FileName = $"Архив показаний ПИ-002_3М Зав.№{_device.SerialNumber}.csv" };
             if (saveFileDialog.ShowDialog() == true)
             {
                 System.Data.DataTable table = new System.Data.DataTable();
@@ -310,7 +307,7 @@ namespace MainApp.Forms.PI002Devices
             // archive read finishes or is cancelled.
             if (!BYArchive.IsBusy)
             {
-                PI002Chart.SetTitle($"Архивные показания ПИ-0002/3 зав.№ {_device.SerialNumber}");
+                PI002Chart.SetTitle($"Архивные показания ПИ-002/3М зав.№ {_device.SerialNumber}");
                 // The temperature axis is fixed at -245..860 °C, whatever the readings are.
                 PI002Chart.AddSeries("Температура [°C]", "Температура", "YTemperature", OxyColors.Red, -245, 860);
 
@@ -349,15 +346,20 @@ namespace MainApp.Forms.PI002Devices
 
         private void BWritePVType_Click(object sender, RoutedEventArgs e)
         {
-            // The combo text is mapped back to the enum through its Description. A null
-            // SelectedValue throws here, and the enum value is sent as a single byte.
+            if (cbPVType.SelectedValue == null)
+            {
+                ShowError("Не выбран тип датчика");
+                return;
+            }
+            // The combo text is mapped back to the enum through its Description, and the enum
+            // value is sent as a single byte.
             Enums.PVType pvType = Enums.GetValueFromDescription<Enums.PVType>(cbPVType.SelectedValue.ToString());
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.ADC_SENSOR_TYPE, (int)PI002_3.VariablesDirection.WRITE, new byte[1] { (byte)pvType }));            
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.ADC_SENSOR_TYPE, PI002_3.VariablesDirection.WRITE, new byte[1] { (byte)pvType }));            
         }
 
         private void BReadPVType_Click(object sender, RoutedEventArgs e)
         {
-            _device?.AddCommand(_device?.HID005_Variable((int)PI002_3.VariablesTable.ADC_SENSOR_TYPE, (int)PI002_3.VariablesDirection.READ));
+            _device?.AddCommand(_device?.HID005_Variable(PI002_3.VariablesTable.ADC_SENSOR_TYPE, PI002_3.VariablesDirection.READ));
         }
 
         private void DGCalibrationADC_SelectionChanged(object sender, SelectionChangedEventArgs e)
