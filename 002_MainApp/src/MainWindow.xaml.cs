@@ -105,6 +105,8 @@ namespace MainApp
                 DevicePanel.Children.RemoveAt(1);
 
             deviceForm = new HartConnection_Form();
+            MenuItem_Device_PI002.IsChecked = false;
+            MenuItem_Device_RS485.IsChecked = false;
             DevicePanel.Children.Add(deviceForm);
             Grid.SetRow(deviceForm, 1);
 
@@ -119,6 +121,8 @@ namespace MainApp
                 DevicePanel.Children.RemoveAt(1);
 
             deviceForm = new ModbusConnection_Form();
+            MenuItem_Device_HART.IsChecked = false;
+            MenuItem_Device_PI002.IsChecked = false;
             DevicePanel.Children.Add(deviceForm);
             Grid.SetRow(deviceForm, 1);
 
@@ -133,6 +137,8 @@ namespace MainApp
                 DevicePanel.Children.RemoveAt(1);
 
             deviceForm = new PI002Connection_Form();
+            MenuItem_Device_HART.IsChecked = false;
+            MenuItem_Device_RS485.IsChecked = false;
             DevicePanel.Children.Add(deviceForm);
             Grid.SetRow(deviceForm, 1);
 

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
@@ -18,6 +19,9 @@ namespace MainApp.Forms
         public AboutForm()
         {
             InitializeComponent();
+            // Product and version, as in the main window's title.
+            textBlockAbout.Text = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>().Product
+                                  + " v" + Assembly.GetExecutingAssembly().GetName().Version;
         }
 
         private void Form_Close(object sender, RoutedEventArgs e)
