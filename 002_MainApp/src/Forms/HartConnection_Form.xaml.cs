@@ -408,8 +408,9 @@ namespace MainApp.Forms
 
         public void Dispose()
         {
-            // Disposes whichever device instance is current at that moment.
+            // Disposes whichever device instance is current at that moment, and frees the port.
             HartDevice.Dispose();
+            _serialDevice.ClosePort();
         }
 
         private void IsBroadcast_Checked(object sender, RoutedEventArgs e)
