@@ -15,15 +15,15 @@ namespace Tests
     /// </summary>
     public class PI002ModelTests
     {
-        static readonly Type[] Models = { typeof(PI002_1), typeof(PI002_3), typeof(PI002_4) };
+        static readonly Type[] Models = { typeof(PI002_1), typeof(PI002_3), typeof(PI002_4), typeof(PI002_11Z), typeof(PI002_11R) };
 
         readonly Devices.PI002 _pi002 = new Devices.PI002();
         readonly BlockingCollection<(PI002_Commands, bool)> _replies = new BlockingCollection<(PI002_Commands, bool)>();
 
-        T Connect<T>(T device) where T : Device
+        T Connect<T>(T device, Devices.PI002 pi002 = null) where T : Device
         {
             device.CommandRecieved += (num, state) => _replies.Add(((PI002_Commands)num, state));
-            device.Open(_pi002);
+            device.Open(pi002 ?? _pi002);
             return device;
         }
 
@@ -39,6 +39,8 @@ namespace Tests
         [InlineData(PI002Type.PI002_2, typeof(PI002_1))]
         [InlineData(PI002Type.PI002_3, typeof(PI002_3))]
         [InlineData(PI002Type.PI002_4, typeof(PI002_4))]
+        [InlineData(PI002Type.PI002_11Z, typeof(PI002_11Z))]
+        [InlineData(PI002Type.PI002_11R, typeof(PI002_11R))]
         [InlineData(PI002Type.UNKNOWN, null)]
         public void DeviceInfo_PicksTheModelClass(PI002Type reported, Type model)
         {
@@ -98,6 +100,48 @@ namespace Tests
             Assert.Equal(21.75f, device.AvgTemperatureADC);
             Assert.Equal(10, device.DisplayTimeOut);
             device.Close();
+        }
+
+        [Fact]
+        public void PI002_11R_WritesRadioAndAlarmParametersAndReadsThemBack()
+        {
+            var device = Connect(new PI002_11R());
+
+            Assert.True(Run(device, device.HID005_Variable(PI002_11R.VariablesTable.RADIO868_NETWORKKEY, PI002_11R.VariablesDirection.WRITE, BitConverter.GetBytes(0xDEADBEEFu))).Item2);
+            Assert.True(Run(device, device.HID005_Variable(PI002_11R.VariablesTable.MIN_ALARM_TEMPERATURE, PI002_11R.VariablesDirection.WRITE, BitConverter.GetBytes(-12.5f))).Item2);
+            Assert.True(Run(device, device.HID005_Variable(PI002_11R.VariablesTable.ALARM_SEND_BITS, PI002_11R.VariablesDirection.WRITE, new byte[] { 0x05 })).Item2);
+            device.Close();
+            // Read back by a fresh device class from the variables the instrument kept.
+            var device2 = Connect(new PI002_11R(), new Devices.PI002 { Variables = _pi002.Variables });
+            foreach (var variable in new[] { PI002_11R.VariablesTable.RADIO868_NETWORKKEY, PI002_11R.VariablesTable.MIN_ALARM_TEMPERATURE, PI002_11R.VariablesTable.ALARM_SEND_BITS })
+                Assert.True(Run(device2, device2.HID005_Variable(variable, PI002_11R.VariablesDirection.READ)).Item2);
+
+            Assert.Equal(0xDEADBEEFu, device2.Radio868NetworkKey);
+            Assert.Equal(-12.5f, device2.MinAlarmTemperature);
+            Assert.Equal(new[] { true, false, true, false, false }, new[] { device2.IsSendAlarmHumidity, device2.IsSendAlarmTemperature, device2.IsSendAlarmPressure, device2.IsSendAlarmTemperatureDP, device2.IsSendAlarmBattery });
+            device2.Close();
+        }
+
+        [Fact]
+        public void PI002_11Z_WritesReconnectsAndAlarmsAndReadsRadioFWUnsigned()
+        {
+            var device = Connect(new PI002_11Z());
+            _pi002.Variables[(byte)PI002_11Z.VariablesTable.RADIO_FW] = BitConverter.GetBytes((ushort)0xF001);
+
+            Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.NUMBER_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, new byte[] { 7 })).Item2);
+            Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.MINS_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes((UInt16)15))).Item2);
+            Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.MAX_ALARM_PRESSURE, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes(110.25f))).Item2);
+            device.Close();
+            // Read back by a fresh device class from the variables the instrument kept.
+            var device2 = Connect(new PI002_11Z(), new Devices.PI002 { Variables = _pi002.Variables });
+            foreach (var variable in new[] { PI002_11Z.VariablesTable.NUMBER_OF_RECONNECTS, PI002_11Z.VariablesTable.MINS_OF_RECONNECTS, PI002_11Z.VariablesTable.MAX_ALARM_PRESSURE, PI002_11Z.VariablesTable.RADIO_FW })
+                Assert.True(Run(device2, device2.HID005_Variable(variable, PI002_11Z.VariablesDirection.READ)).Item2);
+
+            Assert.Equal(7, device2.NumberOfReconnects);
+            Assert.Equal(15, device2.MinsSleepOnReconnects);
+            Assert.Equal(110.25f, device2.MaxAlarmPressure);
+            Assert.Equal(0xF001, device2.RadioFW);
+            device2.Close();
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Xceed.Wpf.Toolkit
             _calendar.SelectedDatesChanged += (s, e) =>
             {
                 if (!popup.IsOpen || _calendar.SelectedDate == null) return;
-                Value = _calendar.SelectedDate.Value.Date + (Value?.TimeOfDay ?? TimeSpan.Zero);
+                SetCurrentValue(ValueProperty, _calendar.SelectedDate.Value.Date + (Value?.TimeOfDay ?? TimeSpan.Zero));
                 popup.IsOpen = false;
             };
             var grid = new Grid();
@@ -121,10 +121,10 @@ namespace Xceed.Wpf.Toolkit
         private void Commit()
         {
             string text = _text.Text.Trim();
-            if (text == "") Value = null;
+            if (text == "") SetCurrentValue(ValueProperty, null);
             else if (DateTime.TryParseExact(text, Pattern, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime v) ||
                      DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out v))
-                Value = v;
+                SetCurrentValue(ValueProperty, v);
             ShowValue();
         }
 

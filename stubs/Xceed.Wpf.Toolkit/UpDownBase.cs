@@ -84,13 +84,13 @@ namespace Xceed.Wpf.Toolkit.Primitives
             if (!IsEnabled) return;
             Commit();
             T start = Value ?? Minimum ?? default(T);
-            Value = Value == null ? start : Add(start, Increment, direction);
+            SetCurrentValue(ValueProperty, Value == null ? start : Add(start, Increment, direction));
         }
 
         private void Commit()
         {
-            if (string.IsNullOrWhiteSpace(_text.Text)) Value = null;
-            else if (TryParse(_text.Text.Trim(), out T v)) Value = v;
+            if (string.IsNullOrWhiteSpace(_text.Text)) SetCurrentValue(ValueProperty, null);
+            else if (TryParse(_text.Text.Trim(), out T v)) SetCurrentValue(ValueProperty, v);
             ShowValue();
         }
 

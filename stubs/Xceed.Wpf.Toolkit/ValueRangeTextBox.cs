@@ -71,7 +71,7 @@ namespace Xceed.Wpf.Toolkit.Primitives
             if (_normalBorder == null) _normalBorder = BorderBrush;
             BorderBrush = ok ? _normalBorder : Brushes.Red;
             _fromText = true;
-            Value = v;
+            SetCurrentValue(ValueProperty, v);
             _fromText = false;
         }
 

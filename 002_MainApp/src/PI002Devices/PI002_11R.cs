@@ -5,10 +5,8 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text;
 using HIDDevice;
-using HIDDevice.Columns;
 using HIDDevice.Params;
-using HIDDevice.Params.Enums;
-using MainApp.Properties;
+using static HIDDevice.Params.Enums;
 using OxyPlot;
 using OxyPlot.Series;
 
@@ -843,9 +841,9 @@ namespace MainApp.PI002Devices
 		/// <returns></returns>
 		public bool HID005_Variable(Command msg)
 		{
-			// Only a SUCCESS reply is decoded. Any other status leaves every property unchanged
+			// Only a HID_ERROR_NO_ERROR reply is decoded. Any other status leaves every property unchanged
 			// and returns false.
-			if (msg.CommandStatus != PI002_CommandsStatus.SUCCESS) return false;
+			if (msg.CommandStatus != PI002_CommandsStatus.HID_ERROR_NO_ERROR) return false;
 
 			#region --variable/value--
 
@@ -864,7 +862,7 @@ namespace MainApp.PI002Devices
 					BatteryPercent = BitConverter.ToInt16(msg.Data, 1);
 					break;
 				case VariablesTable.RADIO_FW:
-					RadioFW = BitConverter.ToInt16(msg.Data, 1);
+					RadioFW = BitConverter.ToUInt16(msg.Data, 1);
 					break;
 				case VariablesTable.RADIO_EUI64:
 					// The string runs from byte 1 to DataSize. A DataSize of 1 gives an empty

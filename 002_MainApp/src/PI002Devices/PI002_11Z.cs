@@ -1,7 +1,7 @@
 /*
  * Models one wireless logger of humidity, temperature, dew point and pressure, reached through the
  * HIDDevice base class. It exposes the logger's readings, alarm limits, alarm-send flags and
- * reconnect settings as bindable properties. Requests are command 5 (REQUEST_VARIABLE) frames
+ * reconnect settings as bindable properties. Requests are command 5 (HID005_VARIABLE) frames
  * whose payload starts with a variable id and a read/write direction byte. ReadAllParameters asks
  * for every id together with sensor info, time and error status. Replies go to the bool overload
  * of HID005_Variable, which dispatches on the echoed id and stores the decoded value in the
@@ -17,7 +17,7 @@ using Modbus;
 using HIDDevice;
 using OxyPlot;
 using HIDDevice.Params;
-using HIDDevice.Params.Enums;
+using static HIDDevice.Params.Enums;
 
 
 
@@ -363,7 +363,7 @@ namespace MainApp.PI002Devices
             bytesTemp[0] = (byte)variable;
             bytesTemp[1] = (byte)direction;
 
-            return new Command(PI002_Commands.REQUEST_VARIABLE, bytesTemp);
+            return new Command(PI002_Commands.HID005_VARIABLE, bytesTemp);
         }
 
         /// <summary>
@@ -381,16 +381,16 @@ namespace MainApp.PI002Devices
             bytesTemp[1] = (byte)direction;
             Array.Copy(value, 0, bytesTemp, 2, value.Length);
 
-            return new Command(PI002_Commands.REQUEST_VARIABLE, bytesTemp);
+            return new Command(PI002_Commands.HID005_VARIABLE, bytesTemp);
         }
 
         //Variables
         public bool HID005_Variable(Command msg)
         {
-            // A reply with any status other than COMMAND_OK returns false and changes no property.
+            // A reply with any status other than HID_ERROR_NO_ERROR returns false and changes no property.
             // Otherwise the method returns true, even for ids with no case such as PIN_LOCK or
             // FACTORY_SAVE, which are accepted without being decoded.
-            if (msg.CommandStatus != PI002_CommandsStatus.COMMAND_OK)
+            if (msg.CommandStatus != PI002_CommandsStatus.HID_ERROR_NO_ERROR)
                 return false;
 
             // Data[0] echoes the variable id and the value starts at Data[1]. BitConverter reads
@@ -403,7 +403,7 @@ namespace MainApp.PI002Devices
                     break;
 
                 case VariablesTable.RADIO_FW:
-                    RadioFW = BitConverter.ToInt16(msg.Data, 1);
+                    RadioFW = BitConverter.ToUInt16(msg.Data, 1);
                     break;
 
                 case VariablesTable.RADIO_EUI64:

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using HIDDevice;
 using System.Windows.Threading;
-using static HIDDevice.Hart;
 using Xceed.Wpf.Toolkit;
 using System.Globalization;
 using MainApp.PI002Devices;
@@ -153,14 +152,14 @@ namespace MainApp.Forms.PI002Devices
                 // into an error message before any command is queued.
                 UInt32 networkKey = Convert.ToUInt32(tbRadioNetworkKey.Value.ToString());
 
-                // Value is a Double from the XAML. Converting through ToString and back with the
-                // invariant culture means a locale that uses a comma decimal separator can fail to
-                // parse here. That failure surfaces as an error message through the catch.
-                float tmpfltMinHum = Convert.ToSingle(tbMinHumidity.Value.ToString(), CultureInfo.InvariantCulture);
+                // Value is a Double from the XAML. It is converted through ToString and back in
+                // the same (current) culture. An empty box gives a null Value, which the catch
+                // turns into an error message.
+                float tmpfltMinHum = Convert.ToSingle(tbMinHumidity.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMinHum < Convert.ToSingle(tbMinHumidity.MinValue)) || (tmpfltMinHum > Convert.ToSingle(tbMinHumidity.MaxValue)))
                     throw new Exception(String.Format("Минимальная аварийная влажность \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinHumidity.MinValue, tbMinHumidity.MaxValue));
 
-                float tmpfltMaxHum = Convert.ToSingle(tbMaxHumidity.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMaxHum = Convert.ToSingle(tbMaxHumidity.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMaxHum < Convert.ToSingle(tbMaxHumidity.MinValue)) || (tmpfltMaxHum > Convert.ToSingle(tbMaxHumidity.MaxValue)))
                     throw new Exception(String.Format("Максимальная аварийная влажность \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxHumidity.MinValue, tbMaxHumidity.MaxValue));
 
@@ -170,33 +169,33 @@ namespace MainApp.Forms.PI002Devices
                 if (tmpfltMaxHum <= tmpfltMinHum)
                     throw new Exception("Максимальная аварийная влажность должна быть больше и не равна минимальной");
 
-                float tmpfltMinTemperature = Convert.ToSingle(tbMinTemperature.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMinTemperature = Convert.ToSingle(tbMinTemperature.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMinTemperature < Convert.ToSingle(tbMinTemperature.MinValue)) || (tmpfltMinTemperature > Convert.ToSingle(tbMinTemperature.MaxValue)))
                     throw new Exception(String.Format("Минимальная аварийная температура \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinTemperature.MinValue, tbMinTemperature.MaxValue));
 
-                float tmpfltMaxTemperature = Convert.ToSingle(tbMaxTemperature.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMaxTemperature = Convert.ToSingle(tbMaxTemperature.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMaxTemperature < Convert.ToSingle(tbMaxTemperature.MinValue)) || (tmpfltMaxTemperature > Convert.ToSingle(tbMaxTemperature.MaxValue)))
                     throw new Exception(String.Format("Максимальная аварийная температура \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxTemperature.MinValue, tbMaxTemperature.MaxValue));
 
                 if (tmpfltMaxTemperature <= tmpfltMinTemperature)
                     throw new Exception("Максимальная аварийная температура должна быть больше и не равна минимальной");
 
-                float tmpfltMinPressure = Convert.ToSingle(tbMinPressure.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMinPressure = Convert.ToSingle(tbMinPressure.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMinPressure < Convert.ToSingle(tbMinPressure.MinValue)) || (tmpfltMinPressure > Convert.ToSingle(tbMinPressure.MaxValue)))
                     throw new Exception(String.Format("Минимальное аварийное давление \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinPressure.MinValue, tbMinPressure.MaxValue));
 
-                float tmpfltMaxPressure = Convert.ToSingle(tbMaxPressure.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMaxPressure = Convert.ToSingle(tbMaxPressure.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMaxPressure < Convert.ToSingle(tbMaxPressure.MinValue)) || (tmpfltMaxPressure > Convert.ToSingle(tbMaxPressure.MaxValue)))
                     throw new Exception(String.Format("Максимальное аварийное давление \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxPressure.MinValue, tbMaxPressure.MaxValue));
 
                 if (tmpfltMaxPressure <= tmpfltMinPressure)
                     throw new Exception("Максимальное аварийное давление должно быть больше и не равна минимальному");
 
-                float tmpfltMinTemperatureDP = Convert.ToSingle(tbMinTemperatureDP.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMinTemperatureDP = Convert.ToSingle(tbMinTemperatureDP.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMinTemperatureDP < Convert.ToSingle(tbMinTemperatureDP.MinValue)) || (tmpfltMinTemperatureDP > Convert.ToSingle(tbMinTemperatureDP.MaxValue)))
                     throw new Exception(String.Format("Минимальная аварийная температура точки росы\r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinTemperatureDP.MinValue, tbMinTemperatureDP.MaxValue));
 
-                float tmpfltMaxTemperatureDP = Convert.ToSingle(tbMaxTemperatureDP.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmpfltMaxTemperatureDP = Convert.ToSingle(tbMaxTemperatureDP.Value.ToString(), CultureInfo.CurrentCulture);
                 if ((tmpfltMaxTemperatureDP < Convert.ToSingle(tbMaxTemperatureDP.MinValue)) || (tmpfltMaxTemperatureDP > Convert.ToSingle(tbMaxTemperatureDP.MaxValue)))
                     throw new Exception(String.Format("Максимальная аварийная температура точки росы\r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxTemperatureDP.MinValue, tbMaxTemperatureDP.MaxValue));
 
@@ -299,9 +298,8 @@ namespace MainApp.Forms.PI002Devices
         }
         private void BSetTime_Click(object sender, RoutedEventArgs e)
         {
-            // DeviceDateTime.Value is null until a date is picked or read from the device. In that
-            // case .Value throws, and this handler has no catch.
-            DateTime time=DeviceDateTime.Value.Value;
+            // An empty picker gives DateTime's default, which the year check below rejects.
+            DateTime time=DeviceDateTime.Value.GetValueOrDefault();
             if (time.Year < 2019)
             {
                 ShowError($"Выбранное время меньше допустимой настройки прибора {DeviceDateTime.Minimum}");
@@ -477,8 +475,9 @@ namespace MainApp.Forms.PI002Devices
             // the list and the chart.
             if (!BYArchive.IsBusy)
             {
+                lvArchiveData.ItemsSource = _device.ArchiveRecords;
                 lvArchiveData.Items.Refresh();
-                PI002Chart.SetTitle($"Архивные показания ПИ-0002/11 R868 зав.№ {_device.SerialNumber}");
+                PI002Chart.SetTitle($"Архивные показания ПИ-002/11М R868 зав.№ {_device.SerialNumber}");
 
                 // The axis ranges match the alarm limit ranges in the XAML. If the device limits
                 // change, these must change with them.

@@ -160,15 +160,15 @@ namespace MainApp.Forms.PI002Devices
                     throw new Exception(String.Format("Интервал между попытками подключений \r\nне соответсвует допустимому диапазону от {0} до {1}", periodMinsRadioReconnect.Minimum, periodMinsRadioReconnect.Maximum));
                 }
                 /* валидация - влажность */
-                float hmin = Convert.ToSingle(tbMinHumidity.Value.ToString(), CultureInfo.InvariantCulture);
-                // The text box value is reparsed with the invariant culture, and MinValue and
+                float hmin = Convert.ToSingle(tbMinHumidity.Value.ToString(), CultureInfo.CurrentCulture);
+                // The text box value is reparsed in the culture it was written in, and MinValue and
                 // MaxValue are the boxed Single limits from the XAML. For example, humidity must
                 // lie between 0 and 100.
                 if (hmin < Convert.ToSingle(tbMinHumidity.MinValue) || hmin > Convert.ToSingle(tbMinHumidity.MaxValue))
                 {
                     throw new Exception(String.Format("Минимальная аварийная влажность \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinHumidity.MinValue, tbMinHumidity.MaxValue));
                 }
-                float hmax = Convert.ToSingle(tbMaxHumidity.Value.ToString(), CultureInfo.InvariantCulture);
+                float hmax = Convert.ToSingle(tbMaxHumidity.Value.ToString(), CultureInfo.CurrentCulture);
                 if (hmax < Convert.ToSingle(tbMaxHumidity.MinValue) || hmax > Convert.ToSingle(tbMaxHumidity.MaxValue))
                 {
                     throw new Exception(String.Format("Максимальная аварийная влажность \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxHumidity.MinValue, tbMaxHumidity.MaxValue));
@@ -180,12 +180,12 @@ namespace MainApp.Forms.PI002Devices
                     throw new Exception("Максимальная аварийная влажность должна быть больше и не равна минимальной");
                 }
                 /* валидация - температура */
-                float tmin = Convert.ToSingle(tbMinTemperature.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmin = Convert.ToSingle(tbMinTemperature.Value.ToString(), CultureInfo.CurrentCulture);
                 if (tmin < Convert.ToSingle(tbMinTemperature.MinValue) || tmin > Convert.ToSingle(tbMinTemperature.MaxValue))
                 {
                     throw new Exception(String.Format("Минимальная аварийная температура \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinTemperature.MinValue, tbMinTemperature.MaxValue));
                 }
-                float tmax = Convert.ToSingle(tbMaxTemperature.Value.ToString(), CultureInfo.InvariantCulture);
+                float tmax = Convert.ToSingle(tbMaxTemperature.Value.ToString(), CultureInfo.CurrentCulture);
                 if (tmax < Convert.ToSingle(tbMaxTemperature.MinValue) || tmax > Convert.ToSingle(tbMaxTemperature.MaxValue))
                 {
                     throw new Exception(String.Format("Максимальная аварийная температура \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxTemperature.MinValue, tbMaxTemperature.MaxValue));
@@ -195,12 +195,12 @@ namespace MainApp.Forms.PI002Devices
                     throw new Exception("Максимальная аварийная температура должна быть больше и не равна минимальной");
                 }
                 /* валидация - давление */
-                float pmin = Convert.ToSingle(tbMinPressure.Value.ToString(), CultureInfo.InvariantCulture);
+                float pmin = Convert.ToSingle(tbMinPressure.Value.ToString(), CultureInfo.CurrentCulture);
                 if (pmin < Convert.ToSingle(tbMinPressure.MinValue) || pmin > Convert.ToSingle(tbMinPressure.MaxValue))
                 {
                     throw new Exception(String.Format("Минимальное аварийное давление \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinPressure.MinValue, tbMinPressure.MaxValue));
                 }
-                float pmax = Convert.ToSingle(tbMaxPressure.Value.ToString(), CultureInfo.InvariantCulture);
+                float pmax = Convert.ToSingle(tbMaxPressure.Value.ToString(), CultureInfo.CurrentCulture);
                 if (pmax < Convert.ToSingle(tbMaxPressure.MinValue) || pmax > Convert.ToSingle(tbMaxPressure.MaxValue))
                 {
                     throw new Exception(String.Format("Максимальное аварийное давление \r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxPressure.MinValue, tbMaxPressure.MaxValue));
@@ -210,12 +210,12 @@ namespace MainApp.Forms.PI002Devices
                     throw new Exception("Максимальное аварийное давление должно быть больше и не равна минимальному");
                 }                
                 /* валидация - температура точки росы */
-                float tdpmin = Convert.ToSingle(tbMinTemperatureDP.Value.ToString(), CultureInfo.InvariantCulture);
+                float tdpmin = Convert.ToSingle(tbMinTemperatureDP.Value.ToString(), CultureInfo.CurrentCulture);
                 if (tdpmin < Convert.ToSingle(tbMinTemperatureDP.MinValue) || tdpmin > Convert.ToSingle(tbMinTemperatureDP.MaxValue))
                 {
                     throw new Exception(String.Format("Минимальная аварийная температура точки росы\r\nне соответсвует допустимому диапазону от {0} до {1}", tbMinTemperatureDP.MinValue, tbMinTemperatureDP.MaxValue));
                 }
-                float tdpmax = Convert.ToSingle(tbMaxTemperatureDP.Value.ToString(), CultureInfo.InvariantCulture);
+                float tdpmax = Convert.ToSingle(tbMaxTemperatureDP.Value.ToString(), CultureInfo.CurrentCulture);
                 if (tdpmax < Convert.ToSingle(tbMaxTemperatureDP.MinValue) || tdpmax > Convert.ToSingle(tbMaxTemperatureDP.MaxValue))
                 {
                     throw new Exception(String.Format("Максимальная аварийная температура точки росы\r\nне соответсвует допустимому диапазону от {0} до {1}", tbMaxTemperatureDP.MinValue, tbMaxTemperatureDP.MaxValue));
@@ -327,7 +327,8 @@ namespace MainApp.Forms.PI002Devices
         private void BSetTime_Click(object sender, RoutedEventArgs e)
         {
             // The picked time is checked against the same 2019 floor as the PC time.
-            DateTime dt = DeviceDateTime.Value.Value;
+            // An empty picker gives DateTime's default, which the year check below rejects.
+            DateTime dt = DeviceDateTime.Value.GetValueOrDefault();
             if (dt.Year < 2019)
             {
                 ShowError(String.Format("Выбранное время меньше допустимой настройки прибора {0}", DeviceDateTime.Minimum));
@@ -528,7 +529,7 @@ namespace MainApp.Forms.PI002Devices
             if (BYArchive.IsBusy == false)                  // обработчик  сработает при изменении IsBusy  => true->false
             {
                 /* data chart */
-                PI002Chart.SetTitle($"Архивные показания ПИ-0002/11 ZigBee зав.№ {this._device.SerialNumber}");
+                PI002Chart.SetTitle($"Архивные показания ПИ-002/11М ZigBee зав.№ {this._device.SerialNumber}");
                 // Axis ranges match the alarm limit ranges in the settings tab: temperature
                 // -30..70, humidity 0..100, dew point -60..70 and pressure 70..130 kPa.
                 PI002Chart.AddSeries("Температура [°C]", "Температура", "YTemperature", OxyPlot.OxyColors.Red, -30f, 70f);

@@ -545,7 +545,6 @@ namespace MainApp.Forms.PI002Devices
                 return;
             }
 
-#if PI002_REPORT // PI002_Report is not built yet
             // Any type other than PI002_2 uses the class default name.
             string device = (_device.PI002Type == PI002Type.PI002_2) ? "ПИ-002/2М" : PI002_1.ClassDeviceName;
 
@@ -555,7 +554,6 @@ namespace MainApp.Forms.PI002Devices
             // front of it.
             window.Owner = Application.Current.MainWindow;
             window.ShowDialog();
-#endif
         }
     }
 }

@@ -19,11 +19,11 @@ namespace MainApp.Forms.PI002Devices
     /// </summary>
     public partial class PI002_Report : Window
     {
-        protected ArrayList _records;
+        protected IList _records;
         protected string _model;
         protected int _serialNumber;
         protected string _reportPath = "";
-        public PI002_Report(ArrayList Records, string Model, int SerialNumber)
+        public PI002_Report(IList Records, string Model, int SerialNumber)
         {
             InitializeComponent();
             ComponentInfo.SetLicense("GEMBOX-LICENSE-KEY-PLACEHOLDER");
@@ -83,7 +83,7 @@ namespace MainApp.Forms.PI002Devices
             var InInterval = new List<HIDDevice.ArchiveRecord>();
             for (int i = 0; i < Records.Count; i++)
             {
-                if ((Records[i].Time >= Start) & (Records[i].Time <= End))
+                if ((Records[i].Time >= Start) & (Records[i].Time < End))
                 {
                     InInterval.Add(Records[i]);
                 }
@@ -154,8 +154,8 @@ namespace MainApp.Forms.PI002Devices
                 for (int iDateTimeIntervals = 0; iDateTimeIntervals < 4; iDateTimeIntervals++)
                 {
                     meanTemp = 0; meanHum = 0; meanTempTd = 0; meanPressure = 0;
-                    // Both bounds are inclusive, so a record stamped exactly 10:00:00 is counted
-                    // in both the 07–10 and the 10–13 window.
+                    // The end bound is exclusive, so a record stamped exactly 10:00:00 is counted
+                    // in the 10–13 window only.
                     var dateTimeIntervalRecords = GetRecordsInInterval(StartDateTime2, EndDateTime2, dayRecords);
 
                     if (dateTimeIntervalRecords.Count == 0)
@@ -282,8 +282,8 @@ namespace MainApp.Forms.PI002Devices
                 for (int iDateTimeIntervals = 0; iDateTimeIntervals < 12; iDateTimeIntervals++)
                 {
                     meanTemp = 0; meanHum = 0; meanTempTd = 0; meanPressure = 0;
-                    // Both bounds are inclusive, so a record exactly on a two-hour boundary adds
-                    // to two adjacent windows.
+                    // The end bound is exclusive, so a record exactly on a two-hour boundary adds
+                    // to the later window only.
                     var dateTimeIntervalRecords = GetRecordsInInterval(StartDateTime2, EndDateTime2, dayRecords);
                     if (dateTimeIntervalRecords.Count == 0)
                     {
