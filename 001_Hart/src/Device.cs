@@ -3,11 +3,11 @@
  * Dispose closes it (stops its queue); the port stays with the form.
  */
 using System;
-using Hart.CommonCommands;
+using Hart.SpecialCommands;
 
 namespace Hart
 {
-    public class Device : CommonDevice, IDisposable
+    public class Device : SpecialDevice, IDisposable
     {
         public void Dispose()
         {

@@ -150,7 +150,233 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("ТП XКн (E)")]
 			XKE = 27,
 			[DescriptionAttribute("ТП MК (M)")]
-			MKM = 28
+			MKM = 28,
+			[Description("Na")]
+			Na = 29,
+			[Description("Transmitter EcnoFM3051")]
+			Transmitter_EcnoFM3051 = 30,
+			[Description("Transmitter EcnoFP5051")]
+			Transmitter_EcnoFP5051 = 31,
+			[Description("Transmitter EcnoFM3151")]
+			Transmitter_EcnoFM3151 = 32,
+			[Description("Transmitter EcnoFM2051")]
+			Transmitter_EcnoFM2051 = 33,
+			[Description("Transmitter EcnoFP4051")]
+			Transmitter_EcnoFP4051 = 34,
+			[Description("Transmitter EcnoFP2061")]
+			Transmitter_EcnoFP2061 = 35,
+			[Description("Transmitter EcnoFP2051")]
+			Transmitter_EcnoFP2051 = 36,
+			[Description("Transmitter EcnoFP2050")]
+			Transmitter_EcnoFP2050 = 37,
+			[Description("Transmitter EcnoFM2050")]
+			Transmitter_EcnoFM2050 = 38,
+			[Description("Transmitter EcnoFP2010")]
+			Transmitter_EcnoFP2010 = 39,
+			[Description("Transmitter EcnoFP4013")]
+			Transmitter_EcnoFP4013 = 40,
+			[Description("Transmitter EcnoFP2013")]
+			Transmitter_EcnoFP2013 = 41,
+			[Description("Transmitter EcnoFM2011")]
+			Transmitter_EcnoFM2011 = 42,
+			[Description("Transmitter EcnoFP2011")]
+			Transmitter_EcnoFP2011 = 43,
+			[Description("DatumO2151")]
+			DatumO2151 = 44,
+			[Description("XP2553GX")]
+			XP2553GX = 45,
+			[Description("EJX430A")]
+			EJX430A = 46,
+			[Description("LD301")]
+			LD301 = 47,
+			[Description("NMG3051")]
+			NMG3051 = 48,
+			[Description("NMG4101")]
+			NMG4101 = 49,
+			[Description("NIR288")]
+			NIR288 = 50,
+			[Description("Metran150")]
+			Metran150 = 51,
+			[Description("Sapphire22")]
+			Sapphire22 = 52,
+			[Description("Elemer")]
+			Elemer = 53,
+			[Description("Metran55")]
+			Metran55 = 54,
+			[Description("Honeywell")]
+			Honeywell = 55,
+			[Description("Yokogawa")]
+			Yokogawa = 56,
+			[Description("Ehcom")]
+			Ehcom = 57,
+			[Description("Toray")]
+			Toray = 58,
+			[Description("Rosemount3051")]
+			Rosemount3051 = 59,
+			[Description("Rosemount2051")]
+			Rosemount2051 = 60,
+			[Description("Metran100")]
+			Metran100 = 61,
+			[Description("OBEH200")]
+			OBEH200 = 62,
+			[Description("Altair")]
+			Altair = 63,
+			[Description("Akatherm")]
+			Akatherm = 64,
+			[Description("Yokogawa3051")]
+			Yokogawa3051 = 65,
+			[Description("DatumO3151")]
+			DatumO3151 = 66,
+			[Description("Ametek")]
+			Ametek = 67,
+			[Description("Sapphire22DP")]
+			Sapphire22DP = 68,
+			[Description("Metran27DD")]
+			Metran27DD = 69,
+			[Description("YokogawaEJA930")]
+			YokogawaEJA930 = 70,
+			[Description("Another")]
+			Another = 71,
+			[Description("M0")]
+			M0 = 72,
+			[Description("M1")]
+			M1 = 73,
+			[Description("M2,5")]
+			M2_5 = 74,
+			[Description("M6")]
+			M6 = 75,
+			[Description("M10")]
+			M10 = 76,
+			[Description("M16")]
+			M16 = 77,
+			[Description("M25")]
+			M25 = 78,
+			[Description("M40")]
+			M40 = 79,
+			[Description("M60")]
+			M60 = 80,
+			[Description("M160")]
+			M160 = 81,
+			[Description("M250")]
+			M250 = 82,
+			[Description("M400")]
+			M400 = 83,
+			[Description("M600")]
+			M600 = 84,
+			[Description("M1000")]
+			M1000 = 85,
+			[Description("M1600")]
+			M1600 = 86,
+			[Description("M2500")]
+			M2500 = 87,
+			[Description("M4000")]
+			M4000 = 88,
+			[Description("M6000")]
+			M6000 = 89,
+			[Description("M10000")]
+			M10000 = 90,
+			[Description("M16000")]
+			M16000 = 91,
+			[Description("M25000")]
+			M25000 = 92,
+			[Description("M40000")]
+			M40000 = 93,
+			[Description("M60000")]
+			M60000 = 94,
+			[Description("M100000")]
+			M100000 = 95,
+			[Description("M160000")]
+			M160000 = 96,
+			[Description("M250000")]
+			M250000 = 97,
+			[Description("M400000")]
+			M400000 = 98,
+			[Description("Types Thermistor YSI NeutralTransmissions")]
+			Types_Thermistor_YSI_NeutralTransmissions = 99,
+			[Description("Types RTD Business")]
+			Types_RTD_Business = 100,
+			[Description("Types ThermocoupleBusiness")]
+			Types_ThermocoupleBusiness = 101,
+			[Description("Types RTD")]
+			Types_RTD = 102,
+			[Description("A Thermocouple")]
+			A_Thermocouple = 103,
+			[Description("A RTD")]
+			A_RTD = 104,
+			[Description("B RTD 385Curve")]
+			B_RTD_385Curve = 105,
+			[Description("C Thermocouple")]
+			C_Thermocouple = 106,
+			[Description("D Thermocouple")]
+			D_Thermocouple = 107,
+			[Description("D RTD 385Curve")]
+			D_RTD_385Curve = 108,
+			[Description("E RTD 3916Curve")]
+			E_RTD_3916Curve = 109,
+			[Description("F Thermocouple")]
+			F_Thermocouple = 110,
+			[Description("G Thermocouple")]
+			G_Thermocouple = 111,
+			[Description("H ThermocoupleBusiness")]
+			H_ThermocoupleBusiness = 112,
+			[Description("H RTD 3926 ITS 90")]
+			H_RTD_3926_ITS_90 = 113,
+			[Description("NBS Thermocouple")]
+			NBS_Thermocouple = 114,
+			[Description("U Thermocouple")]
+			U_Thermocouple = 115,
+			[Description("I RTD 3918 ITS 90 3")]
+			I_RTD_3918_ITS_90_3 = 116,
+			[Description("Linear mV mA")]
+			Linear_mV_mA = 117,
+			[Description("Raw Rtd")]
+			Raw_Rtd = 118,
+			[Description("USB Thermocouple")]
+			USB_Thermocouple = 119,
+			[Description("USB RTD")]
+			USB_RTD = 120,
+			[Description("PT100 a391")]
+			PT100_a391 = 121,
+			[Description("PT200 a385")]
+			PT200_a385 = 122,
+			[Description("Cu100")]
+			Cu100 = 123,
+			[Description("Cu50")]
+			Cu50 = 124,
+			[Description("TСМ1000 a428")]
+			TСМ1000_a428 = 125,
+			[Description("PtCo")]
+			PtCo = 126,
+			[Description("U 01V")]
+			U_01V = 127,
+			[Description("U 025V")]
+			U_025V = 128,
+			[Description("U 05V")]
+			U_05V = 129,
+			[Description("U 02V")]
+			U_02V = 130,
+			[Description("U Neg 01V 01V")]
+			U_Neg_01V_01V = 131,
+			[Description("WRP 324")]
+			WRP_324 = 132,
+			[Description("WRP 324 1")]
+			WRP_324_1 = 133,
+			[Description("WRC 334")]
+			WRC_334 = 134,
+			[Description("WRC 338")]
+			WRC_338 = 135,
+			[Description("WRC 339")]
+			WRC_339 = 136,
+			[Description("WRC 319")]
+			WRC_319 = 137,
+			[Description("I 020mA")]
+			I_020mA = 138,
+			[Description("I 420mA")]
+			I_420mA = 139,
+			[Description("I 05mA")]
+			I_05mA = 140,
+			[Description("I 010mA")]
+			I_010mA = 141
 		}
 		/// <summary>
 		/// Selects how a sensor reading is converted: by polynomial or by the Callendar–Van Dusen
@@ -161,7 +387,27 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("Полином")]
 			Poly = 0,
 			[DescriptionAttribute("Каллендар – Ван Дюзен")]
-			KVD = 1
+			KVD = 1,
+			[Description("AbsolutePressure")]
+			AbsolutePressure = 2,
+			[Description("Orifice")]
+			Orifice = 3,
+			[Description("Default")]
+			Default = 4,
+			[Description("Calibration")]
+			Calibration = 5,
+			[Description("Lin")]
+			Lin = 6,
+			[Description("Square")]
+			Square = 7,
+			[Description("Direct")]
+			Direct = 8,
+			[Description("Inverse")]
+			Inverse = 9,
+			[Description("InternalPointer")]
+			InternalPointer = 10,
+			[Description("ExternalPointer")]
+			ExternalPointer = 11
 		}
 		/// <summary>
 		/// Connection layouts for thermocouples (ТП) and resistance sensors (ТС). For the
@@ -184,7 +430,33 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("Одно ТС X2")]
 			TR2 = 6,
 			[DescriptionAttribute("Два ТС")]
-			TR22 = 7
+			TR22 = 7,
+			[Description("2 wire LinearAndSquareRoot")]
+			_2_wire_LinearAndSquareRoot = 8,
+			[Description("Normal")]
+			Normal = 9,
+			[Description("Subtraction")]
+			Subtraction = 10,
+			[Description("TwoRemote")]
+			TwoRemote = 11,
+			[Description("2 wire Linear")]
+			_2_wire_Linear = 12,
+			[Description("2 wire SquareRoot")]
+			_2_wire_SquareRoot = 13,
+			[Description("3 wire Linear")]
+			_3_wire_Linear = 14,
+			[Description("3 wire Discreet")]
+			_3_wire_Discreet = 15,
+			[Description("3 wire UART")]
+			_3_wire_UART = 16,
+			[Description("3 wire Discreet UART")]
+			_3_wire_Discreet_UART = 17,
+			[Description("3P4W")]
+			_3P4W = 18,
+			[Description("2Wire EX")]
+			_2Wire_EX = 19,
+			[Description("4Wire EX")]
+			_4Wire_EX = 20
 		}
 		/// <summary>
 		/// Rule for combining two sensor channels into one value; it only applies to schemes with
@@ -201,7 +473,9 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("Среднее значение от 2-х")]
 			Avg = 3,
 			[DescriptionAttribute("Резервирование канала")]
-			Reserv = 4
+			Reserv = 4,
+			[Description("Среднее значение, только PV")]
+			Average_UsePV_Only = 5
 		}
 
 		/// <summary>
@@ -416,7 +690,21 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("Неизвестный")]
 			Unknown = 252,
 			[DescriptionAttribute("Специальный")]
-			Special = 253
+			Special = 253,
+			[Description("In 5 50 Root")]
+			In_5_50_Root = 6,
+			[Description("Deprecated")]
+			Deprecated = 7,
+			[Description("SQUARE LOW FLOW CUTOFF")]
+			SQUARE_LOW_FLOW_CUTOFF = 8,
+			[Description("SPECIAL LOW FLOW CUTOFF")]
+			SPECIAL_LOW_FLOW_CUTOFF = 9,
+			[Description("OnlyUpSqrt")]
+			OnlyUpSqrt = 10,
+			[Description("Подключен")]
+			Подключен = 11,
+			[Description("Отключен")]
+			Отключен = 12
 		}
 
 		public enum LoopCurrentMode : byte
@@ -518,7 +806,9 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("Неизвестный")]
 			Unknown = 252,
 			[DescriptionAttribute("Специальный")]
-			Special = 253
+			Special = 253,
+			[Description("HigLog")]
+			HigLog = 2
 		}
 
 		/// <summary>
@@ -1947,6 +2237,8 @@ namespace Hart.UniversalCommands
 			BINDERGmbH = 24890,
 			[Description("Micropack")]
 			Micropack = 24891,
+			[Description("НПФ ЭКСИС")]
+			НПФ_ЭКСИС_31076 = 31076
 		}
 		/// <summary>
 		/// The device identifier codes.
@@ -2123,7 +2415,43 @@ namespace Hart.UniversalCommands
 			[Description("Неизвестный")]
 			Unknown = 252,
 			[Description("Специальный")]
-			Special = 253
+			Special = 253,
+			[Description("m³/h")]
+			M3_H = 19,
+			[Description("L/h")]
+			Lt_H = 138,
+			[Description("m³/min")]
+			M3_Mm = 131,
+			[Description("L/min")]
+			Lt_Mm = 17,
+			[Description("m³/s")]
+			M3_S = 28,
+			[Description("L/s")]
+			Lt_S = 24,
+			[Description("t/h")]
+			Tn_H = 78,
+			[Description("kg/min")]
+			Kg_Mm = 74,
+			[Description("kg/h")]
+			Kg_H = 75,
+			[Description("lb/min")]
+			Lb_Mm = 81,
+			[Description("lb/h")]
+			Lb_H = 82,
+			[Description("ft³/s")]
+			Ft3_S = 26,
+			[Description("ft³/min")]
+			Ft3_Mm = 15,
+			[Description("ft³/h")]
+			Ft3_H = 130,
+			[Description("bbl/s")]
+			Bar3_S = 132,
+			[Description("bbl/min")]
+			Bar3_Mm = 133,
+			[Description("bbl/h")]
+			Bar3_H = 134,
+			[Description("Зонд")]
+			Probe = 240
 		}
 		/// <summary>
 		/// Variable Classification Values
@@ -2344,5 +2672,81 @@ namespace Hart.UniversalCommands
 			On = 1
 		};
 
+		/// <summary>
+		/// Таблица пользовательской линеаризации (248-252); номер - индекс в SpecialDevice.UserCorrection.
+		/// </summary>
+		public enum UserCorrectionType : byte
+		{
+			[DescriptionAttribute("Сенсор 1")]
+			Sensor1 = 0,
+			[DescriptionAttribute("Сенсор 2")]
+			Sensor2 = 1,
+			[DescriptionAttribute("Токовая петля")]
+			CurrentLoop = 2
+		}
+
+		/// <summary>
+		/// Режим компенсации холодного спая (242, 243).
+		/// </summary>
+		public enum CJMode : byte
+		{
+			[DescriptionAttribute("Автоматическая")]
+			Automatic = 0,
+			[DescriptionAttribute("Фиксированное значение")]
+			Manual = 1,
+			[DescriptionAttribute("Отключена")]
+			None = 2
+		}
+
+		/// <summary>
+		/// Схема подключения термосопротивления (240, 241).
+		/// </summary>
+		public enum SensorResistanceConnectionScheme : byte
+		{
+			[DescriptionAttribute("4-х проводная")]
+			FourWire = 0,
+			[DescriptionAttribute("3-х проводная")]
+			ThreeWire = 1,
+			[DescriptionAttribute("2-х проводная")]
+			TwoWire = 2
+		}
+
+		/// <summary>
+		/// Коррекция дрейфа сенсора (64768).
+		/// </summary>
+		public enum DriftMode : byte
+		{
+			[DescriptionAttribute("Отключена")]
+			Disabled = 0,
+			[DescriptionAttribute("Смещение")]
+			Offset = 1,
+			[DescriptionAttribute("Масштаб")]
+			Scale = 2
+		}
+
+		public enum DriftAlarmRule : byte
+		{
+			[DescriptionAttribute("Отключена")]
+			Disabled = 0,
+			[DescriptionAttribute("Сигнализация при отключении сенсора")]
+			EnabledRemovalAlarm = 1,
+			[DescriptionAttribute("Сигнализация при дрейфе")]
+			EnabledDriftAlarm = 2
+		}
+
+		/// <summary>
+		/// Результат диагностики дрейфа (64770).
+		/// </summary>
+		public enum DriftStatus : byte
+		{
+			[DescriptionAttribute("Неизвестно")]
+			Unknown = 0,
+			[DescriptionAttribute("Норма")]
+			Ok = 1,
+			[DescriptionAttribute("Соответствует")]
+			Conformity = 2,
+			[DescriptionAttribute("Не соответствует")]
+			NonConformity = 3
+		}
 	}
 }

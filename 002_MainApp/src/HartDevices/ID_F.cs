@@ -4,11 +4,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Hart;
-using Hart.Utilities;
 using Hart.UniversalCommands;
-using Hart.UniversalCommands.Enums;
-using Hart.UniversalCommands.Payloads;
-using Hart.DeviceSpecificCommands.Payloads;
+using static Hart.UniversalCommands.Enums;
 
 namespace MainApp.HartDevices
 {
@@ -22,8 +19,8 @@ public class ID_F : Device
     private static readonly string _classModuleVersion = "1.0.0.0";
     public string ClassModuleVersion { get { return _classModuleVersion; } }
     #endregion
-    public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID> { ManufactorID.MigPriborTU, ManufactorID.IDGidrogaz};
-    public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID> { DeviceID._СМАRT_1, DeviceID._81_002_};
+    public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID> { ManufactorID.PointLLC_H7, ManufactorID.PointLLC_H5};
+    public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID> { DeviceID.ID_F_H7, DeviceID.ID_F_H5};
     public static readonly string ClassDeviceName = "ИД-F";
     /// <summary>
     /// Housing codes as the device reports them in byte 5 of the additional-info reply; the values
@@ -63,7 +60,7 @@ public class ID_F : Device
     public ID_F()
     {
         MaxPollingAddr = 63;
-        SelectedCalibrationADC = CalibrationType.AdcP;
+        SelectedCalibrationADC = CalibrationType.C_PRESSURE;
     }
     #region ВЫБОРКИ
 
@@ -81,7 +78,7 @@ public class ID_F : Device
                     new string[]
                     {
                         TransferFunction.Linear.GetDescription(),
-                        TransferFunction.SquareRoot.GetDescription(),
+                        TransferFunction.Sqrt.GetDescription(),
                         TransferFunction.In_5_50_Root.GetDescription(),
                         TransferFunction.Deprecated.GetDescription(),
                     }
@@ -123,17 +120,17 @@ public class ID_F : Device
                         UnitsCodes.InH2O.GetDescription(),
                         UnitsCodes.InHg.GetDescription(),
                         UnitsCodes.FtH2O.GetDescription(),
-                        UnitsCodes.MmH2O.GetDescription(),
-                        UnitsCodes.MmHg.GetDescription(),
-                        UnitsCodes.Psi.GetDescription(),
-                        UnitsCodes.Bar.GetDescription(),
-                        UnitsCodes.Millibar.GetDescription(),
-                        UnitsCodes.G_Cm2.GetDescription(),
-                        UnitsCodes.Kg_Cm2.GetDescription(),
-                        UnitsCodes.Pa.GetDescription(),
-                        UnitsCodes.Kpa.GetDescription(),
-                        UnitsCodes.Torr.GetDescription(),
-                        UnitsCodes.Atm.GetDescription(),
+                        UnitsCodes.mmH2O.GetDescription(),
+                        UnitsCodes.mmHg.GetDescription(),
+                        UnitsCodes.psi.GetDescription(),
+                        UnitsCodes.bar.GetDescription(),
+                        UnitsCodes.mbar.GetDescription(),
+                        UnitsCodes.g_SqCm.GetDescription(),
+                        UnitsCodes.kg_SqCm.GetDescription(),
+                        UnitsCodes.PA.GetDescription(),
+                        UnitsCodes.kPA.GetDescription(),
+                        UnitsCodes.torr.GetDescription(),
+                        UnitsCodes.ATM.GetDescription(),
                         UnitsCodes.M3_H.GetDescription(),
                         UnitsCodes.Lt_H.GetDescription(),
                         UnitsCodes.M3_Mm.GetDescription(),

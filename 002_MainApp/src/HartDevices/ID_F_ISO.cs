@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Linq;
 using Hart;
-using Hart.DataToRead;
 using Hart.UniversalCommands;
 using static Hart.UniversalCommands.Enums;
 using System.Collections.ObjectModel;
@@ -69,7 +68,7 @@ namespace MainApp.HartDevices
             // Polling addresses above 63 are not offered for this model.
             MaxPollingAddr = 63;
             // This model is calibrated in the 15360 ADC mode by default.
-            SelectedCalibrationADC = CalibrationType.MODE_15360;
+            SelectedCalibrationADC = CalibrationType.C_PRESSURE;
         }
 
         private ObservableCollection<string> _transferFunctionList;
@@ -84,9 +83,9 @@ namespace MainApp.HartDevices
                     // Only these four transfer functions are offered for this model, in this
                     // order.
                     _transferFunctionList = new ObservableCollection<string>(new string[]{
-                        Enums.GetDescription(TransferFunction.LINEAR),
+                        Enums.GetDescription(TransferFunction.Linear),
                         Enums.GetDescription(TransferFunction.SQUARE_LOW_FLOW_CUTOFF),
-                        Enums.GetDescription(TransferFunction.SQUARE_ROOT),
+                        Enums.GetDescription(TransferFunction.Sqrt),
                         Enums.GetDescription(TransferFunction.SPECIAL_LOW_FLOW_CUTOFF),
                     });
                 }
@@ -104,8 +103,8 @@ namespace MainApp.HartDevices
                     // Only low and high alarm levels are offered; the list index therefore maps 0
                     // to low and 1 to high.
                     _loopAlarmLevelList = new ObservableCollection<string>(new string[]{
-                        Enums.GetDescription(AlarmLevel.LOW),
-                        Enums.GetDescription(AlarmLevel.HIGH)
+                        Enums.GetDescription(AlarmLevel.Low),
+                        Enums.GetDescription(AlarmLevel.High)
                         });
                 }
                 return _loopAlarmLevelList;
@@ -125,36 +124,36 @@ namespace MainApp.HartDevices
                     // The order of this list is the order shown to the user; the trailing numbers
                     // give the unit code of each entry.
                     _pvUnitsList = new ObservableCollection<string>(new string[]{
-                        Enums.GetDescription(UnitsCodes.INCHES_OF_WATER_AT_60DEGREE_FAHRENHEIT),          //1
-                        Enums.GetDescription(UnitsCodes.INCHES_OF_WATER_AT_68DEGREE_FAHRENHEIT),          //2
-                        Enums.GetDescription(UnitsCodes.INCHES_OF_MERCURY_AT_0DEGREE_CELSIUS),            //3
-                        Enums.GetDescription(UnitsCodes.FEET_OF_WATER_AT_68DEGREE_FAHRENHEIT),            //4
-                        Enums.GetDescription(UnitsCodes.MILLIMETERS_OF_WATER_AT_68DEGREE_FAHRENHEIT),     //5
-                        Enums.GetDescription(UnitsCodes.MILLIMETERS_OF_WATER_AT_4DEGREE_CELSIUS),         //6
-                        Enums.GetDescription(UnitsCodes.MILLIMETERS_OF_MERCURY_AT_DEGREE_CELSIUS),        //7
-                        Enums.GetDescription(UnitsCodes.PSI),                                             //8
-                        Enums.GetDescription(UnitsCodes.BAR),                                             //9
-                        Enums.GetDescription(UnitsCodes.MILLIBAR),                                        //10
-                        Enums.GetDescription(UnitsCodes.GRAMS_PER_SQUARED_CENTIMETER),                    //11
-                        Enums.GetDescription(UnitsCodes.KILO_PASCAL),                                     //12
-                        Enums.GetDescription(UnitsCodes.PASCAL),                                          //13
-                        Enums.GetDescription((UnitsCodes)14),                                             //14
-                        Enums.GetDescription(UnitsCodes.TORR_AT_0_DEGREE_CELSIUS),                        //145
-                        Enums.GetDescription(UnitsCodes.ATM),                                             //170
-                        Enums.GetDescription(UnitsCodes.MEGA_PASCAL),                                     //171
-                        Enums.GetDescription(UnitsCodes.INH2O_60F),                                       //172
-                        Enums.GetDescription(UnitsCodes.INH2O_68F),                                       //173
-                        Enums.GetDescription(UnitsCodes.INHG_32F),                                        //174
-                        Enums.GetDescription(UnitsCodes.INHG_60F),                                        //175
-                        Enums.GetDescription(UnitsCodes.FTH2O_60F),                                       //176
-                        Enums.GetDescription(UnitsCodes.FTH2O_68F),                                       //177
-                        Enums.GetDescription(UnitsCodes.mmH2O),                                           //178
-                        Enums.GetDescription(UnitsCodes.mmH2O_68F),                                       //179
-                        Enums.GetDescription(UnitsCodes.mmhg_12),                                         //180
-                        Enums.GetDescription(UnitsCodes.mmhg),                                            //181
-                        Enums.GetDescription(UnitsCodes.KiloGramD_CM2),                                   //237
-                        Enums.GetDescription(UnitsCodes.PA),                                              //238
-                        Enums.GetDescription(UnitsCodes.MmH2O),  //239
+                        Enums.GetDescription(UnitsCodes.InH2O),          //1
+                        Enums.GetDescription(UnitsCodes.InHg),          //2
+                        Enums.GetDescription(UnitsCodes.FtH2O),            //3
+                        Enums.GetDescription(UnitsCodes.mmH2O),            //4
+                        Enums.GetDescription(UnitsCodes.mmHg),     //5
+                        Enums.GetDescription(UnitsCodes.psi),         //6
+                        Enums.GetDescription(UnitsCodes.bar),        //7
+                        Enums.GetDescription(UnitsCodes.mbar),                                             //8
+                        Enums.GetDescription(UnitsCodes.g_SqCm),                                             //9
+                        Enums.GetDescription(UnitsCodes.kg_SqCm),                                        //10
+                        Enums.GetDescription(UnitsCodes.PA),                    //11
+                        Enums.GetDescription(UnitsCodes.kPA),                                     //12
+                        Enums.GetDescription(UnitsCodes.torr),                                          //13
+                        Enums.GetDescription(UnitsCodes.ATM),                                             //14
+                        Enums.GetDescription(UnitsCodes.in_H2O_60_degrees_F),                        //145
+                        Enums.GetDescription(UnitsCodes.cm_H2O_4_degrees_C),                                             //170
+                        Enums.GetDescription(UnitsCodes.m_H2O_4_degrees_C),                                     //171
+                        Enums.GetDescription(UnitsCodes.cmHg),                                       //172
+                        Enums.GetDescription(UnitsCodes.lb_ft2),                                       //173
+                        Enums.GetDescription(UnitsCodes.hpa),                                        //174
+                        Enums.GetDescription(UnitsCodes.psia),                                        //175
+                        Enums.GetDescription(UnitsCodes.kg_m2),                                       //176
+                        Enums.GetDescription(UnitsCodes.ft_H2O_4_degrees_C),                                       //177
+                        Enums.GetDescription(UnitsCodes.ft_H2O_60_degrees_F),                                           //178
+                        Enums.GetDescription(UnitsCodes.mHg),                                       //179
+                        Enums.GetDescription(UnitsCodes.mpsi),                                         //180
+                        Enums.GetDescription(UnitsCodes.oz_in2),                                            //181
+                        Enums.GetDescription(UnitsCodes.MPa),                                   //237
+                        Enums.GetDescription(UnitsCodes.in_H2O_4_degrees_C),                                              //238
+                        Enums.GetDescription(UnitsCodes.mm_H2O_4_degrees_C),  //239
                     });
                 }
 

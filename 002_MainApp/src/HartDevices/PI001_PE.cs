@@ -21,11 +21,11 @@ namespace MainApp.HartDevices
 		/// </summary>
 		public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID>
 		{
-			Enums.ManufactorID.TechnologyCenter
+			Enums.ManufactorID.PointLLC_H7
 		};
 		public static readonly List<Enums.DeviceID> ClassDeviceID = new List<Enums.DeviceID>
 		{
-			Enums.DeviceID.PI001_PE
+			Enums.DeviceID.PI001_PE_H7
 		};
 		public static readonly string ClassDeviceName = "ПИ-001/ПЕ (УПЕ)";
 		private static readonly string _classModuleVersion = "0.9.0.0";
@@ -146,7 +146,7 @@ namespace MainApp.HartDevices
 					// exist but show no text.
 					_transferFunctionList = new ObservableCollection<string>(new string[]{
 						Enums.TransferFunction.Linear.GetDescription(),
-						Enums.TransferFunction.SquareRoot.GetDescription(),
+						Enums.TransferFunction.Sqrt.GetDescription(),
 						null,
 						null
 					});
@@ -204,8 +204,8 @@ namespace MainApp.HartDevices
 				if (_loopAlarmLevelList == null)
 				{
 					_loopAlarmLevelList = new ObservableCollection<string>(new string[] {
-					Enums.AlarmLevel.Lo.GetDescription(),
-					Enums.AlarmLevel.Hi.GetDescription()
+					Enums.AlarmLevel.Low.GetDescription(),
+					Enums.AlarmLevel.High.GetDescription()
 					});
                 }
 				return _loopAlarmLevelList;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 
 using Hart;
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
 
 namespace MainApp.HartDevices
 {
@@ -44,8 +44,8 @@ namespace MainApp.HartDevices
         /// Static identity lists, presumably used to match a polled device to this class by
         /// manufacturer and device ID.
         /// </summary>
-        public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID>() { ManufactorID.MetrologicMeasureDevice };
-        public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID>() { DeviceID.PI_001_UE };
+        public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID>() { ManufactorID.PointLLC_H5 };
+        public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID>() { DeviceID.PI001_PE_H5 };
         public static readonly string ClassDeviceName = "ПИ-001/ПЕ (УПЕ)";
 
         private static readonly string _classModuleVersion = "0.9.0.0";
@@ -140,7 +140,7 @@ namespace MainApp.HartDevices
                     // descriptions followed by two null entries.
                     var typeArray = new string[4];
                     typeArray[0] = TransferFunction.Linear.GetDescription();
-                    typeArray[1] = TransferFunction.SquareRoot.GetDescription();
+                    typeArray[1] = TransferFunction.Sqrt.GetDescription();
                     _transferFunctionList = new ObservableCollection<string>(typeArray);
                 }
                 return _transferFunctionList;
@@ -208,8 +208,8 @@ namespace MainApp.HartDevices
                 {
                     var typeArray = new string[]
                     {
-                        AlarmLevel.high.GetDescription(),
-                        AlarmLevel.low.GetDescription(),
+                        AlarmLevel.High.GetDescription(),
+                        AlarmLevel.Low.GetDescription(),
                     };
                     _loopAlarmLevelList = new ObservableCollection<string>(typeArray);
                 }

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 
 using Hart;
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
 
 namespace MainApp.HartDevices
 {
@@ -43,8 +43,8 @@ namespace MainApp.HartDevices
             N3 = 9,
         }
 
-        public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID>() { ManufactorID.VENDOR_NOVOSIB };
-        public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID>() { DeviceID.PI_001_US };
+        public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID>() { ManufactorID.PointLLC_H7 };
+        public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID>() { DeviceID.PI001_PS_H7 };
         public static readonly string ClassDeviceName = "ПИ-001/ПC (УПC)";
 
         private static readonly string _classModuleVersion = "0.9.0.0";
@@ -126,7 +126,7 @@ namespace MainApp.HartDevices
                     // Four slots but only two filled, so the last two list entries are null.
                     var typeArray = new string[4];
                     typeArray[0] = TransferFunction.Linear.GetDescription();
-                    typeArray[1] = TransferFunction.SquareRoot.GetDescription();
+                    typeArray[1] = TransferFunction.Sqrt.GetDescription();
                     _transferFunctionList = new ObservableCollection<string>(typeArray);
                 }
                 return _transferFunctionList;
@@ -191,8 +191,8 @@ namespace MainApp.HartDevices
                 {
                     var typeArray = new string[]
                     {
-                        AlarmLevel.high.GetDescription(),
-                        AlarmLevel.low.GetDescription(),
+                        AlarmLevel.High.GetDescription(),
+                        AlarmLevel.Low.GetDescription(),
                     };
                     _loopAlarmLevelList = new ObservableCollection<string>(typeArray);
                 }

@@ -21,7 +21,7 @@ namespace MainApp.HartDevices
 		/// </summary>
 		public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID>()
 		{
-			ManufactorID.BelnovexLtd,
+			ManufactorID.PointLLC_H5,
 		};
 
 		/// <summary>
@@ -29,7 +29,7 @@ namespace MainApp.HartDevices
 		/// </summary>
 		public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID>()
 		{
-			DeviceID.PD100_PS,
+			DeviceID.PI001_PS_H5,
 		};
 
 		/// <summary>

@@ -18,11 +18,11 @@ namespace MainApp.HartDevices
 
 		public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID>
 		{
-			Enums.ManufactorID.TechnologyCenter
+			Enums.ManufactorID.PointLLC_H7
 		};
 		public static readonly List<Enums.DeviceID> ClassDeviceID = new List<Enums.DeviceID>
 		{
-			Enums.DeviceID.PI001_UP_9P
+			Enums.DeviceID.PI001_UP_9P_H7
 		};
 		public static readonly string ClassDeviceName = "ПИ-001/УП";
 		private static readonly string _classModuleVersion = "0.9.0.0";
@@ -130,7 +130,7 @@ namespace MainApp.HartDevices
 				{
 					_transferFunctionList = new ObservableCollection<string>(new string[]{
 						Enums.TransferFunction.Linear.GetDescription(),
-						Enums.TransferFunction.SquareRoot.GetDescription(),
+						Enums.TransferFunction.Sqrt.GetDescription(),
 						null,
 						null
 					});
@@ -178,8 +178,8 @@ namespace MainApp.HartDevices
 				if(_loopAlarmLevelList == null)
 				{
 					_loopAlarmLevelList = new ObservableCollection<string>(new string[] {
-						Enums.AlarmLevel.Lo.GetDescription(),
-						Enums.AlarmLevel.Hi.GetDescription()
+						Enums.AlarmLevel.Low.GetDescription(),
+						Enums.AlarmLevel.High.GetDescription()
 					});
 				}
 				return _loopAlarmLevelList;
@@ -301,11 +301,11 @@ namespace MainApp.HartDevices
 
         public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID>
         {
-            Enums.ManufactorID.TechnologyCenter
+            Enums.ManufactorID.PointLLC_H7
         };
         public static readonly List<Enums.DeviceID> ClassDeviceID = new List<Enums.DeviceID>
         {
-            Enums.DeviceID.PI001_UP
+            Enums.DeviceID.PI001_UP_H7
         };
         public static readonly string ClassDeviceName = "ПИ-001/УП";
         private static readonly string _classModuleVersion = "0.9.0.0";
@@ -403,7 +403,7 @@ namespace MainApp.HartDevices
                 {
                     _transferFunctionList = new ObservableCollection<string>(new string[]{
                         Enums.TransferFunction.Linear.GetDescription(),
-                        Enums.TransferFunction.SquareRoot.GetDescription(),
+                        Enums.TransferFunction.Sqrt.GetDescription(),
                         null,
                         null
                     });
@@ -453,8 +453,8 @@ namespace MainApp.HartDevices
                 if (_loopAlarmLevelList == null)
                 {
                     _loopAlarmLevelList = new ObservableCollection<string>(new string[] {
-                        Enums.AlarmLevel.Lo.GetDescription(),
-                        Enums.AlarmLevel.Hi.GetDescription()
+                        Enums.AlarmLevel.Low.GetDescription(),
+                        Enums.AlarmLevel.High.GetDescription()
                     });
                 }
                 return _loopAlarmLevelList;

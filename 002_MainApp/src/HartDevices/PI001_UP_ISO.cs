@@ -150,8 +150,8 @@ namespace MainApp.HartDevices
 				if (_transferFunctionList == null)
 					_transferFunctionList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.TransferFunction.Linear),
-						GetDescription(Enums.TransferFunction.ramUnknown),
+						Enums.GetDescription(Enums.TransferFunction.Linear),
+						Enums.GetDescription(Enums.TransferFunction.Unknown),
 				});
 				return _transferFunctionList;
 			}
@@ -168,35 +168,35 @@ namespace MainApp.HartDevices
 				if (_sensorTypeList == null)
 					_sensorTypeList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.SensorType.Types_Thermistor_YSI_NeutralTransmissions),
-						GetDescription(Enums.SensorType.Types_RTD_Business),
-						GetDescription(Enums.SensorType.Types_ThermocoupleBusiness),
-						GetDescription(Enums.SensorType.Types_RTD),
-						GetDescription(Enums.SensorType.A_Thermocouple),
-						GetDescription(Enums.SensorType.A_RTD),
-						GetDescription(Enums.SensorType.B_Thermocouple),
-						GetDescription(Enums.SensorType.B_RTD_385Curve),
-						GetDescription(Enums.SensorType.C_Thermocouple),
-						GetDescription(Enums.SensorType.D_Thermocouple),
-						GetDescription(Enums.SensorType.D_RTD_385Curve),
-						GetDescription(Enums.SensorType.E_Thermocouple),
-						GetDescription(Enums.SensorType.E_RTD_3916Curve),
-						GetDescription(Enums.SensorType.F_Thermocouple),
-						GetDescription(Enums.SensorType.G_Thermocouple),
-						GetDescription(Enums.SensorType.H_ThermocoupleBusiness),
-						GetDescription(Enums.SensorType.H_RTD_3926_ITS_90),
-						GetDescription(Enums.SensorType.Raw_mV),
-						GetDescription(Enums.SensorType.Not_Configured),
-						GetDescription(Enums.SensorType.NBS_Thermocouple),
-						GetDescription(Enums.SensorType.L_Thermocouple),
-						GetDescription(Enums.SensorType.U_Thermocouple),
-					GetDescription(Enums.SensorType.I_RTD_3918_ITS_90_3),
-						GetDescription(Enums.SensorType.Linear_mV_mA),
-						GetDescription(Enums.SensorType.Raw_Rtd),
-						GetDescription(Enums.SensorType.USB_Thermocouple),
-						GetDescription(Enums.SensorType.USB_RTD),
-						GetDescription(Enums.SensorType.J_Thermocouple),
-						GetDescription(Enums.SensorType.K_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.Types_Thermistor_YSI_NeutralTransmissions),
+						Enums.GetDescription(Enums.SensorType.Types_RTD_Business),
+						Enums.GetDescription(Enums.SensorType.Types_ThermocoupleBusiness),
+						Enums.GetDescription(Enums.SensorType.Types_RTD),
+						Enums.GetDescription(Enums.SensorType.A_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.A_RTD),
+						Enums.GetDescription(Enums.SensorType.PRB),
+						Enums.GetDescription(Enums.SensorType.B_RTD_385Curve),
+						Enums.GetDescription(Enums.SensorType.C_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.D_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.D_RTD_385Curve),
+						Enums.GetDescription(Enums.SensorType.XKE),
+						Enums.GetDescription(Enums.SensorType.E_RTD_3916Curve),
+						Enums.GetDescription(Enums.SensorType.F_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.G_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.H_ThermocoupleBusiness),
+						Enums.GetDescription(Enums.SensorType.H_RTD_3926_ITS_90),
+						Enums.GetDescription(Enums.SensorType.MV),
+						Enums.GetDescription(Enums.SensorType.Nothing),
+						Enums.GetDescription(Enums.SensorType.NBS_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.XKL),
+						Enums.GetDescription(Enums.SensorType.U_Thermocouple),
+					Enums.GetDescription(Enums.SensorType.I_RTD_3918_ITS_90_3),
+						Enums.GetDescription(Enums.SensorType.Linear_mV_mA),
+						Enums.GetDescription(Enums.SensorType.Raw_Rtd),
+						Enums.GetDescription(Enums.SensorType.USB_Thermocouple),
+						Enums.GetDescription(Enums.SensorType.USB_RTD),
+						Enums.GetDescription(Enums.SensorType.GKG),
+						Enums.GetDescription(Enums.SensorType.XAK),
 				});
 				return _sensorTypeList;
 			}
@@ -210,9 +210,9 @@ namespace MainApp.HartDevices
 				if (_sensorResistorConnectionSchemeList == null)
 					_sensorResistorConnectionSchemeList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.SensorResistanceConnectionScheme.FourWire),
-						GetDescription(Enums.SensorResistanceConnectionScheme.ThreeWire),
-						GetDescription(Enums.SensorResistanceConnectionScheme.TwoWire)
+						Enums.GetDescription(Enums.SensorResistanceConnectionScheme.FourWire),
+						Enums.GetDescription(Enums.SensorResistanceConnectionScheme.ThreeWire),
+						Enums.GetDescription(Enums.SensorResistanceConnectionScheme.TwoWire)
 					});
 
 				return _sensorResistorConnectionSchemeList;
@@ -227,11 +227,11 @@ namespace MainApp.HartDevices
 				if (_mathModeList == null)
 					_mathModeList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.SensorMathType.Average),
-						GetDescription(Enums.SensorMathType.Average_UsePV_Only),
-						GetDescription(Enums.SensorMathType.Delt_PV1_Minus_PV2),
-						GetDescription(Enums.SensorMathType.Max),
-						GetDescription(Enums.SensorMathType.Min)
+						Enums.GetDescription(Enums.SensorMathType.Avg),
+						Enums.GetDescription(Enums.SensorMathType.Average_UsePV_Only),
+						Enums.GetDescription(Enums.SensorMathType.Diff),
+						Enums.GetDescription(Enums.SensorMathType.Max),
+						Enums.GetDescription(Enums.SensorMathType.Min)
 					});
 
 				return _mathModeList;
@@ -244,9 +244,9 @@ namespace MainApp.HartDevices
 				if (_loopAlarmLevelList == null)
 					_loopAlarmLevelList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.AlarmLevel.Low),
-						GetDescription(Enums.AlarmLevel.High),
-						GetDescription(Enums.AlarmLevel.HigLog)
+						Enums.GetDescription(Enums.AlarmLevel.Low),
+						Enums.GetDescription(Enums.AlarmLevel.High),
+						Enums.GetDescription(Enums.AlarmLevel.HigLog)
 					});
 
 				return _loopAlarmLevelList;
@@ -283,8 +283,8 @@ namespace MainApp.HartDevices
 				if (_sensorCalcTypeList == null)
 					_sensorCalcTypeList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.SensorCalcType.Direct),
-						GetDescription(Enums.SensorCalcType.Inverse)
+						Enums.GetDescription(Enums.SensorCalcType.Direct),
+						Enums.GetDescription(Enums.SensorCalcType.Inverse)
 					});
 
 				return _sensorCalcTypeList;
@@ -299,9 +299,9 @@ namespace MainApp.HartDevices
 				if (_cjModeList == null)
 					_cjModeList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.CJMode.Automatic),
-						GetDescription(Enums.CJMode.Manual),
-						GetDescription(Enums.CJMode.None)
+						Enums.GetDescription(Enums.CJMode.Automatic),
+						Enums.GetDescription(Enums.CJMode.Manual),
+						Enums.GetDescription(Enums.CJMode.None)
 					});
 
 				return _cjModeList;
@@ -317,10 +317,10 @@ namespace MainApp.HartDevices
 
 					_UnitsList = new ObservableCollection<string> (new string[]
 					{
-					GetDescription(Enums.UnitsCodes.Celsius),
-					GetDescription(Enums.UnitsCodes.Fahrenheit),
-					GetDescription(Enums.UnitsCodes.Rankine),
-					GetDescription(Enums.UnitsCodes.Kelvin)
+					Enums.GetDescription(Enums.UnitsCodes.Celsius),
+					Enums.GetDescription(Enums.UnitsCodes.Fahrenheit),
+					Enums.GetDescription(Enums.UnitsCodes.Rankine),
+					Enums.GetDescription(Enums.UnitsCodes.Kelvin)
 				});
 				return _UnitsList;
 			}
@@ -344,9 +344,9 @@ namespace MainApp.HartDevices
 				if (_driftModeList == null)
 					_driftModeList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.DriftMode.Disabled),
-						GetDescription(Enums.DriftMode.Offset),
-						GetDescription(Enums.DriftMode.Scale),
+						Enums.GetDescription(Enums.DriftMode.Disabled),
+						Enums.GetDescription(Enums.DriftMode.Offset),
+						Enums.GetDescription(Enums.DriftMode.Scale),
 					});
 				return _driftModeList;
 			}
@@ -358,9 +358,9 @@ namespace MainApp.HartDevices
 				if (_driftAlarmRuleList == null)
 					_driftAlarmRuleList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.DriftAlarmRule.Disabled),
-						GetDescription(Enums.DriftAlarmRule.EnabledRemovalAlarm),
-						GetDescription(Enums.DriftAlarmRule.EnabledDriftAlarm),
+						Enums.GetDescription(Enums.DriftAlarmRule.Disabled),
+						Enums.GetDescription(Enums.DriftAlarmRule.EnabledRemovalAlarm),
+						Enums.GetDescription(Enums.DriftAlarmRule.EnabledDriftAlarm),
 					});
 				return _driftAlarmRuleList;
 			}
@@ -372,10 +372,10 @@ namespace MainApp.HartDevices
 				if (_driftStatusList == null)
 					_driftStatusList = new ObservableCollection<string>(new string[]
 					{
-						GetDescription(Enums.DriftStatus.Unknown),
-						GetDescription(Enums.DriftStatus.Ok),
-						GetDescription(Enums.DriftStatus.Conformity),
-						GetDescription(Enums.DriftStatus.NonConformity),
+						Enums.GetDescription(Enums.DriftStatus.Unknown),
+						Enums.GetDescription(Enums.DriftStatus.Ok),
+						Enums.GetDescription(Enums.DriftStatus.Conformity),
+						Enums.GetDescription(Enums.DriftStatus.NonConformity),
 					});
 				return _driftStatusList;
 			}

@@ -19,7 +19,7 @@ namespace MainApp.HartDevices
         /// </summary>
         public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID>()
         {
-            Enums.ManufactorID.BELVEVIK_PI
+            Enums.ManufactorID.PointLLC_H7
         };
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace MainApp.HartDevices
         /// </summary>
         public static readonly List<Enums.DeviceID> ClassDeviceID = new List<Enums.DeviceID>()
         {
-            Enums.DeviceID.PI001UP_OLD
+            Enums.DeviceID.PI001_UP_OLD_H7
         };
 
         public static readonly string ClassDeviceName = "ПИ-001/УП";
@@ -141,8 +141,8 @@ namespace MainApp.HartDevices
                 {
                     _transferFunctionList = new ObservableCollection<string>(new string[]
                     {
-                        Enums.GetDescription(Enums.TransferFunction.LINEAR),
-                        Enums.GetDescription(Enums.TransferFunction.EXTR_SQRT),
+                        Enums.GetDescription(Enums.TransferFunction.Linear),
+                        Enums.GetDescription(Enums.TransferFunction.Sqrt),
                         null,
                         null
                     });
@@ -164,24 +164,24 @@ namespace MainApp.HartDevices
                 {
                     _sensorTypeList = new ObservableCollection<string>(new string[]
                     {
-                        Enums.GetDescription(Enums.SensorType.PT100_a385),
+                        Enums.GetDescription(Enums.SensorType.Pt100),
                         Enums.GetDescription(Enums.SensorType.PT100_a391),
                         Enums.GetDescription(Enums.SensorType.PT200_a385),
-                        Enums.GetDescription(Enums.SensorType.PT500_a385),
-                        Enums.GetDescription(Enums.SensorType.PT1000_a385),
+                        Enums.GetDescription(Enums.SensorType.Pt500),
+                        Enums.GetDescription(Enums.SensorType.Pt1000),
                         Enums.GetDescription(Enums.SensorType.Cu100),
                         Enums.GetDescription(Enums.SensorType.Cu50),
                         Enums.GetDescription(Enums.SensorType.TСМ1000_a428),
-                        Enums.GetDescription(Enums.SensorType.TСМ100_a428),
+                        Enums.GetDescription(Enums.SensorType.M100),
                         Enums.GetDescription(Enums.SensorType.PtCo),
                         Enums.GetDescription(Enums.SensorType.U_01V),
                         Enums.GetDescription(Enums.SensorType.U_025V),
                         Enums.GetDescription(Enums.SensorType.U_05V),
                         Enums.GetDescription(Enums.SensorType.U_02V),
                         Enums.GetDescription(Enums.SensorType.U_Neg_01V_01V),
-                        Enums.GetDescription(Enums.SensorType.TСМ50_a428),
-                        Enums.GetDescription(Enums.SensorType.TСП100_a391),
-                        Enums.GetDescription(Enums.SensorType.TСП50_a391),
+                        Enums.GetDescription(Enums.SensorType.M50),
+                        Enums.GetDescription(Enums.SensorType.P100),
+                        Enums.GetDescription(Enums.SensorType.P50),
                         Enums.GetDescription(Enums.SensorType.WRP_324),
                         Enums.GetDescription(Enums.SensorType.WRP_324_1),
                         Enums.GetDescription(Enums.SensorType.WRC_334),
@@ -211,9 +211,9 @@ namespace MainApp.HartDevices
                 {
                     _sensorConnectionSchemeList = new ObservableCollection<string>(new string[]
                     {
-                        Enums.GetDescription(Enums.SensorConnectionScheme._2Wire),
-                        Enums.GetDescription(Enums.SensorConnectionScheme._3Wire),
-                        Enums.GetDescription(Enums.SensorConnectionScheme._4Wire),
+                        Enums.GetDescription(Enums.SensorConnectionScheme.TR2),
+                        Enums.GetDescription(Enums.SensorConnectionScheme.TR3),
+                        Enums.GetDescription(Enums.SensorConnectionScheme.TR4),
                         Enums.GetDescription(Enums.SensorConnectionScheme._3P4W),
                         Enums.GetDescription(Enums.SensorConnectionScheme.TC),
                         Enums.GetDescription(Enums.SensorConnectionScheme._2Wire_EX),
@@ -237,8 +237,8 @@ namespace MainApp.HartDevices
                 {
                     _loopAlarmLevelList = new ObservableCollection<string>(new string[]
                     {
-                        Enums.GetDescription(Enums.AlarmLevel.DOWN),
-                        Enums.GetDescription(Enums.AlarmLevel.UP)
+                        Enums.GetDescription(Enums.AlarmLevel.Low),
+                        Enums.GetDescription(Enums.AlarmLevel.High)
                     });
                 }
 

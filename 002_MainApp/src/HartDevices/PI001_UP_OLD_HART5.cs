@@ -21,7 +21,7 @@ namespace MainApp.HartDevices
 		/// </summary>
 		public static readonly List<ManufactorID> ClassVendor = new List<ManufactorID>()
 		{
-			ManufactorID.BelnovexLtd,
+			ManufactorID.PointLLC_H5,
 		};
 
 		/// <summary>
@@ -29,7 +29,7 @@ namespace MainApp.HartDevices
 		/// </summary>
 		public static readonly List<DeviceID> ClassDeviceID = new List<DeviceID>()
 		{
-			DeviceID.PD100,
+			DeviceID.PI001_UP_OLD_H5,
 		};
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using Hart;
+using HIDDevice;
 using Hart.UniversalCommands;
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace MainApp.HartDevices
         /// Идентификатор классов Устройств которые могут обрабатываться этим модулем.
         /// Одному классу устройств может соответствовать несколько производителей
         /// </summary>
-        public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID> { Enums.ManufactorID.НПФ_ЭКСИС_31076, Enums.ManufactorID.ИнСиС_ТТ106 };
+        public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID> { Enums.ManufactorID.НПФ_ЭКСИС_31076, Enums.ManufactorID.PointLLC_H7 };
 
         /// <summary>
         /// Идентификаторы Девайсов которые поддерживаются в данном Классе
@@ -637,8 +638,8 @@ namespace MainApp.HartDevices
                 {
                     _loopAlarmLevelList = new ObservableCollection<string>()
                     {
-                        Enums.GetDescription(Enums.AlarmLevel.Высокий),
-                        Enums.GetDescription(Enums.AlarmLevel.Низкий),
+                        Enums.GetDescription(Enums.AlarmLevel.High),
+                        Enums.GetDescription(Enums.AlarmLevel.Low),
                     };
                 }
                 return _loopAlarmLevelList;
@@ -655,12 +656,12 @@ namespace MainApp.HartDevices
                 {
                     _pvUnitsList = new ObservableCollection<string>()
                     {
-                        Enums.GetDescription(Enums.UnitsCodes.Температура_градусы_цельсия),
-                        Enums.GetDescription(Enums.UnitsCodes.Температура_градусы_фаренгейта),
-                        Enums.GetDescription(Enums.UnitsCodes.Температура_градусы_ранкина),
-                        Enums.GetDescription(Enums.UnitsCodes.Температура_кельвины),
-                        Enums.GetDescription(Enums.UnitsCodes.Напряжение_милливольты),
-                        Enums.GetDescription(Enums.UnitsCodes.Сопротивление_Ом),
+                        Enums.GetDescription(Enums.UnitsCodes.Celsius),
+                        Enums.GetDescription(Enums.UnitsCodes.Fahrenheit),
+                        Enums.GetDescription(Enums.UnitsCodes.Rankine),
+                        Enums.GetDescription(Enums.UnitsCodes.Kelvin),
+                        Enums.GetDescription(Enums.UnitsCodes.mV),
+                        Enums.GetDescription(Enums.UnitsCodes.Ohm),
                     };
                 }
                 return _pvUnitsList;

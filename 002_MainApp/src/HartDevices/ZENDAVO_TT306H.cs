@@ -1,4 +1,5 @@
 using Hart;
+using HIDDevice;
 using Hart.UniversalCommands;
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace MainApp.HartDevices
         /// <summary>
         /// Производитель
         /// </summary>
-        public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID> { Enums.ManufactorID.ZENDAVO, Enums.ManufactorID.ZENDAVO_China };
+        public static readonly List<Enums.ManufactorID> ClassVendor = new List<Enums.ManufactorID> { Enums.ManufactorID.НПФ_ЭКСИС_31076, Enums.ManufactorID.PointLLC_H7 };
         /// <summary>
         /// Типы устройств
         /// </summary>
@@ -465,7 +466,7 @@ namespace MainApp.HartDevices
                     _loopAlarmLevelList = new ObservableCollection<String>(new String[]
                     {
                         Enums.GetDescription(Enums.AlarmLevel.Low),
-                        Enums.GetDescription(Enums.AlarmLevel.Hight)
+                        Enums.GetDescription(Enums.AlarmLevel.High)
                     });
                 }
                 return _loopAlarmLevelList;
@@ -481,8 +482,8 @@ namespace MainApp.HartDevices
                 {
                     _pvUnitsList = new ObservableCollection<String>(new String[]
                     {
-                        Enums.GetDescription(Enums.UnitsCodes.Temperature_DegC),
-                        Enums.GetDescription(Enums.UnitsCodes.Temperature_DegF),
+                        Enums.GetDescription(Enums.UnitsCodes.Celsius),
+                        Enums.GetDescription(Enums.UnitsCodes.Fahrenheit),
                         Enums.GetDescription((Enums.UnitsCodes)34),
                         Enums.GetDescription((Enums.UnitsCodes)35),
                         Enums.GetDescription((Enums.UnitsCodes)36),
