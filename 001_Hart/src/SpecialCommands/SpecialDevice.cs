@@ -472,6 +472,12 @@ namespace Hart.SpecialCommands
             return true;
         }
 
+        /// <summary>
+        /// Запись мат. функции двух сенсоров: пара к 244, как 246/247 и 251/252
+        /// </summary>
+        public bool C245_WriteMathFunction(SensorMathType mode) { return Send(245, Pack(Byte((int)mode))); }
+        public bool C245_WriteMathFunction(List<byte> data) { return C244_ReadMathFunction(data); }
+
         public bool C246_ReadTrimpot(TrimPotType type) { return Send(246, Pack(Byte((int)type))); }
 
         /// <param name="data">подстроечный резистор, активен у пользователя</param>

@@ -107,11 +107,16 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Sends tag, descriptor and date in one command and the message in a second one. A date
-        /// must be picked in dpDate, because SelectedDate.Value is read directly.
+        /// Sends tag, descriptor and date in one command and the message in a second one. With no
+        /// date picked the user is asked for one, and nothing is sent.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -136,11 +141,11 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// All three numbers are parsed before anything is sent, so bad text in any field leaves
-        /// the device untouched. The writes then go out in the order range, damping, transfer
-        /// function, and if one throws, those already sent stay applied. The combo shows enum
-        /// descriptions, which are mapped back to a TransferFunction value; an empty selection
-        /// makes SelectedValue null and lands in the catch block.
+        /// All three numbers and the transfer function are read before anything is sent, so bad
+        /// text in any field leaves the device untouched. The writes then go out in the order
+        /// range, damping, transfer function. The combo shows enum descriptions, which are mapped
+        /// back to a TransferFunction value; an empty selection makes SelectedValue null and lands
+        /// in the catch block.
         /// </summary>
         private void BWriteMeasureSettings_Click(object sender, RoutedEventArgs e)
         {
@@ -149,9 +154,10 @@ namespace MainApp.Forms
                 float lower = TextParser.GetFloat(tbPVLowerValue.Text);
                 float upper = TextParser.GetFloat(tbPVUpperValue.Text);
                 float dump = TextParser.GetFloat(tbPVDempferValue.Text);
+                TransferFunction transferFunction = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(lower, upper);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(dump);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -301,7 +307,7 @@ namespace MainApp.Forms
         {
             ((SpecialDevice)HartDevice).SelectedCalibrationADC = (CalibrationType)cbCalibrationADCType.SelectedIndex;
             if (nudCalibrationAdcCount != null) ((IntegerUpDown)nudCalibrationAdcCount).Maximum =
-                ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.CalibrationADCNothing ? 10 : 5;
+                ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.NOTHING ? 10 : 5;
             if (tbCalibrationADCTemperature != null)
             {
                 tbCalibrationADCTemperature.DataContext = ((SpecialDevice)HartDevice).calibrationADC[cbCalibrationADCType.SelectedIndex];
@@ -395,16 +401,17 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// The high alarm current is written before the alarm selection code. A bad number stops
-        /// both writes, but a failure in the second write leaves the first one applied.
+        /// The high alarm current is written before the alarm selection code. Both fields are read
+        /// first, so a bad number or an empty selection stops both writes.
         /// </summary>
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 float value = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                AlarmLevel alarmLevel = Hart.UniversalCommands.Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
                 ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(value);
-                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Hart.UniversalCommands.Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
@@ -424,10 +431,10 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// All six coefficients are parsed before either write, and sensor 1 is written before
-        /// sensor 2. The first sensor's three values go through TextParser, the second sensor's
-        /// through the invariant culture, whose decimal separator is a point, so "0.5" reads as one
-        /// half whatever the system locale.
+        /// All six coefficients and both calculation types are read before either write, and
+        /// sensor 1 is written before sensor 2. The first sensor's three values go through
+        /// TextParser, the second sensor's through the invariant culture, whose decimal separator
+        /// is a point, so "0.5" reads as one half whatever the system locale.
         /// </summary>
         private void BWriteKVDSettings_Click(object sender, RoutedEventArgs e)
         {
@@ -439,8 +446,10 @@ namespace MainApp.Forms
                 double r4 = Convert.ToDouble(tbKVDA1.Text, System.Globalization.CultureInfo.InvariantCulture);
                 double r5 = Convert.ToDouble(tbKVDB1.Text, System.Globalization.CultureInfo.InvariantCulture);
                 double r6 = Convert.ToDouble(tbKVDR1.Text, System.Globalization.CultureInfo.InvariantCulture);
-                ((SpecialDevice)HartDevice).C217_WriteKVD(1, Hart.UniversalCommands.Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString()), r1, r2, r3);
-                ((SpecialDevice)HartDevice).C217_WriteKVD(2, Hart.UniversalCommands.Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString()), r4, r5, r6);
+                SensorCalcType calcType0 = Hart.UniversalCommands.Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString());
+                SensorCalcType calcType1 = Hart.UniversalCommands.Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString());
+                ((SpecialDevice)HartDevice).C217_WriteKVD(1, calcType0, r1, r2, r3);
+                ((SpecialDevice)HartDevice).C217_WriteKVD(2, calcType1, r4, r5, r6);
             }
             catch (Exception ex)
             {

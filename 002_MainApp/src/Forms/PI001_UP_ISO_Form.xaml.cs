@@ -16,7 +16,6 @@ using Hart.UniversalCommands;
 using static Hart.UniversalCommands.Enums;
 using Hart.CommonCommands;
 using Hart;
-using MainApp.Forms.FrmBindingClasses;
 using MainApp.Converters;
 using System.Windows.Data;
 
@@ -168,12 +167,16 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// SelectedDate is nullable and its Value is read without a check, so a date must be chosen
-        /// before writing. The tag, descriptor and date go out in one command, then the message,
-        /// then the long tag.
+        /// With no date chosen the user is asked for one and nothing is sent. The tag, descriptor
+        /// and date go out in one command, then the message, then the long tag.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
             ((UniversalDevice)HartDevice).C022_WriteLongTag(tbLongTag.Text);
@@ -203,18 +206,17 @@ namespace MainApp.Forms
         {
             try
             {
-                // All three numbers are parsed before any command is sent, so a bad number in any
-                // box means nothing reaches the device.
+                // All three numbers and the transfer function are read before any command is sent,
+                // so a bad number in any box means nothing reaches the device.
                 float LowerValue = TextParser.GetFloat(tbPVLowerValue.Text);
                 float UpperValue = TextParser.GetFloat(tbPVUpperValue.Text);
                 float DempferValue = TextParser.GetFloat(tbPVDempferValue.Text);
+                // The combo box shows descriptions, and GetValueFromDescription turns the chosen
+                // text back into the enum.
+                TransferFunction trans = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(LowerValue, UpperValue);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(DempferValue);
-                // The combo box shows descriptions, and GetValueFromDescription turns the chosen
-                // text back into the enum. This lookup runs after the range and damping writes, so
-                // a failure here leaves those two already written.
-                TransferFunction trans = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
                 ((CommonDevice)HartDevice).C047_WritePVTransferFunction(trans);
             }
             catch (Exception ex)
@@ -400,20 +402,19 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Sends the high alarm current, then the alarm level, then the malfunction flag. Each
-        /// command goes out as soon as its own input is ready, so an error partway through leaves
-        /// the earlier writes applied.
+        /// Sends the high alarm current, then the alarm level, then the malfunction flag. All three
+        /// inputs are read first, so a bad one sends nothing.
         /// </summary>
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 float AlarmHighCurrent = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
-                ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(AlarmHighCurrent);
                 AlarmLevel alarmLevel = Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
-                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
                 // The check box is not three-state, so IsChecked is always true or false here.
                 bool IsMalfunctionBit = cbIsSensorMalfunctionBit.IsChecked.Value;
+                ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(AlarmHighCurrent);
+                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
                 ((SpecialDevice)HartDevice).C223_WriteSensorMalfunctionBit(IsMalfunctionBit);
             }
             catch (Exception ex)
@@ -514,9 +515,12 @@ namespace MainApp.Forms
             }
         }
 
+        /// <summary>
+        /// Sensor 1 is number 0 here, as in the adjust buttons of its group.
+        /// </summary>
         private void bResetAdjust_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C205_ResetSensorAdjust(1);
+            ((SpecialDevice)HartDevice).C205_ResetSensorAdjust(0);
         }
 
         /// <summary>
@@ -715,11 +719,11 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Turns primary-variable simulation off by sending the NotUsed command with a value of 0.
+        /// Turns primary-variable simulation off by sending the Normal command with a value of 0.
         /// </summary>
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.NotUsed, 0);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.Normal, 0);
         }
 
         private void bReadRevise_Click(object sender, RoutedEventArgs e)
@@ -829,13 +833,21 @@ namespace MainApp.Forms
 
         /// <summary>
         /// tbFilterUA is declared in XAML with a Byte value type, so Value is unboxed straight to a
-        /// byte and sent.
+        /// byte and sent; an empty box gives the error message.
         /// </summary>
         private void bWriteFilterUA_Click(object sender, RoutedEventArgs e)
         {
-            Byte value;
-            value = (Byte)tbFilterUA.Value;
-            ((SpecialDevice)HartDevice).C226_WriteLoopFilter(value);
+            try
+            {
+                Byte value;
+                value = (Byte)tbFilterUA.Value;
+                ((SpecialDevice)HartDevice).C226_WriteLoopFilter(value);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных фильтра токового выхода");
+            }
         }
 
         /// <summary>
@@ -1041,7 +1053,7 @@ namespace MainApp.Forms
 
         private void bDisableSvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C237_SetSVSimulationValue(Enums.DeviceVariableCommand.NotUsed, 0);
+            ((SpecialDevice)HartDevice).C237_SetSVSimulationValue(Enums.DeviceVariableCommand.Normal, 0);
         }
 
         /// <summary>
@@ -1130,7 +1142,7 @@ namespace MainApp.Forms
             try
             {
                 
-                if (cbMathSiMapping.SelectedIndex == -1)
+                if (cbMathMode.SelectedIndex == -1)
                 {
                     MessageBox.Show("Выберете тип мат. ф-ции");
                     return;
@@ -1140,8 +1152,10 @@ namespace MainApp.Forms
                     MessageBox.Show("Выберете единицу СИ для мат. ф-ции");
                     return;
                 }
+                SensorMathType mode = Enums.GetValueFromDescription<SensorMathType>(cbMathMode.SelectedValue.ToString());
                 // Device variable 2 receives the unit chosen for the math function.
                 UnitsCodes transfer = Enums.GetValueFromDescription<UnitsCodes>(cbMathSiMapping.SelectedValue.ToString());
+                ((SpecialDevice)HartDevice).C245_WriteMathFunction(mode);
                 ((CommonDevice)HartDevice).C053_WriteDeviceVariableUnits(2, transfer);
             }
             catch (Exception ex)

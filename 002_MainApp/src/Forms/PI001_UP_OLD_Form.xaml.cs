@@ -155,12 +155,16 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// A date must be selected: SelectedDate.Value throws InvalidOperationException when the
-        /// picker is empty, and this handler has no try block. Tag, descriptor and date go out
-        /// first (command 18), then the message (command 17).
+        /// With no date selected the user is asked for one and nothing is sent. Tag, descriptor
+        /// and date go out first (command 18), then the message (command 17).
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -183,10 +187,9 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// All three numbers are parsed before any command is sent, so a bad number aborts the
-        /// write with nothing changed on the device. Later failures are different: if no transfer
-        /// function is selected, SelectedValue is null and the exception is raised after range and
-        /// damping were already written.
+        /// All three numbers and the transfer function are read before any command is sent, so a
+        /// bad number or no selected transfer function aborts the write with nothing changed on
+        /// the device.
         /// </summary>
         private void BWriteMeasureSettings_Click(object sender, RoutedEventArgs e)
         {
@@ -197,10 +200,11 @@ namespace MainApp.Forms
                 float tempLow = Converters.TextParser.GetFloat(tbPVLowerValue.Text);
                 float tempUp = Converters.TextParser.GetFloat(tbPVUpperValue.Text);
                 float damper = Converters.TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Hart.UniversalCommands.Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(tempLow, tempUp);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(damper);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Hart.UniversalCommands.Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -374,7 +378,7 @@ namespace MainApp.Forms
             if (nudCalibrationAdcCount != null)
             {
                 // Sensor correction allows up to 10 calibration points; every other type allows 5.
-                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.SensorCorrection ? 10 : 5;
+                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.C_CORRECTION ? 10 : 5;
             }
 
             if (tbCalibrationADCTemperature != null)
@@ -485,12 +489,13 @@ namespace MainApp.Forms
         {
             try
             {
-                // Parsing runs first, so bad text stops the handler before any of the three
-                // writes.
+                // Parsing runs first, so bad text or no selected level stops the handler before
+                // any of the three writes.
                 float currentValue = Converters.TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                AlarmLevel alarmLevel = GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
 
                 ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(currentValue);
-                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
 
                 // IsChecked is a nullable bool; the cast throws when the box is in its
                 // indeterminate state, after the high current and alarm code are already written.
@@ -677,7 +682,7 @@ namespace MainApp.Forms
             // The dialog gets the device as DataContext plus the two callbacks, so every command
             // it sends goes through ReadRawPV and AdjustPV with the sensor number it was built
             // with.
-            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(isZeroAdjust:true, 1)
+            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(IsZeroTarget: true, 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -689,12 +694,12 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Same dialog as the zero adjustment, built with isZeroAdjust false, so AdjustPV routes
+        /// Same dialog as the zero adjustment, built with IsZeroTarget false, so AdjustPV routes
         /// its result to command 203.
         /// </summary>
         private void bAdjustSpanInternal_Click(object sender, RoutedEventArgs e)
         {
-            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(isZeroAdjust: false, 1)
+            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(IsZeroTarget: false, 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -719,7 +724,7 @@ namespace MainApp.Forms
         /// </summary>
         private void bAdjustZero_Click(object sender, RoutedEventArgs e)
         {
-            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(isZeroAdjust: true, 1)
+            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(IsZeroTarget: true, 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -731,7 +736,7 @@ namespace MainApp.Forms
 
         private void bAdjustSpan_Click(object sender, RoutedEventArgs e)
         {
-            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(isZeroAdjust: false, 1)
+            UserCalibrationMeasure calibrationMeasure = new UserCalibrationMeasure(IsZeroTarget: false, 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -834,14 +839,14 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// The typed value is sent with the Volume device-variable code through command 229.
+        /// The typed value is sent with the FixedValue device-variable code through command 229.
         /// </summary>
         private void bSetPvSimulation_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 float value = Converters.TextParser.GetFloat(tbPVFixedValue.Text);
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Volume, value);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, value);
             }
             catch (Exception ex)
             {
@@ -851,11 +856,11 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Both arguments set to 0 are sent with command 229 to switch the simulation off.
+        /// The Normal code with 0 is sent with command 229 to switch the simulation off.
         /// </summary>
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(0, 0);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0);
         }
 
         private void bReadRevise_Click(object sender, RoutedEventArgs e)
@@ -918,6 +923,8 @@ namespace MainApp.Forms
                     MessageBox.Show("Выберите точку для которой считать значение", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
+
+                ((SpecialDevice)HartDevice).C250_ReadUserCorrectionRawValue((UserCorrectionType)cbReviseSensorType.SelectedIndex, dgRevisePoints.SelectedIndex);
             }
         }
     }

@@ -104,6 +104,11 @@ namespace MainApp.Forms
 
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -125,15 +130,16 @@ namespace MainApp.Forms
         {
             try
             {
-                // All three fields are parsed before the first write, so a bad field stops the
-                // handler with nothing sent.
+                // All three fields and the transfer function are read before the first write, so
+                // a bad field stops the handler with nothing sent.
                 float pvLower = TextParser.GetFloat(tbPVLowerValue.Text);
                 float pvUpper = TextParser.GetFloat(tbPVUpperValue.Text);
                 float dempfer = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(pvLower, pvUpper);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(dempfer);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -246,7 +252,7 @@ namespace MainApp.Forms
             (HartDevice as SpecialDevice).SelectedCalibrationADC = (Enums.CalibrationType)(byte)cbCalibrationADCType.SelectedIndex;
 
             // Pressure calibration allows up to 10 points and every other type allows 5.
-            if (nudCalibrationAdcCount != null) nudCalibrationAdcCount.Maximum = (HartDevice as SpecialDevice).SelectedCalibrationADC == Enums.CalibrationType.Pressure ? 10 : 5;
+            if (nudCalibrationAdcCount != null) nudCalibrationAdcCount.Maximum = (HartDevice as SpecialDevice).SelectedCalibrationADC == Enums.CalibrationType.C_PRESSURE ? 10 : 5;
             // These controls are declared after the combo box in XAML. They can still be null if
             // the selection changes while InitializeComponent runs, which is why each one is
             // checked.
@@ -290,7 +296,7 @@ namespace MainApp.Forms
 
         private void BReadSensorSettings_Click(object sender, RoutedEventArgs e)
         {
-            ((PI001_PS_HART5)HartDevice).C219_ReadInputType();
+            ((PI001_UP_OLD_HART5)HartDevice).C219_ReadInputType();
         }
 
         private void BWriteSensorSettings_Click(object sender, RoutedEventArgs e)
@@ -317,6 +323,11 @@ namespace MainApp.Forms
 
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
+            if (cbLoopAlarmLevel.SelectedIndex == -1)
+            {
+                MessageBox.Show("Выберете уровень аварийного сигнала");
+                return;
+            }
             ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
             if (((UniversalDevice)HartDevice).SwVersion >= 5)
             {
@@ -461,7 +472,7 @@ namespace MainApp.Forms
         {
             // true selects zero adjustment and false selects span adjustment. The dialog calls
             // back into ReadRawPV and AdjustPV on this form.
-            UserCalibrationMeasure adjust = new UserCalibrationMeasure(true, sensorNum: 1);
+            UserCalibrationMeasure adjust = new UserCalibrationMeasure(true, SensorNum: 1);
             adjust.Owner = Application.Current.MainWindow;
             adjust.DataContext = HartDevice;
             adjust.ReadRawPV = ReadRawPV;
@@ -472,7 +483,7 @@ namespace MainApp.Forms
 
         private void bAdjustSpanInternal_Click(object sender, RoutedEventArgs e)
         {
-            UserCalibrationMeasure adjust = new UserCalibrationMeasure(false, sensorNum: 1);
+            UserCalibrationMeasure adjust = new UserCalibrationMeasure(false, SensorNum: 1);
             adjust.Owner = Application.Current.MainWindow;
             adjust.DataContext = HartDevice;
             adjust.ReadRawPV = ReadRawPV;
@@ -491,7 +502,7 @@ namespace MainApp.Forms
         /// </summary>
         private void bAdjustZero_Click(object sender, RoutedEventArgs e)
         {
-            UserCalibrationMeasure adjust = new UserCalibrationMeasure(true, sensorNum: 1);
+            UserCalibrationMeasure adjust = new UserCalibrationMeasure(true, SensorNum: 1);
             adjust.Owner = Application.Current.MainWindow;
             adjust.DataContext = HartDevice;
             adjust.ReadRawPV = ReadRawPV;
@@ -506,7 +517,7 @@ namespace MainApp.Forms
         /// </summary>
         private void bAdjustSpan_Click(object sender, RoutedEventArgs e)
         {
-            UserCalibrationMeasure adjust = new UserCalibrationMeasure(false, sensorNum: 1);
+            UserCalibrationMeasure adjust = new UserCalibrationMeasure(false, SensorNum: 1);
             adjust.Owner = Application.Current.MainWindow;
             adjust.DataContext = HartDevice;
             adjust.ReadRawPV = ReadRawPV;
@@ -587,7 +598,7 @@ namespace MainApp.Forms
             {
                 float value = TextParser.GetFloat(tbPVFixedValue.Text);
 
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.SetPVSimulationValue, value);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, value);
             }
             catch (Exception ex)
             {
@@ -597,12 +608,12 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Simulation is turned off with the same command 229 and the InitSensor code. 0 is passed
+        /// Simulation is turned off with the same command 229 and the Normal code. 0 is passed
         /// only to fill the value argument.
         /// </summary>
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.InitSensor, 0);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0);
         }
     }
 }

@@ -3,14 +3,12 @@ using Hart.UniversalCommands;
 using MainApp.LEDControl;
 using MainApp;
 using MainApp.Converters;
-using MainApp.WindowsForTransiver;
 using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Zoombox;
 
 
 namespace MainApp.Forms
@@ -119,6 +117,11 @@ namespace MainApp.Forms
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                System.Windows.MessageBox.Show("Выберете дату");
+                return;
+            }
             ((Hart.UniversalCommands.UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((Hart.UniversalCommands.UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -147,19 +150,20 @@ namespace MainApp.Forms
         /// </summary>
         private void BWriteMeasureSettings_Click(object sender, RoutedEventArgs e)
         {
-            // Any parse failure on the three fields shows a message and writes nothing. Once the
-            // writes start, they go out in order: range, then damping, then transfer function. If
-            // a later write throws, the earlier ones have already reached the device.
+            // Any parse failure on the three fields or an empty transfer function shows a message
+            // and writes nothing. The writes go out in order: range, then damping, then transfer
+            // function.
             try
             {
                 float InMin, InMax, InDamp;
                 InMin = TextParser.GetFloat(tbPVLowerValue.Text);
                 InMax = TextParser.GetFloat(tbPVUpperValue.Text);
                 InDamp = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((Hart.CommonCommands.CommonDevice)HartDevice).C035_WritePVRangeValue(InMin, InMax);
                 ((Hart.CommonCommands.CommonDevice)HartDevice).C034_WritePVDempferValue(InDamp);
-                ((Hart.CommonCommands.CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((Hart.CommonCommands.CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -414,11 +418,12 @@ namespace MainApp.Forms
             try
             {
                 float AlarmHigh;
-                // The high alarm current is written before the alarm level code. If the level
-                // write fails, the new high current stays on the device.
+                // The high alarm current is written before the alarm level code; both are read
+                // first, so a bad field writes nothing.
                 AlarmHigh = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
                 ((Hart.SpecialCommands.SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(AlarmHigh);
-                ((Hart.CommonCommands.CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((Hart.CommonCommands.CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
@@ -445,8 +450,8 @@ namespace MainApp.Forms
             {
                 double KVDA0, KVDB0, KVDR0, KVDA1, KVDB1, KVDR1;
 
-                // All six coefficients are parsed before either C217 write is sent, so a parse
-                // error leaves both sensors untouched.
+                // All six coefficients and both calculation types are read before either C217
+                // write is sent, so a bad field leaves both sensors untouched.
                 KVDA0 = TextParser.GetDouble(tbKVDA0.Text);
                 KVDB0 = TextParser.GetDouble(tbKVDB0.Text);
                 KVDR0 = TextParser.GetDouble(tbKVDR0.Text);
@@ -455,8 +460,10 @@ namespace MainApp.Forms
                 KVDB1 = Convert.ToDouble(tbKVDB1.Text, CultureInfo.InvariantCulture);
                 KVDR1 = Convert.ToDouble(tbKVDR1.Text, CultureInfo.InvariantCulture);
 
-                ((Hart.SpecialCommands.SpecialDevice)HartDevice).C217_WriteKVD((byte)1, Enums.GetValueFromDescription<Enums.SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString()), KVDA0, KVDB0, KVDR0);
-                ((Hart.SpecialCommands.SpecialDevice)HartDevice).C217_WriteKVD((byte)2, Enums.GetValueFromDescription<Enums.SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString()), KVDA1, KVDB1, KVDR1);
+                var calcType0 = Enums.GetValueFromDescription<Enums.SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString());
+                var calcType1 = Enums.GetValueFromDescription<Enums.SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString());
+                ((Hart.SpecialCommands.SpecialDevice)HartDevice).C217_WriteKVD((byte)1, calcType0, KVDA0, KVDB0, KVDR0);
+                ((Hart.SpecialCommands.SpecialDevice)HartDevice).C217_WriteKVD((byte)2, calcType1, KVDA1, KVDB1, KVDR1);
             }
             catch (Exception ex)
             {
