@@ -124,36 +124,36 @@ namespace MainApp.HartDevices
                     // The order of this list is the order shown to the user; the trailing numbers
                     // give the unit code of each entry.
                     _pvUnitsList = new ObservableCollection<string>(new string[]{
-                        Enums.GetDescription(UnitsCodes.InH2O),          //1
-                        Enums.GetDescription(UnitsCodes.InHg),          //2
-                        Enums.GetDescription(UnitsCodes.FtH2O),            //3
-                        Enums.GetDescription(UnitsCodes.mmH2O),            //4
-                        Enums.GetDescription(UnitsCodes.mmHg),     //5
-                        Enums.GetDescription(UnitsCodes.psi),         //6
-                        Enums.GetDescription(UnitsCodes.bar),        //7
-                        Enums.GetDescription(UnitsCodes.mbar),                                             //8
-                        Enums.GetDescription(UnitsCodes.g_SqCm),                                             //9
-                        Enums.GetDescription(UnitsCodes.kg_SqCm),                                        //10
-                        Enums.GetDescription(UnitsCodes.PA),                    //11
-                        Enums.GetDescription(UnitsCodes.kPA),                                     //12
-                        Enums.GetDescription(UnitsCodes.torr),                                          //13
+                        Enums.GetDescription(UnitsCodes.InH2O),                                           //1
+                        Enums.GetDescription(UnitsCodes.InHg),                                            //2
+                        Enums.GetDescription(UnitsCodes.FtH2O),                                           //3
+                        Enums.GetDescription(UnitsCodes.mmH2O),                                           //4
+                        Enums.GetDescription(UnitsCodes.mmHg),                                            //5
+                        Enums.GetDescription(UnitsCodes.psi),                                             //6
+                        Enums.GetDescription(UnitsCodes.bar),                                             //7
+                        Enums.GetDescription(UnitsCodes.mbar),                                            //8
+                        Enums.GetDescription(UnitsCodes.g_SqCm),                                          //9
+                        Enums.GetDescription(UnitsCodes.kg_SqCm),                                         //10
+                        Enums.GetDescription(UnitsCodes.PA),                                              //11
+                        Enums.GetDescription(UnitsCodes.kPA),                                             //12
+                        Enums.GetDescription(UnitsCodes.torr),                                            //13
                         Enums.GetDescription(UnitsCodes.ATM),                                             //14
-                        Enums.GetDescription(UnitsCodes.in_H2O_60_degrees_F),                        //145
-                        Enums.GetDescription(UnitsCodes.cm_H2O_4_degrees_C),                                             //170
-                        Enums.GetDescription(UnitsCodes.m_H2O_4_degrees_C),                                     //171
-                        Enums.GetDescription(UnitsCodes.cmHg),                                       //172
-                        Enums.GetDescription(UnitsCodes.lb_ft2),                                       //173
-                        Enums.GetDescription(UnitsCodes.hpa),                                        //174
-                        Enums.GetDescription(UnitsCodes.psia),                                        //175
-                        Enums.GetDescription(UnitsCodes.kg_m2),                                       //176
-                        Enums.GetDescription(UnitsCodes.ft_H2O_4_degrees_C),                                       //177
-                        Enums.GetDescription(UnitsCodes.ft_H2O_60_degrees_F),                                           //178
-                        Enums.GetDescription(UnitsCodes.mHg),                                       //179
-                        Enums.GetDescription(UnitsCodes.mpsi),                                         //180
-                        Enums.GetDescription(UnitsCodes.oz_in2),                                            //181
-                        Enums.GetDescription(UnitsCodes.MPa),                                   //237
-                        Enums.GetDescription(UnitsCodes.in_H2O_4_degrees_C),                                              //238
-                        Enums.GetDescription(UnitsCodes.mm_H2O_4_degrees_C),  //239
+                        Enums.GetDescription(UnitsCodes.in_H2O_60_degrees_F),                             //145
+                        Enums.GetDescription(UnitsCodes.cm_H2O_4_degrees_C),                              //170
+                        Enums.GetDescription(UnitsCodes.m_H2O_4_degrees_C),                               //171
+                        Enums.GetDescription(UnitsCodes.cmHg),                                            //172
+                        Enums.GetDescription(UnitsCodes.lb_ft2),                                          //173
+                        Enums.GetDescription(UnitsCodes.hpa),                                             //174
+                        Enums.GetDescription(UnitsCodes.psia),                                            //175
+                        Enums.GetDescription(UnitsCodes.kg_m2),                                           //176
+                        Enums.GetDescription(UnitsCodes.ft_H2O_4_degrees_C),                              //177
+                        Enums.GetDescription(UnitsCodes.ft_H2O_60_degrees_F),                             //178
+                        Enums.GetDescription(UnitsCodes.mHg),                                             //179
+                        Enums.GetDescription(UnitsCodes.mpsi),                                            //180
+                        Enums.GetDescription(UnitsCodes.oz_in2),                                          //181
+                        Enums.GetDescription(UnitsCodes.MPa),                                             //237
+                        Enums.GetDescription(UnitsCodes.in_H2O_4_degrees_C),                              //238
+                        Enums.GetDescription(UnitsCodes.mm_H2O_4_degrees_C),                              //239
                     });
                 }
 
