@@ -17,7 +17,7 @@ namespace Tests
         private readonly HartTwoSensorSlave _slave = new HartTwoSensorSlave { DeviceType = 0xE357 };
         private readonly BlockingCollection<Tuple<int, bool>> _received = new BlockingCollection<Tuple<int, bool>>();
         private SerialDevice _serial = new SerialDevice();
-        private readonly PI001_UP_ISO _device = new PI001_UP_ISO { AnswerTimeOut = 200, NumberRetries = 1 };
+        private readonly PI001_UP_ISO _device = new PI001_UP_ISO();
 
         public PI001_UP_ISOTests()
         {
