@@ -49,9 +49,12 @@ namespace Tests
         public void SensorSettingsAndInfo_WrittenAndReadPerSensor()
         {
             _device.C240_WriteSensorSettings(1, SensorType.XAK, SensorResistanceConnectionScheme.ThreeWire, SensorCalcType.Inverse, 2.5f);
+            _device.C053_WriteDeviceVariableUnits(1, UnitsCodes.Fahrenheit);
             _device.C238_WriteSensorInfo(0, -50, 500, 10, 123456);
-            Expect(240, 238);
+            Expect(240, 53, 238);
             Assert.Equal((byte)SensorType.XAK, _slave.Sensors[1].Type);
+            Assert.Equal((byte)UnitsCodes.Fahrenheit, _slave.Units[1]);
+            Assert.Equal(UnitsCodes.Fahrenheit, _device.V1UnitsCode);
             Assert.Equal(2.5f, _slave.Sensors[1].CableResistance);
             Assert.Equal(0, _slave.Sensors[0].Type);
 
@@ -67,6 +70,34 @@ namespace Tests
             Assert.Equal(-50, _device.Sensors[0].InfoMin);
             Assert.Equal(500, _device.Sensors[0].InfoMax);
             Assert.Equal(123456u, _device.Sensors[0].InfoUID);
+        }
+
+        [Fact]
+        public void CurrentMeasurement_ReadsTheDeviceVariablesByCode()
+        {
+            _slave.Mapping = new byte[] { 1, 0, 2, 3 };
+            _device.C009_ReadDeviceVariablesWStatus(new byte[] { 246, 247, 248, 249, 244, 245 });
+            Expect(9);
+            Assert.Equal(22.5f, _device.PVValue);
+            Assert.Equal(21.5f, _device.SVValue);
+            Assert.Equal(22f, _device.TVValue);
+            Assert.Equal(24f, _device.QVValue);
+            Assert.Equal(UnitsCodes.Celsius, _device.PVUnitsCode);
+            Assert.Equal(62.5f, _device.PercentRange);
+            Assert.Equal(14f, _device.SourceValue);
+        }
+
+        [Fact]
+        public void VariableMapping_WrittenAndRead()
+        {
+            _device.C051_WriteDynamicVariableAssignments(3, 2, 1, 0);
+            Expect(51);
+            Assert.Equal(new byte[] { 3, 2, 1, 0 }, _slave.Mapping);
+
+            _slave.Mapping = new byte[] { 0, 2, 3, 1 };
+            _device.C050_ReadDynamicVariableAssignments();
+            Expect(50);
+            Assert.Equal(new byte[] { 0, 2, 3, 1 }, new[] { _device.PVMap, _device.SVMap, _device.TVMap, _device.QVMap });
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 /*
  * Stand-in for the two-sensor temperature transmitter's own HART commands, on top of the
- * transmitter stand-in: sensor information (238/239) and settings (240/241) per sensor number,
+ * transmitter stand-in: its device variables 0-3 (sensor 1, sensor 2, math function, cold junction)
+ * read by code (9; 246-249 are the variables mapped to PV-QV, 244 percent of range, 245 loop
+ * current), mapped to PV-QV (50/51) and given units (53); sensor information (238/239) and
+ * settings (240/241) per sensor number,
  * cold-junction settings (242/243), the math function of the two sensors (244/245), drift settings
  * and diagnostic per sensor (64768, 64770), operating time (64771) and event-log reset (64773);
  * the numbers above 255 come by command 31. Replies are computed from the state below; a write
@@ -23,12 +26,19 @@ namespace Devices
         }
 
         public Sensor[] Sensors = { new Sensor(), new Sensor() };
+        public float[] Variables = { 21.5f, 22.5f, 22f, 24f };
+        public byte[] Units = { 32, 32, 32, 32 };
+        public byte[] Mapping = { 0, 1, 2, 3 };
         public byte CJMode;
         public float CJFixedValue;
         public uint OperatingTime;
 
         public HartTwoSensorSlave()
         {
+            Commands[9] = d => Concat(new byte[] { 0 }, d.SelectMany(Slot), new byte[4]);
+            Commands[50] = d => Mapping.ToList();
+            Commands[51] = d => { Mapping = d.Take(4).ToArray(); return Commands[50](d); };
+            Commands[53] = d => { Units[d[0]] = d[1]; return d.Take(2).ToList(); };
             Commands[238] = d =>
             {
                 var s = Sensors[d[0]];
@@ -51,6 +61,15 @@ namespace Devices
             Commands[64770] = d => new List<byte> { d[0], Sensors[d[0]].DriftStatus };
             Commands[64771] = d => UInt32(OperatingTime).ToList();
             Commands[64773] = d => { EventRecords.Clear(); return new List<byte>(); };
+        }
+
+        /// <summary>Code, classification (temperature), units, value, status of one device variable.</summary>
+        private List<byte> Slot(byte code)
+        {
+            int variable = code >= 246 ? Mapping[code - 246] : code;
+            if (code == 244 || code == 245)
+                return Concat(new byte[] { code, 0, (byte)(code == 244 ? 57 : 39) }, Float(code == 244 ? Percent : Current), new byte[] { 0xC0 });
+            return Concat(new byte[] { code, 64, Units[variable] }, Float(Variables[variable]), new byte[] { 0xC0 });
         }
 
         private static byte[] UInt32(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
