@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Devices;
+using Hart;
+using Hart.Serial;
+using MainApp.HartDevices;
+using Xunit;
+using static Hart.UniversalCommands.Enums;
+
+namespace Tests
+{
+    /// <summary>
+    /// The device classes of MainApp.HartDevices with their device-specific commands, over a
+    /// SerialDevice on a pseudo-terminal, against the transmitter stand-in.
+    /// </summary>
+    public class HartSpecialTests : IDisposable
+    {
+        private HartSpecialSlave _slave = new HartSpecialSlave();
+        private readonly BlockingCollection<Tuple<int, bool>> _received = new BlockingCollection<Tuple<int, bool>>();
+        private SerialDevice _serial = new SerialDevice();
+        private Device _device;
+
+        private T Connect<T>(T device, HartSpecialSlave slave = null) where T : Device
+        {
+            if (slave != null) { _slave.Dispose(); _slave = slave; }
+            _serial.Port = _slave.PortName;
+            Assert.True(_serial.OpenPort(), _serial.Error);
+            _device = device;
+            _device.AnswerTimeOut = 200;
+            _device.CommandRecieved += (n, s) => _received.Add(Tuple.Create(n, s));
+            _device.SetSerial(ref _serial);
+            _device.C000_ReadUnicIdentifier();
+            Next(0);
+            return device;
+        }
+
+        private void Next(int command, bool state = true)
+        {
+            Assert.True(_received.TryTake(out var r, 3000), "no CommandRecieved");
+            Assert.Equal(Tuple.Create(command, state), r);
+        }
+
+        public void Dispose()
+        {
+            _device?.Dispose();
+            _serial.ClosePort();
+            _slave.Dispose();
+        }
+
+        /// <summary>The rule of HartConnection_Form.CommandRecieved, over the types it collects.</summary>
+        private static Type Match(Device device)
+        {
+            Type[] types;
+            try { types = typeof(PI001_PE).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            foreach (var t in types.Where(IsDeviceClass))
+            {
+                var vendor = (List<ManufactorID>)t.GetField("ClassVendor").GetValue(null);
+                var deviceID = (List<DeviceID>)t.GetField("ClassDeviceID").GetValue(null);
+                for (int i = 0; i < vendor.Count; i++)
+                    if (vendor[i] == device.Manufactor && (ushort)deviceID[i] == device.Device_ID)
+                        return t;
+            }
+            return null;
+        }
+
+        /// <summary>Types whose WPF base or enclosing type cannot load here are forms, not device classes.</summary>
+        private static bool IsDeviceClass(Type t)
+        {
+            try { return t.Namespace == "MainApp.HartDevices" && t.BaseType?.FullName == "Hart.Device"; }
+            catch (System.IO.FileNotFoundException) { return false; }
+        }
+
+        [Fact]
+        public void Command0_IdentityOfEachFamily_PicksItsDeviceClass()
+        {
+            Connect(new Device());
+            var families = new (byte hart, ushort vendor, ushort type, Type cls)[]
+            {
+                (7, 0x60B2, 0xE359, typeof(PI001_PE)), (5, 253, 0x82, typeof(PI001_PE_HART5)),
+                (7, 0x60B2, 0xE358, typeof(PI001_PS)), (5, 253, 0x81, typeof(PI001_PS_HART5)),
+                (7, 0x60B2, 0xE35A, typeof(PI001_UP)), (7, 0x60B2, 0xE35C, typeof(PI001_UP_9P)),
+                (7, 0x60B2, 0xE357, typeof(PI001_UP_ISO)), (7, 0x60B2, 0xE35D, typeof(PI001_UP_OLD)),
+                (5, 253, 0x84, typeof(PI001_UP_OLD_HART5)), (7, 0x60B2, 0xE35B, typeof(ID_F)), (5, 253, 0x83, typeof(ID_F)),
+                (7, 0x60B2, 0xE35E, typeof(ID_F_ISO)), (7, 31076, 0xE40A, typeof(ZENDAVO_TT106H)),
+                (7, 0x60B2, 0xE360, typeof(ZENDAVO_TT106H)), (7, 31076, 0xE635, typeof(ZENDAVO_TT306H)),
+                (7, 0x60B2, 0xE361, typeof(ZENDAVO_TT306H)),
+            };
+            foreach (var f in families)
+            {
+                _slave.HartRevision = f.hart;
+                _slave.ManufacturerId = f.vendor;
+                _slave.DeviceType = f.type;
+                _device.C000_ReadUnicIdentifier();
+                Next(0);
+                Assert.Equal(f.cls, Match(_device));
+                Assert.NotNull(f.cls.GetField("ClassDeviceName").GetValue(null));
+            }
+            _slave.DeviceType = 0xE356;
+            _device.C000_ReadUnicIdentifier();
+            Next(0);
+            Assert.Null(Match(_device));
+        }
+
+        [Fact]
+        public void PI001_PE_AdditionalInfo_SensorSettings_KVD()
+        {
+            var device = Connect(new PI001_PE());
+            device.C210_ReadDeviceAdditionalInfo();
+            Next(210);
+            Assert.Equal(0x1234, device.FWCRC);
+            Assert.Equal(0xBEEF, device.FW_MetrologCRC);
+            Assert.Equal(OutputType.SOURCE_420, device.OutputType);
+            Assert.True(device.IsCanChangeSensor);
+            Assert.Equal(PI001_PE.TYPE.K, device.BodyType);
+            Assert.Equal("ПИ-001/УПЕ", device.DeviceTypeText);
+
+            device.C215_WriteSensorSettings(SensorType.Transmitter_EcnoFP5051, SensorConnectionScheme._2_wire_LinearAndSquareRoot, SensorMathType.Avg);
+            Next(215);
+            Assert.Equal((byte)SensorType.Transmitter_EcnoFP5051, _slave.SensorType);
+            Assert.Equal(SensorMathType.Avg, device.SensorMathType);
+            _slave.SensorType = (byte)SensorType.Transmitter_EcnoFM2011;
+            device.C214_ReadSensorSettings();
+            Next(214);
+            Assert.Equal(SensorType.Transmitter_EcnoFM2011, device.SensorType);
+            Assert.Equal(SensorConnectionScheme._2_wire_LinearAndSquareRoot, device.SensorConnectionScheme);
+
+            device.C217_WriteKVD(2, SensorCalcType.Orifice, 3.9083e-3, -5.775e-7, 100.0);
+            Next(217);
+            Assert.Equal(new[] { 3.9083e-3, -5.775e-7, 100.0 }, _slave.Kvd[1]);
+            Assert.Equal(SensorCalcType.Orifice, device.SensorCalcType1);
+            Assert.Equal(-5.775e-7, device.KVDB1);
+            _slave.CalcType[0] = (byte)SensorCalcType.AbsolutePressure;
+            _slave.Kvd[0] = new[] { 1.5, 2.5, 50.0 };
+            device.C216_ReadKVD(1);
+            Next(216);
+            Assert.Equal(SensorCalcType.AbsolutePressure, device.SensorCalcType0);
+            Assert.Equal(new[] { 1.5, 2.5, 50.0 }, new[] { device.KVDA0, device.KVDB0, device.KVDR0 });
+            Assert.Equal(100.0, device.KVDR1);
+        }
+
+        [Fact]
+        public void PI001_PE_HART5_SensorTrim_LoopAlarm_PVSimulation()
+        {
+            var device = Connect(new PI001_PE_HART5(), new HartSpecialSlave { HartRevision = 5, ManufacturerId = 253, DeviceType = 0x82 });
+            device.C204_GetRawSensor(1);
+            Next(204);
+            Assert.Equal(12.5f, device.RawPV);
+            device.C202_AdjustSensorZero(12.5f, 10f);
+            device.C203_AdjustSensorSpan(20f, 37.5f);
+            Next(202);
+            Next(203);
+            Assert.Equal(-2.5f, device.CoefficientZero1);
+            Assert.Equal(2f, device.CoefficientSpan1);
+            Assert.Equal(2f, _slave.SpanGain);
+            device.C205_ResetSensorAdjust();
+            Next(205);
+            Assert.Equal(0f, device.CoefficientZero1);
+            Assert.Equal(1f, device.CoefficientSpan1);
+            Assert.Equal(1f, _slave.SpanGain);
+
+            device.C207_ReadLoopErrorHighValue();
+            Next(207);
+            Assert.Equal(21.5f, device.LoopErrorHightValue);
+            device.C208_WriteLoopErrorHighValue(22.8f);
+            Next(208);
+            Assert.Equal(22.8f, _slave.LoopErrorHigh);
+            Assert.Equal(22.8f, device.LoopErrorHightValue);
+
+            device.C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, 40f);
+            Next(229);
+            Assert.Equal((byte)DeviceVariableCommand.FixedValue, _slave.SimulationCommand);
+            Assert.Equal(40f, device.PVSimulationValue);
+            device.C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0f);
+            Next(229);
+            Assert.Equal(DeviceVariableCommand.Normal, device.PVSimulationCommand);
+        }
+
+        [Fact]
+        public void PI001_UP_ISO_UserCorrection_And_EventLogPage()
+        {
+            var device = Connect(new PI001_UP_ISO(), new HartSpecialSlave { DeviceType = 0xE357 });
+            var loop = device.UserCorrection[(int)UserCorrectionType.CurrentLoop];
+            loop.SetDefault(4, 4f, 4f);
+            loop.IsEnabled = true;
+            device.C249_WriteUserCorrectionTable(UserCorrectionType.CurrentLoop);
+            device.C252_WriteUserCorrectionState(UserCorrectionType.CurrentLoop, loop.IsEnabled);
+            Next(249);
+            Next(252);
+            Assert.Equal(new[] { 4f, 8f, 12f, 16f }, _slave.Correction[2].Select(p => p[1]));
+            Assert.True(_slave.CorrectionEnabled[2]);
+
+            _slave.Correction[1] = new List<float[]> { new[] { 0.5f, 0f }, new[] { 99f, 100f } };
+            device.C248_ReadUserCorrectionTable(UserCorrectionType.Sensor2);
+            device.C251_ReadUserCorrectionState(UserCorrectionType.Sensor2);
+            Next(248);
+            Next(251);
+            var sensor2 = device.UserCorrection[1];
+            Assert.Equal(2, sensor2.Count);
+            Assert.Equal(new[] { 0.5f, 99f }, sensor2.Points.Select(p => p.X));
+            Assert.Equal(new[] { 0f, 100f }, sensor2.Points.Select(p => p.Y));
+            Assert.False(sensor2.IsEnabled);
+            device.C250_ReadUserCorrectionRawValue(UserCorrectionType.Sensor2, 1);
+            Next(250);
+            Assert.Equal(12.5f, sensor2.CurrentMeasured);
+            Assert.Equal(1, sensor2.ReadIndex);
+
+            device.C64772_ReadEventLogPage(3);
+            Next(64772);
+            Assert.Equal(3, _slave.LastEventLogPage);
+        }
+
+        [Fact]
+        public void ZENDAVO_TT106H_RepliesGoToItsOwnCommands()
+        {
+            var device = Connect(new ZENDAVO_TT106H(), new HartSpecialSlave(zendavo: true) { ManufacturerId = 31076, DeviceType = 0xE40A });
+            device.CS216_ReadSetLowSaturationCurrentValue(3.8f);
+            device.CS220_ReadSetHightCurrentLevelValue();
+            Next(216);
+            Next(220);
+            Assert.Equal(3.8f, _slave.LoopSaturationLow);
+            Assert.Equal(3.8f, device.LoopSaturationLowValue);
+            Assert.Equal(21.5f, device.LoopErrorHightValue);
+        }
+    }
+}
