@@ -143,9 +143,9 @@ namespace Tests
         }
 
         [Fact]
-        public void PI001_PE_HART5_SensorTrim_LoopAlarm_PVSimulation()
+        public void PI001_PS_HART5_SensorTrim_KVD_LoopAlarm_PVSimulation()
         {
-            var device = Connect(new PI001_PE_HART5(), new HartSpecialSlave { HartRevision = 5, ManufacturerId = 253, DeviceType = 0x82 });
+            var device = Connect(new PI001_PS_HART5(), new HartSpecialSlave { HartRevision = 5, ManufacturerId = 253, DeviceType = 0x81 });
             device.C204_GetRawSensor(1);
             Next(204);
             Assert.Equal(12.5f, device.RawPV);
@@ -161,6 +161,15 @@ namespace Tests
             Assert.Equal(0f, device.CoefficientZero1);
             Assert.Equal(1f, device.CoefficientSpan1);
             Assert.Equal(1f, _slave.SpanGain);
+
+            device.C217_WriteKVD(SensorCalcType.Square, 0.25, 0.5, 4.0);
+            Next(217);
+            Assert.Equal(new[] { 0.25, 0.5, 4.0 }, _slave.Kvd[0]);
+            Assert.Equal(SensorCalcType.Square, device.SensorCalcType0);
+            _slave.Kvd[0][2] = 8.0;
+            device.C216_ReadKVD();
+            Next(216);
+            Assert.Equal(8.0, device.KVDR0);
 
             device.C207_ReadLoopErrorHighValue();
             Next(207);
