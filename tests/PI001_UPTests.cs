@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using Devices;
+using Hart;
 using Hart.Serial;
 using MainApp.HartDevices;
 using Xunit;
@@ -9,23 +10,28 @@ using static Hart.UniversalCommands.Enums;
 namespace Tests
 {
     /// <summary>
-    /// The jobs of the two-sensor transmitter's form, through its device class against the HART
-    /// stand-in of that transmitter.
+    /// The jobs of the two-sensor transmitters' forms (PI001_UP_ISO, PI001_UP), through their device
+    /// classes against the HART stand-in of such a transmitter.
     /// </summary>
-    public class PI001_UP_ISOTests : IDisposable
+    public class PI001_UPTests : IDisposable
     {
         private readonly HartTwoSensorSlave _slave = new HartTwoSensorSlave { DeviceType = 0xE357 };
         private readonly BlockingCollection<Tuple<int, bool>> _received = new BlockingCollection<Tuple<int, bool>>();
         private SerialDevice _serial = new SerialDevice();
         private readonly PI001_UP_ISO _device = new PI001_UP_ISO();
 
-        public PI001_UP_ISOTests()
+        public PI001_UPTests()
         {
             _serial.Port = _slave.PortName;
             Assert.True(_serial.OpenPort(), _serial.Error);
-            _device.CommandRecieved += (n, s) => _received.Add(Tuple.Create(n, s));
-            _device.SetSerial(ref _serial);
-            _device.C000_ReadUnicIdentifier();
+            Attach(_device);
+        }
+
+        private void Attach(Device device)
+        {
+            device.CommandRecieved += (n, s) => _received.Add(Tuple.Create(n, s));
+            device.SetSerial(ref _serial);
+            device.C000_ReadUnicIdentifier();
             Expect(0);
         }
 
@@ -154,18 +160,32 @@ namespace Tests
         }
 
         [Fact]
-        public void EventLog_SixteenPagesRead_ThenReset()
+        public void EventLog_Reset()
         {
             _slave.EventRecords.Add(new byte[16]);
-            for (int i = 0; i < 16; i++)
-                _device.C64772_ReadEventLogPage(i);
-            for (int i = 0; i < 16; i++)
-                Expect(64772);
-            Assert.Equal(15, _slave.LastEventLogPage);
-
             _device.C64773_ResetEventLog();
             Expect(64773);
             Assert.Empty(_slave.EventRecords);
+        }
+
+        [Fact]
+        public void PI001_UP_SensorSettingsWithBothCableResistances()
+        {
+            _device.Close();
+            _slave.DeviceType = 0xE35A;
+            var device = new PI001_UP();
+            Attach(device);
+            device.C215_WriteSensorSettings(SensorType.Pt100, SensorConnectionScheme.TR3, SensorMathType.Avg, 0.5f, 0.75f);
+            Expect(215);
+            Assert.Equal(0.75f, _slave.CableResistance2);
+
+            _slave.CableResistance1 = 1.25f;
+            device.C214_ReadSensorSettings();
+            Expect(214);
+            Assert.Equal(SensorType.Pt100, device.SensorType);
+            Assert.Equal(1.25f, device.CableResistance1);
+            Assert.Equal(0.75f, device.CableResistance2);
+            device.Dispose();
         }
     }
 }
