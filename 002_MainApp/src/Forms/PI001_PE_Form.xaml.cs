@@ -93,12 +93,12 @@ namespace MainApp.Forms
 
                 // The array index is the CalibrationType value cast to int, which is the same
                 // index CbCalibrationADCType_SelectionChanged later uses to pick the table.
-                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.NothingConnect].CalibrationAdcData, _lockNothing);
-                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.ThermocoupleConnect].CalibrationAdcData, _lockThermopair);
-                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.ResistanceConnect].CalibrationAdcData, _lockCompenstion);
-                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.Resistance3WiresConnect].CalibrationAdcData, _lockResistance);
-                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.Resistance4WiresConnect].CalibrationAdcData, _lockPressure);
-                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationResistance].CalibrationAdcData, _lockCorrection);
+                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.NOTHING].CalibrationAdcData, _lockNothing);
+                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_THERMOPAIR].CalibrationAdcData, _lockThermopair);
+                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_COMPENSATION].CalibrationAdcData, _lockCompenstion);
+                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_RESISTANCE].CalibrationAdcData, _lockResistance);
+                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_PRESSURE].CalibrationAdcData, _lockPressure);
+                BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_CORRECTION].CalibrationAdcData, _lockCorrection);
                 BindingOperations.EnableCollectionSynchronization(((Hart.SpecialCommands.SpecialDevice)HartDevice).UserCorrection[0].Points, _lockReviseSensor1);
 
                 
@@ -182,11 +182,16 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Sends tag, descriptor and date first, then the message. SelectedDate.Value throws if no
-        /// date is picked, and then neither command is sent.
+        /// Sends tag, descriptor and date first, then the message. With no date picked the user is
+        /// asked for one, and neither command is sent.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -226,14 +231,15 @@ namespace MainApp.Forms
         {
             try
             {
-                // If no transfer function is selected, SelectedValue.ToString throws only after
-                // the range and damping commands have already gone out, and the catch reports it.
+                // If no transfer function is selected, SelectedValue.ToString throws before any
+                // command goes out, and the catch reports it.
                 float lower = TextParser.GetFloat(tbPVLowerValue.Text);
                 float upper = TextParser.GetFloat(tbPVUpperValue.Text);
                 float dempfer = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
                 ((CommonCommands.CommonDevice)HartDevice).C035_WritePVRangeValue(lower, upper);
                 ((CommonCommands.CommonDevice)HartDevice).C034_WritePVDempferValue(dempfer);
-                ((CommonCommands.CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonCommands.CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             } 
             catch (Exception ex)
             {
@@ -393,7 +399,7 @@ namespace MainApp.Forms
             {
                 // Example: selecting "Коррекция сопротивления" maps to CalibrationResistance and
                 // allows 10 points, and every other type allows 5.
-                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.CalibrationResistance ? 10 : 5; // если это коррекция сопротивления то точек до 10
+                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.C_CORRECTION ? 10 : 5; // если это коррекция сопротивления то точек до 10
             }
 
             if (tbCalibrationADCTemperature != null)
@@ -509,16 +515,17 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Order of writes: high-error current, then alarm code, then the malfunction bit. An
-        /// exception in a later step leaves the earlier writes already sent.
+        /// Order of writes: high-error current, then alarm code, then the malfunction bit. Both
+        /// fields are read before the first write, so a bad one sends nothing.
         /// </summary>
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 float val = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
                 ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(val);
-                ((CommonCommands.CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((CommonCommands.CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
                 // The bit is sent only for SwVersion 2 or higher, which is also when
                 // TabControl_SelectionChanged shows the checkbox.
                 if(((UniversalDevice)HartDevice).SwVersion >= 2)
@@ -860,7 +867,7 @@ namespace MainApp.Forms
             try
             {
                 float val = TextParser.GetFloat(tbPVFixedValue.Text);
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Hart.UniversalCommands.Enums.DeviceVariableCommand.PV, val);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Hart.UniversalCommands.Enums.DeviceVariableCommand.FixedValue, val);
             }
             catch (Exception ex)
             {
@@ -870,11 +877,11 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// The Invalid variable code with 0 turns simulation off.
+        /// The Normal code with 0 turns simulation off.
         /// </summary>
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Hart.UniversalCommands.Enums.DeviceVariableCommand.Invalid, 0f);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Hart.UniversalCommands.Enums.DeviceVariableCommand.Normal, 0f);
         }
 
         /// <summary>

@@ -9,15 +9,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using static MainApp.HartDevices.PI001_PE_HART5;
-using MainApp.Exceptions;
-using Hart.UniversalCommands.Payloads;
 using System.Globalization;
 using static Hart.UniversalCommands.Enums;
-using MainApp.Forms.HartDevices;
 using System.Data;
 using MainApp.Forms;
-using Hart.SpecialCommands.Payloads;
-using static Hart.SpecialCommands.Payloads.RD_InternalParameterValueResponse;
 
 namespace MainApp.Forms
 {
@@ -130,6 +125,11 @@ namespace MainApp.Forms
 
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -160,10 +160,11 @@ namespace MainApp.Forms
                 float lowerValue = TextParser.GetFloat(tbPVLowerValue.Text);
                 float upperValue = TextParser.GetFloat(tbPVUpperValue.Text);
                 float dempferValue = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(lowerValue, upperValue);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(dempferValue);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -301,7 +302,7 @@ namespace MainApp.Forms
 
         /// <summary>
         /// SelectedIndex is used both as the CalibrationType value and as the calibrationADC index,
-        /// so the combo item order must match both. The count limit is 10 for LoopPressure and 5
+        /// so the combo item order must match both. The count limit is 10 for C_PRESSURE and 5
         /// for every other type.
         /// </summary>
         private void CbCalibrationADCType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -310,11 +311,11 @@ namespace MainApp.Forms
 
             // условие нужно чтобы при вызове от смены вкладки не выполнялся код и не возникали ошибки
             if (nudCalibrationAdcCount != null)
-                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.LoopPressure ? 10 : 5;
+                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.C_PRESSURE ? 10 : 5;
 
             // условие нужно чтобы при вызове от смены вкладки не выполнялся код и не возникали ошибки
             if (nudCalibrationAdcCount != null)
-                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.LoopPressure ? 10 : 5;
+                nudCalibrationAdcCount.Maximum = ((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.C_PRESSURE ? 10 : 5;
 
             if (tbCalibrationADCTemperature != null)
             {
@@ -394,6 +395,11 @@ namespace MainApp.Forms
         }
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
+            if (cbLoopAlarmLevel.SelectedIndex == -1)
+            {
+                MessageBox.Show("Выберете уровень аварийного сигнала");
+                return;
+            }
             ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
             // The alarm code is always written. The malfunction bit is written only for SwVersion
             // 5 and above, the same condition that makes the checkbox visible.
@@ -664,7 +670,7 @@ namespace MainApp.Forms
             {
                 // A parse failure ends in the catch, so no simulation command is sent.
                 float value = TextParser.GetFloat(tbPVFixedValue.Text);
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.SetPVSimulationValue, value);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, value);
             }
             catch (Exception ex)
             {
@@ -675,7 +681,7 @@ namespace MainApp.Forms
 
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.DisableVariableSimulation, 0);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0);
         }
     }
 }

@@ -22,6 +22,7 @@ using Hart.UniversalCommands;
 using static Hart.UniversalCommands.Enums;
 using MainApp.Converters;
 using Xceed.Wpf.Toolkit;
+using MessageBox = System.Windows.MessageBox;
 
 namespace MainApp.Forms
 {
@@ -176,6 +177,11 @@ namespace MainApp.Forms
         // Обработчик нажатия кнопки tlb записи имени, описания и даты
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             (HartDevice as UniversalDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, (DateTime)dpDate.SelectedDate);
             (HartDevice as UniversalDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -210,11 +216,12 @@ namespace MainApp.Forms
                 float fUpper = TextParser.GetFloat(tbPVUpperValue.Text);
 
                 float dumpVal = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 (HartDevice as CommonDevice).C035_WritePVRangeValue(fLower, fUpper);
                 (HartDevice as CommonDevice).C034_WritePVDempferValue(dumpVal);
 
-                (HartDevice as CommonDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                (HartDevice as CommonDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -366,7 +373,7 @@ namespace MainApp.Forms
             // checks let this handler run even if it fires before controls declared later in the
             // markup exist.
             if (nudCalibrationAdcCount != null)
-                nudCalibrationAdcCount.Maximum = (HartDevice as SpecialDevice).SelectedCalibrationADC == CalibrationType.V_MV_PRESSURE ? 10 : 5;
+                nudCalibrationAdcCount.Maximum = (HartDevice as SpecialDevice).SelectedCalibrationADC == CalibrationType.C_PRESSURE ? 10 : 5;
 
             // Switches each calibration control to the table chosen by index; SelectedIndex is
             // both the CalibrationType value and the calibrationADC index, so the combo, the enum
@@ -480,13 +487,14 @@ namespace MainApp.Forms
         {
             try
             {
-                // The high-alarm current is parsed first, so bad text sends nothing; after that
-                // the loop error value, then the alarm code, then (on software 2 or later) the
-                // malfunction bit are sent in that order.
+                // The high-alarm current and the alarm level are read first, so a bad field sends
+                // nothing; after that the loop error value, then the alarm code, then (on
+                // software 2 or later) the malfunction bit are sent in that order.
                 float fCurrentAlarmHighValue = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
 
                 (HartDevice as SpecialDevice).C208_WriteLoopErrorHighValue(fCurrentAlarmHighValue);
-                (HartDevice as CommonDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                (HartDevice as CommonDevice).C100_WritePVAlarmCode(alarmLevel);
 
                 // Devices with SwVersion below 2 never receive the malfunction bit, which matches
                 // the checkbox being hidden for them in TabControl_SelectionChanged.
@@ -833,7 +841,7 @@ namespace MainApp.Forms
                 // The entered value is sent with the PV_CURRENT selector, while
                 // bDisablePvSimulation_Click sends the PV selector with 0.
                 float val = TextParser.GetFloat(tbPVFixedValue.Text);
-                (HartDevice as SpecialDevice).C229_SetPVSimulationValue(DeviceVariableCommand.PV_CURRENT, val);
+                (HartDevice as SpecialDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, val);
             }
             catch (Exception ex)
             {
@@ -845,7 +853,7 @@ namespace MainApp.Forms
         // Обработчик нажатия кнопки отключения симуляции PV
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            (HartDevice as SpecialDevice).C229_SetPVSimulationValue(DeviceVariableCommand.PV, 0.0f);
+            (HartDevice as SpecialDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0.0f);
         }
 
         // Обработчик нажатия кнопки чтения таблицы линеаризации

@@ -12,9 +12,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Globalization;
 using Xceed.Wpf.Toolkit;
-using Hart.UniversalCommands.Enums;
-using Modbus.Device;
-using Hart.ApplicationCommands.Enums;
+using static Hart.UniversalCommands.Enums;
 
 namespace MainApp.Forms
 {
@@ -105,6 +103,11 @@ namespace MainApp.Forms
 
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                System.Windows.MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -126,15 +129,15 @@ namespace MainApp.Forms
         {
             try
             {
-                // All three values are parsed before any write, so bad text sends nothing. A
-                // missing transfer-function selection throws only after range and damping have
-                // been sent.
+                // All three values and the transfer function are read before any write, so bad
+                // text or a missing selection sends nothing.
                 var pvLowerValue = TextParser.GetFloat(tbPVLowerValue.Text);
                 var pvUpperValue = TextParser.GetFloat(tbPVUpperValue.Text);
                 var pvDempferValue = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString());
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(pvLowerValue, pvUpperValue);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(pvDempferValue);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
@@ -245,7 +248,7 @@ namespace MainApp.Forms
         #region Factory Menu
         /// <summary>
         /// The combo item order must match both the CalibrationType values and the indices of
-        /// calibrationADC. For example, item 4 ("Давление") maps to CalibrationType.Pressure and
+        /// calibrationADC. For example, item 4 ("Давление") maps to CalibrationType.C_PRESSURE and
         /// calibrationADC[4].
         /// </summary>
         private void CbCalibrationADCType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -254,7 +257,7 @@ namespace MainApp.Forms
             // These controls are declared after the combo box, so the null checks cover calls made
             // before they exist.
             if (nudCalibrationAdcCount != null)
-                nudCalibrationAdcCount.Maximum = (((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.Pressure) ? 10 : 5;
+                nudCalibrationAdcCount.Maximum = (((SpecialDevice)HartDevice).SelectedCalibrationADC == CalibrationType.C_PRESSURE) ? 10 : 5;
             if (tbCalibrationADCTemperature != null)
             {
                 tbCalibrationADCTemperature.DataContext = ((SpecialDevice)HartDevice).calibrationADC[cbCalibrationADCType.SelectedIndex];
@@ -321,6 +324,11 @@ namespace MainApp.Forms
 
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
+            if (cbLoopAlarmLevel.SelectedIndex == -1)
+            {
+                System.Windows.MessageBox.Show("Выберете уровень аварийного сигнала");
+                return;
+            }
             ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
             if (((UniversalDevice)HartDevice).SwVersion >= 5)
             {
@@ -586,7 +594,7 @@ namespace MainApp.Forms
             {
                 // The value is parsed first, so invalid text never starts a simulation.
                 float val = TextParser.GetFloat(tbPVFixedValue.Text);
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.WritePvSimulationValue, val);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, val);
             }
             catch (Exception ex)
             {
@@ -597,7 +605,7 @@ namespace MainApp.Forms
 
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.NoDeviceVariables, 0);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0);
         }
     }
 }
