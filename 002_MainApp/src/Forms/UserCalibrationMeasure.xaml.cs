@@ -37,7 +37,7 @@ namespace MainApp.Forms
         
         private void bReadCorrectionRaw_Click(object sender, RoutedEventArgs e)
         {
-            // Nothing here writes a reading into tbCorrection; only the sensor number goes out.
+            // The reading comes back in the device's RawPV, which tbCorrection shows.
             ReadRawPV?.Invoke(_sensorNum);
         }
 
