@@ -1,5 +1,5 @@
 using Hart;
-using HIDDevice;
+using CalibrationPair = HIDDevice.CalibrationPair;
 using Hart.UniversalCommands;
 using System;
 using System.Collections.Generic;
