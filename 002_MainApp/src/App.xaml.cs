@@ -10,6 +10,8 @@ namespace MainApp
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             AppArgs.Parse(e.Args);
+            // Windows-1251 for the CSV exports; .NET has only Unicode code pages until this is registered.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         }
     }
 }

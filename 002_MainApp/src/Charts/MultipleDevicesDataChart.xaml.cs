@@ -250,6 +250,10 @@ namespace MainApp.Charts
             ((LineSeries)DeviceParams[indexDevice].LineSeries[indexLinearAxes]).Points.Add(new DataPoint(DateTimeAxis.ToDouble(time), value));
         }
 
+        // Заголовок и подзаголовок, задаваемые в разметке формы
+        public string Title { get => ChartName; set => SetTitle(value); }
+        public string SubTitle { get => MultipleDevicesDataChartModel.Subtitle; set => MultipleDevicesDataChartModel.Subtitle = value; }
+
         // Обновить график
         public void UpdateChart()
         {
@@ -381,6 +385,8 @@ namespace MainApp.Charts
             _lineSeries.Clear();
             SeriesParams.Clear();
             DeviceParams.Clear();
+            // The next AddSeries starts again at the first axis column.
+            _positionTier = 0;
             // Axes.Clear above removes the Date axis, so AddDateTimeAxis has to restore it before
             // the first redraw.
             MultipleDevicesDataChartModel.ResetAllAxes();

@@ -120,13 +120,23 @@ namespace MainApp.Forms
 
         private void bWriteMainParams_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            float th_min = Converters.TextParser.GetFloat(tbThresholdMin.Text);
-            float th_max = Converters.TextParser.GetFloat(tbThresholdMax.Text);
-            float th_hyst = Converters.TextParser.GetFloat(tbThresholdHyst.Text);
+            float th_min, th_max, th_hyst;
+            try
+            {
+                th_min = Converters.TextParser.GetFloat(tbThresholdMin.Text);
+                th_max = Converters.TextParser.GetFloat(tbThresholdMax.Text);
+                th_hyst = Converters.TextParser.GetFloat(tbThresholdHyst.Text);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
 
             // Only firmware up to 336 needs the transmit interval to be a whole multiple of the
-            // measure interval, e.g. 600 s with 60 s passes, 90 s with 60 s is refused.
-            if(device.ReportServerID.FwVersion <= 336 && device.LoraSendTime % device.TransmitterMeasureTime != 0)
+            // measure interval, e.g. 600 s with 60 s passes, 90 s with 60 s is refused, and so is
+            // a measure interval of 0.
+            if(device.ReportServerID.FwVersion <= 336 && (device.TransmitterMeasureTime == 0 || device.LoraSendTime % device.TransmitterMeasureTime != 0))
             {
                 MessageBox.Show("Время передачи должно быть кратно времени измерения !", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
@@ -250,13 +260,12 @@ namespace MainApp.Forms
 
 
         /// <summary>
-        /// Raised by the device when the channel scan is received; Invoke marshals onto the UI
-        /// thread and, because ShowDialog is modal, blocks the raising thread until the chart
-        /// window closes.
+        /// Raised by the device when the channel scan is received; BeginInvoke queues the chart
+        /// window on the UI thread and lets the raising serial thread go on with the next reply.
         /// </summary>
         private void FreqOfChannelsRcvd()
         {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 LorawanLBTRSSI_Form form = new LorawanLBTRSSI_Form("", device.LoraLbtRSSI);
                 form.Owner = Application.Current.MainWindow;

@@ -52,9 +52,9 @@ namespace MainApp.Forms
             // equal to the threshold counts as green.
             OxyColor color = rssi > rssiThresholdValue ? OxyColors.Red : OxyColors.Green;
             series.Items.Add(new BarItem { Value = rssi, Color = color });
-            // One threshold point per channel, so the line spans exactly the channels added so
-            // far.
-            rssiThreshold.Points.Add(new DataPoint(ch, rssiThresholdValue));
+            // One threshold point per channel, at its bar's index on the category axis, so the
+            // line spans exactly the bars added so far.
+            rssiThreshold.Points.Add(new DataPoint(series.Items.Count - 1, rssiThresholdValue));
             (Model.Axes[1] as CategoryAxis).ActualLabels.Add($"{ch} - {freq}");
             // Passing true makes OxyPlot re-read the series items and labels added above.
             Model.InvalidatePlot(true);

@@ -1,5 +1,6 @@
 using Hart;
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
+using HIDDevice;
 using Modbus;
 using System;
 using System.Collections.Generic;
@@ -333,9 +334,9 @@ namespace MainApp.ModbusDevices
                 // The tests run from oldest to newest and each later match overwrites the earlier
                 // one, so the table kept is the newest whose threshold the firmware reaches. E.g.
                 // 0x0160 (1.96) passes the 1.20, 1.80 and 1.90 tests and ends on _regInfo1_9. The
-                // tests must stay in ascending order. A version above 0x010A and below 0x0114
-                // matches none and leaves _regInfo as it was.
-                if (_swVersion <= _iSw1_1) _regInfo = _regInfo1_1;
+                // tests must stay in ascending order. Every version below 0x0114 takes the 1.10
+                // table.
+                if (_swVersion < _iSw1_2) _regInfo = _regInfo1_1;
                 if (_swVersion >= _iSw1_2) _regInfo = _regInfo1_2;
                 if (_swVersion >= _iSw1_8) _regInfo = _regInfo1_8;
                 if (_swVersion >= _iSw1_9) _regInfo = _regInfo1_9;
@@ -1834,6 +1835,9 @@ namespace MainApp.ModbusDevices
                         Array.Reverse(regs);
                         FWCRC = "0x" + _device.ByteArrayToHexString(regs);
                         break;
+                    case (byte)DeviceRegsId.REG_METROLOG_CRC:
+                        FW_MetrologCRC = (regs[0] | (regs[1] << 16));
+                        break;
                     case (byte)DeviceRegsId.REG_ERROR:
                         DeviceStatus = regs[0];
                         break;
@@ -2074,18 +2078,24 @@ namespace MainApp.ModbusDevices
                     Command_C3((ushort)register, 1, dataC6);
                     break;
                 case 0x41:
-                    // The first byte and the last two bytes are dropped. Fewer than 3 bytes make
-                    // the length negative, and the allocation throws OverflowException.
+                    // The first byte and the last two bytes are dropped; Command_C65 needs 13
+                    // bytes between them, so shorter replies are ignored.
+                    if (msg.Data.Length < 16)
+                        break;
                     byte[] dataC65 = new byte[msg.Data.Count() - 1 - 2];
                     Array.Copy(msg.Data, 1, dataC65, 0, dataC65.Length);
                     Command_C65(dataC65);
                     break;
                 case 0x42:
+                    if (msg.Data.Length < 3)
+                        break;
                     byte[] dataC66 = new byte[msg.Data.Count() - 1 - 2];
                     Array.Copy(msg.Data, 1, dataC66, 0, dataC66.Length);
                     Command_C66(dataC66);
                     break;
                 case 0x43:
+                    if (msg.Data.Length < 3)
+                        break;
                     byte[] dataC67 = new byte[msg.Data.Count() - 1 - 2];
                     Array.Copy(msg.Data, 1, dataC67, 0, dataC67.Length);
                     Command_C67(dataC67); 
@@ -2209,5 +2219,16 @@ namespace MainApp.ModbusDevices
             public int freq;
             public string freqString;
         }
+
+        /// <summary>
+        /// Values of the registers behind the form's option lists. Those shown by list position
+        /// (measure method, threshold variable, send type) count from 0. The band keeps the
+        /// class's default 4 for EU868; no file gives RU864's value, 2 is assumed.
+        /// </summary>
+        public enum MeasureMethod_e { Current4_20mA, UnifiedDiffHall, MilliVolt }
+        public enum ThresholdVariable_e { PV, Current, Percent }
+        public enum TransmitterSendType_e { Timer, Event }
+        public enum LoraBand_e { LoraRU864 = 2, LoraEU868 = 4 }
+        public enum LoraJoinType_e { LORA_JOIN_ABP, LORA_JOIN_OTAA, LORA_JOIN_OTAA_JS, LORA_JOIN_P2P }
     }
 }
