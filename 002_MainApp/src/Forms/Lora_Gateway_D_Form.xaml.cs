@@ -11,7 +11,6 @@
 using MainApp.Charts;
 using MainApp.Converters;
 using MainApp.ModbusDevices;
-using MainApp.PI002;
 using OxyPlot;
 using System;
 using System.Collections.Generic;
@@ -243,7 +242,13 @@ namespace MainApp.Forms
 
         private void bWriteChanelsParams_Click(object sender, RoutedEventArgs e)
         {
-            // Passes the index of the selected channel tab, which is -1 when no tab is selected.
+            // Passes the index of the selected channel tab; with no tab selected (-1) nothing is
+            // written.
+            if (tabMeasureChanelsTest.SelectedIndex == -1)
+            {
+                MessageBox.Show("Необходимо выбрать канал", "Внимание", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             device.WriteChanelsParams(tabMeasureChanelsTest.SelectedIndex);
         }
 
@@ -535,6 +540,8 @@ namespace MainApp.Forms
         /// </summary>
         private void SaveArchiveToCSV(string filePath, DataTable table)
         {
+            // Code pages such as Windows-1251 come from this provider on .NET.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             StreamWriter streamWriter = new StreamWriter(filePath, false, Encoding.GetEncoding("Windows-1251"));
 
             int columnCount = table.Columns.Count;

@@ -1,6 +1,6 @@
-using Hart.UniversalCommands.Enums;
+using static Hart.UniversalCommands.Enums;
+using HIDDevice;
 using MainApp.ModbusDevices;
-using MainApp.Properties;
 using Modbus;
 using OxyPlot;
 using OxyPlot.Axes;
@@ -1112,8 +1112,8 @@ namespace MainApp.ModbusDevices
         private int _modbusStop;
 
         protected int _transmitterUID = 1;
-        protected UnitsCodes _transmitterPvSi = UnitsCodes.PERCENT;
-        protected DeviceID _transmitterType = DeviceID.Lora_Gateway_D;
+        protected UnitsCodes _transmitterPvSi = UnitsCodes.Percent;
+        protected DeviceID _transmitterType = DeviceID.UNKNOWN;
 
         protected int _relay0Type;
         protected bool _relay0Enabled;
@@ -1451,7 +1451,7 @@ namespace MainApp.ModbusDevices
         /// <summary>
         /// Writes trigger, initial, min, max and hysteresis as 8 words from REG_RELAYn_TRIGGER,
         /// leaving type and state as they are. A relay is written only when its last read type was
-        /// non-zero.
+        /// non-zero. Both relays are read back afterwards.
         /// </summary>
         public void WriteRelayParams()
         {
@@ -1478,10 +1478,10 @@ namespace MainApp.ModbusDevices
                 data.AddRange(_device.GetBytes(Relay1Hyst));
 
                 WriteRegs(DeviceRegsId.REG_RELAY1_TRIGGER, data.ToArray());
-                // This one read refreshes both relays, since its 20 registers cover both blocks.
-                ReadRelayParams();
             }
 
+            // This one read refreshes both relays, since its 20 registers cover both blocks.
+            ReadRelayParams();
         }
 
         /// <summary>
@@ -1796,8 +1796,8 @@ namespace MainApp.ModbusDevices
         }
         /// <summary>
         /// Takes two writes, since the output and relay blocks lie between the Modbus and LoRa
-        /// settings. The LoRa write starts at REG_LORA_DR, so this method only reads the band
-        /// register and never writes it. Everything is read back afterwards.
+        /// settings. The LoRa write covers band through confirm, the same five entries
+        /// ReadMainParams reads. Everything is read back afterwards.
         /// </summary>
         public void WriteMainParams()
         {
@@ -1810,11 +1810,12 @@ namespace MainApp.ModbusDevices
             WriteRegs(DeviceRegsId.REG_MODBUS_ID, data.ToArray());
 
             data = new List<ushort>();
+            data.Add((ushort)LoraBand);
             data.Add((ushort)LoraDR);
             data.Add((ushort)LoraTxPower);
             data.Add((ushort)LoraP2PFreq);
             data.Add((ushort)(LoraConfirm ? 1 : 0));
-            WriteRegs(DeviceRegsId.REG_LORA_DR, data.ToArray());
+            WriteRegs(DeviceRegsId.REG_LORA_BAND, data.ToArray());
             ReadMainParams();
         }
 
@@ -2031,9 +2032,9 @@ namespace MainApp.ModbusDevices
                 regData[i] = (ushort)((data[j] << 8) | (data[j + 1]));
 
             }
-            // The walk steps from register to register by size, so a reply has to begin at a
-            // listed start address and end on a register boundary. Every read issued by this class
-            // meets that, so a two-register value always arrives whole in val.
+            // The walk steps from register to register by size, and a reply has to end on a
+            // register boundary. A register that starts no entry is skipped, so a two-register
+            // value is decoded only when it arrives whole in val.
             for (int i = 0, start = startAddress; i < regData.Length;)
             {
                 // Registers are looked up by bus address, not by id. That lets the same switch
@@ -3064,6 +3065,13 @@ namespace MainApp.ModbusDevices
                     start += reg.Size;
                     i += reg.Size;
 
+                }
+                else
+                {
+                    // A register that starts no entry (a reply begun inside a two-register value)
+                    // is stepped over on its own.
+                    start++;
+                    i++;
                 }
             }
         }
