@@ -540,8 +540,6 @@ namespace MainApp.Forms
         /// </summary>
         private void SaveArchiveToCSV(string filePath, DataTable table)
         {
-            // Code pages such as Windows-1251 come from this provider on .NET.
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             StreamWriter streamWriter = new StreamWriter(filePath, false, Encoding.GetEncoding("Windows-1251"));
 
             int columnCount = table.Columns.Count;
