@@ -1,6 +1,5 @@
 using System;
 using Hart;
-using MainApp.PresentationForms;
 using System.Windows.Controls;
 using System.Windows;
 using MainApp.Converters;

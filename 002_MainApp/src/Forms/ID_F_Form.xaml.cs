@@ -6,7 +6,6 @@ using Hart.SpecialCommands;
 using Hart.UniversalCommands;
 using static Hart.UniversalCommands.Enums;
 using MainApp.Converters;
-using MainApp.Forms.UserForms;
 
 namespace MainApp.Forms
 {
@@ -49,11 +48,11 @@ namespace MainApp.Forms
                 // The calibrationADC array is indexed by the CalibrationType values, which must
                 // stay in step with the cbCalibrationADCType item order used in
                 // CbCalibrationADCType_SelectionChanged.
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationNothing].CalibrationAdcData, _lockNothing);
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.NOTHING].CalibrationAdcData, _lockNothing);
 
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationPressure].CalibrationAdcData, _lockPressure);
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_PRESSURE].CalibrationAdcData, _lockPressure);
 
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationCorrection].CalibrationAdcData, _lockCorrection);
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_CORRECTION].CalibrationAdcData, _lockCorrection);
 
                 System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).CalibrationTemperature, _lockTemperatureCompensation);
 
@@ -205,7 +204,7 @@ namespace MainApp.Forms
             if (MessageBoxResult.Yes == MessageBox.Show("Вы уверены что хотите осуществить данное действие?", "Внимание",
                                                        MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No))
             {
-                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C052_SetDeviceVariableZero(DeviceVariable.RESERV_PV_AMP);
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C052_SetDeviceVariableZero(DeviceVariable.PV);
             }
         }
 
@@ -486,7 +485,7 @@ namespace MainApp.Forms
         private void bAdjustZeroInternal_Click(object sender, RoutedEventArgs e)
         {
             // The dialog is modal and owned by the main window, and it always targets sensor 1.
-            var _userCalibration = new UserCalibrationMeasure(isZero: true, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: true, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -498,7 +497,7 @@ namespace MainApp.Forms
 
         private void bAdjustSpanInternal_Click(object sender, RoutedEventArgs e)
         {
-            var _userCalibration = new UserCalibrationMeasure(isZero: false, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: false, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -515,7 +514,7 @@ namespace MainApp.Forms
 
         private void bAdjustZero_Click(object sender, RoutedEventArgs e)
         {
-            var _userCalibration = new UserCalibrationMeasure(isZero: true, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: true, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -527,7 +526,7 @@ namespace MainApp.Forms
 
         private void bAdjustSpan_Click(object sender, RoutedEventArgs e)
         {
-            var _userCalibration = new UserCalibrationMeasure(isZero: false, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: false, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -730,7 +729,7 @@ namespace MainApp.Forms
                 // Simulation is enabled with the parsed value. Bad text throws before anything is
                 // sent.
                 float fixedValue = TextParser.GetFloat(this.tbPVFixedValue.Text);
-                ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Enable, fixedValue);
+                ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, fixedValue);
             }
             catch (Exception ex)
             {
@@ -742,27 +741,27 @@ namespace MainApp.Forms
 
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Disable, 0);
+            ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0);
         }
 
         private void cbReadTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.Zero);
+            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.TRIMPOT_ZERO);
         }
 
         private void cbWriteTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.Zero, this.cbTrimZeroActiveUser.IsChecked.GetValueOrDefault());
+            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.TRIMPOT_ZERO, this.cbTrimZeroActiveUser.IsChecked.GetValueOrDefault());
         }
 
         private void cbReadTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.Span);
+            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.TRIMPOT_SPAN);
         }
 
         private void cbWriteTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.Span, this.cbTrimSpanActiveUser.IsChecked.GetValueOrDefault());
+            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.TRIMPOT_SPAN, this.cbTrimSpanActiveUser.IsChecked.GetValueOrDefault());
         }
 
         private void bSetPVRangeForce_Click(object sender, RoutedEventArgs e)

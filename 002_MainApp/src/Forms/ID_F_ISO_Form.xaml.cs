@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using Hart;
 using Hart.UniversalCommands;
 using Hart.SpecialCommands;
-using MainApp.Utils;
 using Hart.CommonCommands;
 using MainApp.Converters;
 using Xceed.Wpf.Toolkit;
@@ -291,14 +290,14 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Same guard, here around zeroing device variable Enums.DeviceVariable.Pizum_246.
+        /// Same guard, here around zeroing device variable Enums.DeviceVariable.PV.
         /// </summary>
         private void bSetZero_Click(object sender, RoutedEventArgs e)
         {
             if (MessageBox.Show("Вы уверены что хотите осуществить данное действие?", "Внимание", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
             {
                 // конфигурация устройства
-                ((CommonDevice)HartDevice).C052_SetDeviceVariableZero(Enums.DeviceVariable.Pizum_246);
+                ((CommonDevice)HartDevice).C052_SetDeviceVariableZero(Enums.DeviceVariable.PV);
             }
         }
 
@@ -934,7 +933,7 @@ namespace MainApp.Forms
                 float simulationValue = TextParser.GetFloat(tbPVFixedValue.Text);
 
                 // запись значения симуляционного сигнала в устройство и включение режима симуляции
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.PV, simulationValue);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.FixedValue, simulationValue);
             }
             catch (Exception ex)
             {
@@ -949,14 +948,14 @@ namespace MainApp.Forms
         /// </summary>
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.None, 0f);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.Normal, 0f);
         }
         // 06-04-2014
 
         // 09/06/14 -- Работа с подстроечными резисторами
         private void cbReadTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TrimZero);
+            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TRIMPOT_ZERO);
         }
 
         /// <summary>
@@ -965,12 +964,12 @@ namespace MainApp.Forms
         /// </summary>
         private void cbWriteTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TrimZero, cbTrimZeroActiveUser.IsChecked.GetValueOrDefault() == true);
+            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TRIMPOT_ZERO, cbTrimZeroActiveUser.IsChecked.GetValueOrDefault() == true);
         }
 
         private void cbReadTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TrimSpan);
+            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TRIMPOT_SPAN);
         }
 
         /// <summary>
@@ -978,7 +977,7 @@ namespace MainApp.Forms
         /// </summary>
         private void cbWriteTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TrimSpan, cbTrimSpanActiveUser.IsChecked.GetValueOrDefault() == true);
+            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TRIMPOT_SPAN, cbTrimSpanActiveUser.IsChecked.GetValueOrDefault() == true);
         }
 
 

@@ -8,9 +8,6 @@ using MainApp.HartDevices;
 using Hart.UniversalCommands;
 using Hart.CommonCommands;
 using MainApp.Converters;
-using MainApp.ViewModels;
-using MainApp.ViewModels.devices;
-using MainApp.Drawers;
 using System.Windows.Media.Effects;
 
 

@@ -7,9 +7,7 @@ using System.IO.Ports;
 using Hart.UniversalCommands;
 using static Hart.UniversalCommands.Enums;
 using Hart.CommonCommands;
-using Modbus.Device;
 using System.Net.Sockets;
-using GemBox.Document;
 using MainApp.HartDevices;
 using Hart;
 
