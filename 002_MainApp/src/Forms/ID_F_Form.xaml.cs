@@ -124,6 +124,11 @@ namespace MainApp.Forms
         }
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (this.dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C018_WriteTDD(this.tbTag.Text, this.tbDescription.Text, this.dpDate.SelectedDate.Value);
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C017_WriteMessage(this.tbMessage.Text);
         }
@@ -164,10 +169,11 @@ namespace MainApp.Forms
                 {
                     throw new Exception("Выберите процент гистерезиса сигнала для корнеизвлекающей ф-ции");
                 }
+                var transferFunction = Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(this.cbTransferFunction.SelectedValue.ToString());
 
                 ((Hart.CommonCommands.CommonDevice)this.HartDevice).C035_WritePVRangeValue(pvLowerValue, pvUpperValue);
                 ((Hart.CommonCommands.CommonDevice)this.HartDevice).C034_WritePVDempferValue(pvDamferValue);
-                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(this.cbTransferFunction.SelectedValue.ToString()));
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C047_WritePVTransferFunction(transferFunction);
                 ((SpecialDevice)this.HartDevice).C221_WriteSqrtParams((byte)this.cbSqrtLinear.SelectedIndex, (byte)this.cbSqrtCutOff.SelectedIndex, (byte)this.cbSqrtHyst.SelectedIndex);
             }
             catch (Exception ex)
@@ -385,12 +391,13 @@ namespace MainApp.Forms
         {
             try
             {
-                // The alarm current is written before the alarm level. If the level combo is
-                // empty, the current has already been sent when the exception is raised.
+                // The alarm current is written before the alarm level. Both fields are read
+                // before the first write, so an empty level combo sends nothing.
                 float alarmValue = TextParser.GetFloat(this.tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Enums.AlarmLevel>(this.cbLoopAlarmLevel.SelectedValue.ToString());
                 ((SpecialDevice)this.HartDevice).C208_WriteLoopErrorHighValue(alarmValue);
 
-                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(this.cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
@@ -588,10 +595,18 @@ namespace MainApp.Forms
 
         private void bWriteFilterUA_Click(object sender, RoutedEventArgs e)
         {
-            // tbFilterUA is declared with ValueDataType Byte, so Value is unboxed as a byte. A
-            // different data type there would break this cast.
-            byte loopFilter = (byte)this.tbFilterUA.Value;
-            ((SpecialDevice)this.HartDevice).C226_WriteLoopFilter(loopFilter);
+            try
+            {
+                // tbFilterUA is declared with ValueDataType Byte, so Value is unboxed as a byte;
+                // an empty box gives null and the catch reports it.
+                byte loopFilter = (byte)this.tbFilterUA.Value;
+                ((SpecialDevice)this.HartDevice).C226_WriteLoopFilter(loopFilter);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных фильтра токового выхода");
+            }
         }
 
         private void cbReadTrimZero_Click(object sender, RoutedEventArgs e)
@@ -712,11 +727,20 @@ namespace MainApp.Forms
 
         private void bWriteSi_Click(object sender, RoutedEventArgs e)
         {
-            if (this.cbPVUnits.SelectedIndex == -1)
+            try
             {
-                throw new Exception("Выберите величину пересчета измеренного давления");
+                if (this.cbPVUnits.SelectedIndex == -1)
+                {
+                    throw new Exception("Выберите величину пересчета измеренного давления");
+                }
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(this.cbPVUnits.SelectedValue.ToString()));
             }
-            ((Hart.CommonCommands.CommonDevice)this.HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(this.cbPVUnits.SelectedValue.ToString()));
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных единиц измерения");
+                return;
+            }
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C001_ReadPrimaryVariable();
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C015_ReadDeviceInfo();
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C014_ReadPVSensorInfo();

@@ -169,11 +169,15 @@ namespace MainApp.Forms
 
         /// <summary>
         /// Sends tag, description and date first, then the message, as two separate commands.
-        /// dpDate must hold a date: with none chosen, SelectedDate.Value throws before either
-        /// command is sent. That exception leaves the handler, since there is no try block here.
+        /// With no date chosen the user is asked for one, and neither command is sent.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -246,10 +250,11 @@ namespace MainApp.Forms
                 {
                     throw new Exception("Выберите тип величины масштабирования");
                 }
+                var transferFunction = Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(lowerValue, upperValue);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(dempferValue);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
 
                 ((SpecialDevice)HartDevice).C221_WriteSqrtParams((byte)cbSqrtLinear.SelectedIndex, (byte)cbSqrtCutOff.SelectedIndex, (byte)cbSqrtHyst.SelectedIndex);
                 ((SpecialDevice)HartDevice).C233_WriteScalingParams(scalingMin, scalingMax, (Hart.UniversalCommands.Enums.ScalingType)(byte)cbScalingType.SelectedIndex);
@@ -508,9 +513,10 @@ namespace MainApp.Forms
             {
                 // чтение настроек
                 float iError = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
                 // запись в устройство
                 ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(iError);
-                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
@@ -772,8 +778,17 @@ namespace MainApp.Forms
         /// </summary>
         private void bWriteFilterUA_Click(object sender, RoutedEventArgs e)
         {
-            byte filter = (byte)tbFilterUA.Value;
-            ((SpecialDevice)HartDevice).C226_WriteLoopFilter(filter);
+            try
+            {
+                // an empty box gives a null Value, which the catch reports
+                byte filter = (byte)tbFilterUA.Value;
+                ((SpecialDevice)HartDevice).C226_WriteLoopFilter(filter);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных фильтра токового выхода");
+            }
         }
 
         private void cbReadTrimZero_Click(object sender, RoutedEventArgs e)
@@ -907,15 +922,22 @@ namespace MainApp.Forms
         /// </summary>
         private void bWriteSi_Click(object sender, RoutedEventArgs e)
         {
-            // This throw sits outside any try block, so it leaves the click handler instead of
-            // showing the usual error box.
-            if (cbPVUnits.SelectedIndex == -1)
+            try
             {
-                throw new Exception("Выберите величину пересчета измеренного давления");
-            }
+                if (cbPVUnits.SelectedIndex == -1)
+                {
+                    throw new Exception("Выберите величину пересчета измеренного давления");
+                }
 
-            // конфигурация устройства
-            ((CommonDevice)HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(cbPVUnits.SelectedValue.ToString()));
+                // конфигурация устройства
+                ((CommonDevice)HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(cbPVUnits.SelectedValue.ToString()));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных единиц измерения");
+                return;
+            }
             ((UniversalDevice)HartDevice).C001_ReadPrimaryVariable();
             ((UniversalDevice)HartDevice).C015_ReadDeviceInfo();
             ((UniversalDevice)HartDevice).C014_ReadPVSensorInfo();
