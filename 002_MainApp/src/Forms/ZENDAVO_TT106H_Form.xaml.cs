@@ -79,6 +79,11 @@ namespace MainApp.Forms
 
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             (HartDevice as UniversalDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             (HartDevice as UniversalDevice).C017_WriteMessage(tbMessage.Text);
             (HartDevice as UniversalDevice).C022_WriteLongTag(tbLongTag.Text);
@@ -101,14 +106,15 @@ namespace MainApp.Forms
         {
             try
             {
-                // All three fields are parsed before anything is written, so one bad entry aborts
-                // with the device unchanged.
+                // All three fields and the units are read before anything is written, so one bad
+                // entry aborts with the device unchanged.
                 float LowerValue = TextParser.GetFloat(tbPVLowerValue.Text);
                 float UpperValue = TextParser.GetFloat(tbPVUpperValue.Text);
                 float DempferValue = TextParser.GetFloat(tbPVDempferValue.Text);
+                var units = Enums.GetValueFromDescription<Enums.UnitsCodes>(cbPVUnits.SelectedValue.ToString());
                 (HartDevice as CommonDevice).C034_WritePVDempferValue(DempferValue);
                 (HartDevice as CommonDevice).C035_WritePVRangeValue(LowerValue, UpperValue);
-                (HartDevice as CommonDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(cbPVUnits.SelectedValue.ToString()));
+                (HartDevice as CommonDevice).C044_WritePVUnits(units);
                 (HartDevice as UniversalDevice).C015_ReadDeviceInfo();
                 (HartDevice as UniversalDevice).C014_ReadPVSensorInfo();
             }
@@ -358,12 +364,13 @@ namespace MainApp.Forms
 
         private void bWriteVariableMapping_Click(object sender, RoutedEventArgs e)
         {
-            // SelectedIndex is passed as the variable code; -1 means that slot has no selection.
+            // SelectedIndex is passed as the variable code; -1 means that slot has no selection,
+            // and every slot must be chosen.
             int PV = cbPVMapping.SelectedIndex;
             int SV = cbSVMapping.SelectedIndex;
             int TV = cbTVMapping.SelectedIndex;
             int QV = cbQVMapping.SelectedIndex;
-            if (PV != -1 || SV != -1 || TV != -1 || QV != -1)
+            if (PV != -1 && SV != -1 && TV != -1 && QV != -1)
                 (HartDevice as CommonDevice).C051_WriteDynamicVariableAssignments(PV, SV, TV, QV);
             else
             {
@@ -506,8 +513,8 @@ namespace MainApp.Forms
             var sensorRevise = (HartDevice as ZENDAVO_TT106H).Revise[0].GetSorted();
             for (int idx = 0; idx < sensorRevise.Count; idx++)
             {
-                (HartDevice as ZENDAVO_TT106H).CS139_ReadSetRevisePoint(idx, sensorRevise[idx].Y,
-                    sensorRevise[idx].X);
+                (HartDevice as ZENDAVO_TT106H).CS139_ReadSetRevisePoint(idx, sensorRevise[idx].X,
+                    sensorRevise[idx].Y);
             }
             (HartDevice as ZENDAVO_TT106H).CS138_ReadSetReviseCount((HartDevice as ZENDAVO_TT106H).Revise[0].Count);
         }

@@ -77,6 +77,14 @@ namespace MainApp.Forms
             // panel.
             tabFactory.IsEnabled = false;
             tabFactory.Visibility = System.Windows.Visibility.Collapsed;
+
+            // The drift handlers send SelectedIndex as the device code, which is the enum value.
+            foreach (DriftMode mode in Enum.GetValues(typeof(DriftMode)))
+                cbDriftMode.Items.Add(mode.GetDescription());
+            foreach (DriftAlarmRule rule in Enum.GetValues(typeof(DriftAlarmRule)))
+                cbDriftAlarmRule.Items.Add(rule.GetDescription());
+            foreach (DriftStatus status in Enum.GetValues(typeof(DriftStatus)))
+                cbDriftStatus.Items.Add(status.GetDescription());
         }
 
         private void ReadTTD_Click(object sender, RoutedEventArgs e)
@@ -87,11 +95,15 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// A date has to be chosen. With none, SelectedDate.Value throws before any command is
-        /// sent.
+        /// A date has to be chosen. With none, the user is asked for one and no command is sent.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
             ((UniversalDevice)HartDevice).C022_WriteLongTag(tbLongTag.Text);
@@ -112,10 +124,8 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// All three numbers are parsed before anything is written, so bad text sends nothing. The
-        /// unit lookup comes after the range write, so a missing unit selection stops the sequence
-        /// with reversal, damping and range already written. The two reads at the end refresh the
-        /// shown values.
+        /// All three numbers and the units are read before anything is written, so bad text or a
+        /// missing unit selection sends nothing. The two reads at the end refresh the shown values.
         /// </summary>
         private void BWriteMeasureSettings_Click(object sender, RoutedEventArgs e)
         {
@@ -124,14 +134,14 @@ namespace MainApp.Forms
                 float PVLowerValue = Converters.TextParser.GetFloat(tbPVLowerValue.Text);
                 float PVUpperValue = Converters.TextParser.GetFloat(tbPVUpperValue.Text);
                 float PVDempferValue = Converters.TextParser.GetFloat(tbPVDempferValue.Text);
-
-                ((ZENDAVO_TT306H)HartDevice).CS140_SetCurrentReversal((bool)cbIsCurrentReversal.IsChecked);
-                ((CommonDevice)HartDevice).C034_WritePVDempferValue(PVDempferValue);
-                ((CommonDevice)HartDevice).C035_WritePVRangeValue(PVLowerValue, PVUpperValue);
                 // GetValueFromDescription turns the selected text back into a UnitsCodes value, so
                 // the items must match the enum descriptions exactly. With nothing selected,
                 // SelectedValue is null and this line throws.
                 var unit = Enums.GetValueFromDescription<UnitsCodes>(cbPVUnits.SelectedValue.ToString());
+
+                ((ZENDAVO_TT306H)HartDevice).CS140_SetCurrentReversal((bool)cbIsCurrentReversal.IsChecked);
+                ((CommonDevice)HartDevice).C034_WritePVDempferValue(PVDempferValue);
+                ((CommonDevice)HartDevice).C035_WritePVRangeValue(PVLowerValue, PVUpperValue);
                 ((CommonDevice)HartDevice).C044_WritePVUnits(unit);
 
                 ((UniversalDevice)HartDevice).C015_ReadDeviceInfo();
@@ -410,8 +420,7 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// The write goes ahead when at least one of the four is chosen; an unchosen combo passes
-        /// -1 in its slot.
+        /// The write goes ahead only when all four are chosen, so no slot is sent unset.
         /// </summary>
         private void bWriteVariableMapping_Click(object sender, RoutedEventArgs e)
         {
@@ -421,7 +430,7 @@ namespace MainApp.Forms
             int qvIndex = cbQVMapping.SelectedIndex;
 
 
-            if ((pvIndex != -1) || (svIndex != -1) || (tvIndex != -1) || (qvIndex != -1))
+            if ((pvIndex != -1) && (svIndex != -1) && (tvIndex != -1) && (qvIndex != -1))
             {
                 ((CommonDevice)HartDevice).C051_WriteDynamicVariableAssignments(pvIndex, svIndex, tvIndex, qvIndex);
             }

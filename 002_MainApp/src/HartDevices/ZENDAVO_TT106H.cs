@@ -1281,13 +1281,13 @@ namespace MainApp.HartDevices
         public bool CS139_ReadSetRevisePoint(int numPoint, float target, float measured)
         {
 
-            // Write body: flag 1, the 1-based point number, then the target and measured values as
-            // floats.
+            // Write body: flag 1, the 1-based point number, then the measured and target values as
+            // floats, in the order the answer below reads them.
             List<byte> data = new List<byte>();
             data.Add(1);
             data.Add((byte)(numPoint + 1));
-            data.AddRange(Converter.SetFloat(target));
             data.AddRange(Converter.SetFloat(measured));
+            data.AddRange(Converter.SetFloat(target));
 
             _sendMessages.Enqueue(new Frame(GetLongAdress(), 139, new List<byte>(data)));
             ProcessingCommandCount = _sendMessages.Count;
