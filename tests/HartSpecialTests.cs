@@ -225,5 +225,98 @@ namespace Tests
             Assert.Equal(3.8f, device.LoopSaturationLowValue);
             Assert.Equal(21.5f, device.LoopErrorHightValue);
         }
+
+        // The ID_F, ID_F_ISO and ZENDAVO form paths, sent as the forms send them.
+        [Fact]
+        public void ID_F_UserTrims_And_ForcedRange()
+        {
+            var slave = new HartIdfSlave { DeviceType = (ushort)DeviceID.ID_F_H7 };
+            var device = Connect(new ID_F(), slave);
+
+            device.C247_WriteTrimpot(TrimPotType.TRIMPOT_SPAN, true);
+            Next(247);
+            Assert.True(slave.TrimActive[1]);
+            Assert.False(slave.TrimActive[0]);
+            device.C246_ReadTrimpot(TrimPotType.TRIMPOT_ZERO);
+            Next(246);
+            Assert.True(device.TrimSpanActiveUser);
+            Assert.False(device.TrimZeroActiveUser);
+
+            device.C224_WriteForcePVRangeValue(-10f, 250f);
+            Next(224);
+            Assert.Equal(-10f, slave.LowerRange);
+            Assert.Equal(250f, slave.UpperRange);
+            Assert.Equal(-10f, device.PVLowerValue);
+            Assert.Equal(250f, device.PVUpperValue);
+        }
+
+        [Fact]
+        public void ID_F_ISO_Scaling_And_DensityCorrection()
+        {
+            var slave = new HartIdfSlave { DeviceType = (ushort)DeviceID.ID_F_H7_ISO };
+            var device = Connect(new ID_F_ISO(), slave);
+
+            // as the form's write: the scaling combo's index is the ScalingType
+            device.C233_WriteScalingParams(0f, 500f, (ScalingType)device.ScalingTypeList.IndexOf(ScalingType.SCALING_TYPE_KILOGRAMM_PER_HOUR.GetDescription()));
+            device.C235_WriteDensityCorrection(0.85f);
+            Next(233);
+            Next(235);
+            Assert.Equal(500f, slave.ScalingMax);
+            Assert.Equal((byte)ScalingType.SCALING_TYPE_KILOGRAMM_PER_HOUR, slave.ScalingType);
+            Assert.Equal(0.85f, slave.DensityCorrection);
+
+            slave.ScalingMin = 10f;
+            slave.DensityCorrection = 1.2f;
+            device.C232_ReadScalingParams();
+            device.C234_ReadDensityCorrection();
+            Next(232);
+            Next(234);
+            Assert.Equal(10f, device.ScalingMin);
+            Assert.Equal(ScalingType.SCALING_TYPE_KILOGRAMM_PER_HOUR, device.ScalingType);
+            Assert.Equal(1.2f, device.DensityCorrection);
+        }
+
+        [Fact]
+        public void ZENDAVO_TT106H_RevisePoints_WrittenAndReadBackInOneOrder()
+        {
+            var slave = new HartZendavoSlave(tt306: false) { DeviceType = 0xE40A };
+            var device = Connect(new ZENDAVO_TT106H(), slave);
+            var table = device.Revise[0];
+            table.Count = 2;
+            table.Points[0].X = 100f; table.Points[0].Y = 101.5f;
+            table.Points[1].X = -50f; table.Points[1].Y = -49f;
+
+            // as the form's write: sorted points, target X and measured Y, then the count
+            var sorted = table.GetSorted();
+            for (int i = 0; i < sorted.Count; i++)
+                device.CS139_ReadSetRevisePoint(i, sorted[i].X, sorted[i].Y);
+            device.CS138_ReadSetReviseCount(table.Count);
+            Next(139); Next(139); Next(138);
+            // the stand-in holds (measured, target) by the layout the class reads back
+            Assert.Equal(new[] { 101.5f, 100f }, slave.Revise[0][2]);
+
+            table.Count = 0;
+            device.CS138_ReadSetReviseCount();
+            Next(138); Next(139); Next(139);
+            Assert.Equal(sorted.Select(p => p.X), table.Points.Select(p => p.X));
+            Assert.Equal(sorted.Select(p => p.Y), table.Points.Select(p => p.Y));
+        }
+
+        [Fact]
+        public void ZENDAVO_TT306H_CurrentReversal()
+        {
+            var slave = new HartZendavoSlave(tt306: true) { DeviceType = 0xE635 };
+            var device = Connect(new ZENDAVO_TT306H(), slave);
+
+            device.CS140_SetCurrentReversal(true);
+            Next(140);
+            Assert.True(slave.CurrentReversed);
+            Assert.True(device.IsReverseCurrent);
+
+            slave.CurrentReversed = false;
+            device.CS139_ReadCurretReversal();
+            Next(139);
+            Assert.False(device.IsReverseCurrent);
+        }
     }
 }
