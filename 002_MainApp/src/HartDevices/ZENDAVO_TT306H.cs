@@ -188,12 +188,21 @@ namespace MainApp.HartDevices
         }
 
         //Описание дисплея
-        public class LcdParam
+        // The replies of 227/229 change a screen's values after the screen is shown, so they notify.
+        public class LcdParam : INotifyPropertyChanged
         {
+            public event PropertyChangedEventHandler PropertyChanged;
+            private void Set(ref int field, int value, [System.Runtime.CompilerServices.CallerMemberName] string prop = "")
+            {
+                field = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
+            }
+
+            private int _source, _decimalPlace, _showTime;
             public int Id { get; set; }
-            public int Source { get; set; }
-            public int DecimalPlace { get; set; }
-            public int ShowTime { get; set; }
+            public int Source { get { return _source; } set { Set(ref _source, value); } }
+            public int DecimalPlace { get { return _decimalPlace; } set { Set(ref _decimalPlace, value); } }
+            public int ShowTime { get { return _showTime; } set { Set(ref _showTime, value); } }
         }
 
         public ObservableCollection<LcdParam> LcdParams { get; set; }
