@@ -312,6 +312,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ZENDAVO_TT306H_Sensor2RevisePoints_WrittenAndReadBackInOneOrder()
+        {
+            var slave = new HartZendavoSlave(tt306: true) { DeviceType = 0xE635 };
+            var device = Connect(new ZENDAVO_TT306H(), slave);
+            var table = device.Revise[1];
+            table.Count = 1;
+            table.Points[0].X = 20.5f; table.Points[0].Y = 20f;
+
+            // as the form's write: target Y and measured X, then the count
+            device.CS235_ReadSetRevisePoint(1, 0, table.Points[0].Y, table.Points[0].X);
+            device.CS234_ReadSetReviseCount(1, table.Count);
+            Next(235); Next(234);
+            Assert.Equal(new[] { 20.5f, 20f }, slave.Revise[1][1]);
+            Assert.Empty(slave.Revise[0]);
+
+            table.Count = 0;
+            device.CS234_ReadSetReviseCount(1);
+            Next(234); Next(235);
+            Assert.Equal(20.5f, table.Points.Single().X);
+            Assert.Equal(20f, table.Points.Single().Y);
+        }
+
+        [Fact]
         public void ZENDAVO_TT306H_CurrentReversal()
         {
             var slave = new HartZendavoSlave(tt306: true) { DeviceType = 0xE635 };
