@@ -6,7 +6,6 @@ using Hart.SpecialCommands;
 using Hart.UniversalCommands;
 using static Hart.UniversalCommands.Enums;
 using MainApp.Converters;
-using MainApp.Forms.UserForms;
 
 namespace MainApp.Forms
 {
@@ -49,11 +48,11 @@ namespace MainApp.Forms
                 // The calibrationADC array is indexed by the CalibrationType values, which must
                 // stay in step with the cbCalibrationADCType item order used in
                 // CbCalibrationADCType_SelectionChanged.
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationNothing].CalibrationAdcData, _lockNothing);
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.NOTHING].CalibrationAdcData, _lockNothing);
 
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationPressure].CalibrationAdcData, _lockPressure);
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_PRESSURE].CalibrationAdcData, _lockPressure);
 
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.CalibrationCorrection].CalibrationAdcData, _lockCorrection);
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).calibrationADC[(int)CalibrationType.C_CORRECTION].CalibrationAdcData, _lockCorrection);
 
                 System.Windows.Data.BindingOperations.EnableCollectionSynchronization(((SpecialDevice)HartDevice).CalibrationTemperature, _lockTemperatureCompensation);
 
@@ -125,6 +124,11 @@ namespace MainApp.Forms
         }
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (this.dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C018_WriteTDD(this.tbTag.Text, this.tbDescription.Text, this.dpDate.SelectedDate.Value);
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C017_WriteMessage(this.tbMessage.Text);
         }
@@ -165,10 +169,11 @@ namespace MainApp.Forms
                 {
                     throw new Exception("Выберите процент гистерезиса сигнала для корнеизвлекающей ф-ции");
                 }
+                var transferFunction = Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(this.cbTransferFunction.SelectedValue.ToString());
 
                 ((Hart.CommonCommands.CommonDevice)this.HartDevice).C035_WritePVRangeValue(pvLowerValue, pvUpperValue);
                 ((Hart.CommonCommands.CommonDevice)this.HartDevice).C034_WritePVDempferValue(pvDamferValue);
-                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(this.cbTransferFunction.SelectedValue.ToString()));
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C047_WritePVTransferFunction(transferFunction);
                 ((SpecialDevice)this.HartDevice).C221_WriteSqrtParams((byte)this.cbSqrtLinear.SelectedIndex, (byte)this.cbSqrtCutOff.SelectedIndex, (byte)this.cbSqrtHyst.SelectedIndex);
             }
             catch (Exception ex)
@@ -205,7 +210,7 @@ namespace MainApp.Forms
             if (MessageBoxResult.Yes == MessageBox.Show("Вы уверены что хотите осуществить данное действие?", "Внимание",
                                                        MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No))
             {
-                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C052_SetDeviceVariableZero(DeviceVariable.RESERV_PV_AMP);
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C052_SetDeviceVariableZero(DeviceVariable.PV);
             }
         }
 
@@ -386,12 +391,13 @@ namespace MainApp.Forms
         {
             try
             {
-                // The alarm current is written before the alarm level. If the level combo is
-                // empty, the current has already been sent when the exception is raised.
+                // The alarm current is written before the alarm level. Both fields are read
+                // before the first write, so an empty level combo sends nothing.
                 float alarmValue = TextParser.GetFloat(this.tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Enums.AlarmLevel>(this.cbLoopAlarmLevel.SelectedValue.ToString());
                 ((SpecialDevice)this.HartDevice).C208_WriteLoopErrorHighValue(alarmValue);
 
-                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(this.cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
@@ -486,7 +492,7 @@ namespace MainApp.Forms
         private void bAdjustZeroInternal_Click(object sender, RoutedEventArgs e)
         {
             // The dialog is modal and owned by the main window, and it always targets sensor 1.
-            var _userCalibration = new UserCalibrationMeasure(isZero: true, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: true, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -498,7 +504,7 @@ namespace MainApp.Forms
 
         private void bAdjustSpanInternal_Click(object sender, RoutedEventArgs e)
         {
-            var _userCalibration = new UserCalibrationMeasure(isZero: false, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: false, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -515,7 +521,7 @@ namespace MainApp.Forms
 
         private void bAdjustZero_Click(object sender, RoutedEventArgs e)
         {
-            var _userCalibration = new UserCalibrationMeasure(isZero: true, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: true, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -527,7 +533,7 @@ namespace MainApp.Forms
 
         private void bAdjustSpan_Click(object sender, RoutedEventArgs e)
         {
-            var _userCalibration = new UserCalibrationMeasure(isZero: false, sensorNum: 1)
+            var _userCalibration = new UserCalibrationMeasure(IsZeroTarget: false, SensorNum: 1)
             {
                 Owner = System.Windows.Application.Current.MainWindow,
                 DataContext = HartDevice,
@@ -589,10 +595,18 @@ namespace MainApp.Forms
 
         private void bWriteFilterUA_Click(object sender, RoutedEventArgs e)
         {
-            // tbFilterUA is declared with ValueDataType Byte, so Value is unboxed as a byte. A
-            // different data type there would break this cast.
-            byte loopFilter = (byte)this.tbFilterUA.Value;
-            ((SpecialDevice)this.HartDevice).C226_WriteLoopFilter(loopFilter);
+            try
+            {
+                // tbFilterUA is declared with ValueDataType Byte, so Value is unboxed as a byte;
+                // an empty box gives null and the catch reports it.
+                byte loopFilter = (byte)this.tbFilterUA.Value;
+                ((SpecialDevice)this.HartDevice).C226_WriteLoopFilter(loopFilter);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных фильтра токового выхода");
+            }
         }
 
         private void cbReadTrimZero_Click(object sender, RoutedEventArgs e)
@@ -713,11 +727,20 @@ namespace MainApp.Forms
 
         private void bWriteSi_Click(object sender, RoutedEventArgs e)
         {
-            if (this.cbPVUnits.SelectedIndex == -1)
+            try
             {
-                throw new Exception("Выберите величину пересчета измеренного давления");
+                if (this.cbPVUnits.SelectedIndex == -1)
+                {
+                    throw new Exception("Выберите величину пересчета измеренного давления");
+                }
+                ((Hart.CommonCommands.CommonDevice)this.HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(this.cbPVUnits.SelectedValue.ToString()));
             }
-            ((Hart.CommonCommands.CommonDevice)this.HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(this.cbPVUnits.SelectedValue.ToString()));
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных единиц измерения");
+                return;
+            }
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C001_ReadPrimaryVariable();
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C015_ReadDeviceInfo();
             ((Hart.UniversalCommands.UniversalDevice)this.HartDevice).C014_ReadPVSensorInfo();
@@ -730,7 +753,7 @@ namespace MainApp.Forms
                 // Simulation is enabled with the parsed value. Bad text throws before anything is
                 // sent.
                 float fixedValue = TextParser.GetFloat(this.tbPVFixedValue.Text);
-                ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Enable, fixedValue);
+                ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.FixedValue, fixedValue);
             }
             catch (Exception ex)
             {
@@ -742,27 +765,27 @@ namespace MainApp.Forms
 
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Disable, 0);
+            ((SpecialDevice)this.HartDevice).C229_SetPVSimulationValue(DeviceVariableCommand.Normal, 0);
         }
 
         private void cbReadTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.Zero);
+            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.TRIMPOT_ZERO);
         }
 
         private void cbWriteTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.Zero, this.cbTrimZeroActiveUser.IsChecked.GetValueOrDefault());
+            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.TRIMPOT_ZERO, this.cbTrimZeroActiveUser.IsChecked.GetValueOrDefault());
         }
 
         private void cbReadTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.Span);
+            ((SpecialDevice)this.HartDevice).C246_ReadTrimpot(TrimPotType.TRIMPOT_SPAN);
         }
 
         private void cbWriteTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.Span, this.cbTrimSpanActiveUser.IsChecked.GetValueOrDefault());
+            ((SpecialDevice)this.HartDevice).C247_WriteTrimpot(TrimPotType.TRIMPOT_SPAN, this.cbTrimSpanActiveUser.IsChecked.GetValueOrDefault());
         }
 
         private void bSetPVRangeForce_Click(object sender, RoutedEventArgs e)
