@@ -14,8 +14,10 @@ namespace Tests
     /// MainApp.ModbusDevices.Lora_Gateway_D over the program's Modbus transport, against the
     /// Modbus slave stand-in. The parameterless constructor builds WPF commands, which the test
     /// host cannot load, so the gateway is built on its device constructor and given the 16
-    /// channels and 4 outputs that the parameterless one adds.
+    /// channels and 4 outputs that the parameterless one adds. The tests run apart from the other
+    /// classes, whose transports poll on the same thread pool.
     /// </summary>
+    [Collection("Lora gateway")]
     public class LoraGatewayTests : IDisposable
     {
         readonly ModbusSlave _slave = new ModbusSlave();
@@ -39,14 +41,17 @@ namespace Tests
         public void Dispose()
         {
             // A reply arriving while the port closes would fail the transport's reader.
-            SpinWait.SpinUntil(() => _device.ProcessingCommandCount == 0, 3000);
+            for (int i = 0; i < 300 && _device.ProcessingCommandCount != 0; i++)
+                Thread.Sleep(10);
             _device.Disconnect();
             _slave.Dispose();
         }
 
         static void Until(Func<bool> condition)
         {
-            Assert.True(SpinWait.SpinUntil(condition, 3000));
+            for (int i = 0; i < 300 && !condition(); i++)
+                Thread.Sleep(10);
+            Assert.True(condition());
         }
 
         bool Requested(byte command, params byte[] data)
@@ -121,8 +126,10 @@ namespace Tests
         public void WriteRelayParams_ReadsBackWhenOnlyRelay0IsEnabled()
         {
             _slave.Registers[0x3A] = 1;
+            // Relay 1's state is the last register of the read: once it shows, the reply is decoded.
+            _slave.Registers[0x4D] = 1;
             _gateway.ReadRelayParams();
-            Until(() => _gateway.Relay0Enabled);
+            Until(() => _gateway.Relay1State);
             // The relay switched on meanwhile; only a read after the write shows it.
             _slave.Registers[0x43] = 1;
             _gateway.Relay0Min = 2.5f;
@@ -190,5 +197,10 @@ namespace Tests
             Lora_Gateway_D.ArchiveRecord last = _gateway.ArchiveRecords[1];
             Assert.Equal((1.5f, 12f, (byte)90, DateTimeOffset.FromUnixTimeSeconds(t + 100).LocalDateTime), (last.Value, last.Current, last.Battery, last.Time));
         }
+    }
+
+    [CollectionDefinition("Lora gateway", DisableParallelization = true)]
+    public class LoraGatewayCollection
+    {
     }
 }
