@@ -282,7 +282,16 @@ namespace MainApp.Forms
             }
 
             int aoIndex = Convert.ToInt32((e.Parameter as List<object>)[0]);
-            float percent = Convert.ToSingle((e.Parameter as List<object>)[1]);
+            float percent;
+            try
+            {
+                percent = Convert.ToSingle((e.Parameter as List<object>)[1]);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
             device.SetAOPercent(aoIndex, percent);
         }
@@ -302,7 +311,16 @@ namespace MainApp.Forms
             }
 
             int aoIndex = Convert.ToInt32((e.Parameter as List<object>)[0]);
-            float current = TextParser.GetFloat(Convert.ToString((e.Parameter as List<object>)[1]));
+            float current;
+            try
+            {
+                current = TextParser.GetFloat(Convert.ToString((e.Parameter as List<object>)[1]));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
             device.SetAOSource(aoIndex, current);
         }
