@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using Hart;
 using Hart.UniversalCommands;
 using Hart.SpecialCommands;
-using MainApp.Utils;
 using Hart.CommonCommands;
 using MainApp.Converters;
 using Xceed.Wpf.Toolkit;
@@ -170,11 +169,15 @@ namespace MainApp.Forms
 
         /// <summary>
         /// Sends tag, description and date first, then the message, as two separate commands.
-        /// dpDate must hold a date: with none chosen, SelectedDate.Value throws before either
-        /// command is sent. That exception leaves the handler, since there is no try block here.
+        /// With no date chosen the user is asked for one, and neither command is sent.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -247,10 +250,11 @@ namespace MainApp.Forms
                 {
                     throw new Exception("Выберите тип величины масштабирования");
                 }
+                var transferFunction = Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 ((CommonDevice)HartDevice).C035_WritePVRangeValue(lowerValue, upperValue);
                 ((CommonDevice)HartDevice).C034_WritePVDempferValue(dempferValue);
-                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C047_WritePVTransferFunction(transferFunction);
 
                 ((SpecialDevice)HartDevice).C221_WriteSqrtParams((byte)cbSqrtLinear.SelectedIndex, (byte)cbSqrtCutOff.SelectedIndex, (byte)cbSqrtHyst.SelectedIndex);
                 ((SpecialDevice)HartDevice).C233_WriteScalingParams(scalingMin, scalingMax, (Hart.UniversalCommands.Enums.ScalingType)(byte)cbScalingType.SelectedIndex);
@@ -291,14 +295,14 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// Same guard, here around zeroing device variable Enums.DeviceVariable.Pizum_246.
+        /// Same guard, here around zeroing device variable Enums.DeviceVariable.PV.
         /// </summary>
         private void bSetZero_Click(object sender, RoutedEventArgs e)
         {
             if (MessageBox.Show("Вы уверены что хотите осуществить данное действие?", "Внимание", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
             {
                 // конфигурация устройства
-                ((CommonDevice)HartDevice).C052_SetDeviceVariableZero(Enums.DeviceVariable.Pizum_246);
+                ((CommonDevice)HartDevice).C052_SetDeviceVariableZero(Enums.DeviceVariable.PV);
             }
         }
 
@@ -509,9 +513,10 @@ namespace MainApp.Forms
             {
                 // чтение настроек
                 float iError = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
                 // запись в устройство
                 ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(iError);
-                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
@@ -773,8 +778,17 @@ namespace MainApp.Forms
         /// </summary>
         private void bWriteFilterUA_Click(object sender, RoutedEventArgs e)
         {
-            byte filter = (byte)tbFilterUA.Value;
-            ((SpecialDevice)HartDevice).C226_WriteLoopFilter(filter);
+            try
+            {
+                // an empty box gives a null Value, which the catch reports
+                byte filter = (byte)tbFilterUA.Value;
+                ((SpecialDevice)HartDevice).C226_WriteLoopFilter(filter);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных фильтра токового выхода");
+            }
         }
 
         private void cbReadTrimZero_Click(object sender, RoutedEventArgs e)
@@ -908,15 +922,22 @@ namespace MainApp.Forms
         /// </summary>
         private void bWriteSi_Click(object sender, RoutedEventArgs e)
         {
-            // This throw sits outside any try block, so it leaves the click handler instead of
-            // showing the usual error box.
-            if (cbPVUnits.SelectedIndex == -1)
+            try
             {
-                throw new Exception("Выберите величину пересчета измеренного давления");
-            }
+                if (cbPVUnits.SelectedIndex == -1)
+                {
+                    throw new Exception("Выберите величину пересчета измеренного давления");
+                }
 
-            // конфигурация устройства
-            ((CommonDevice)HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(cbPVUnits.SelectedValue.ToString()));
+                // конфигурация устройства
+                ((CommonDevice)HartDevice).C044_WritePVUnits(Enums.GetValueFromDescription<Enums.UnitsCodes>(cbPVUnits.SelectedValue.ToString()));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных единиц измерения");
+                return;
+            }
             ((UniversalDevice)HartDevice).C001_ReadPrimaryVariable();
             ((UniversalDevice)HartDevice).C015_ReadDeviceInfo();
             ((UniversalDevice)HartDevice).C014_ReadPVSensorInfo();
@@ -934,7 +955,7 @@ namespace MainApp.Forms
                 float simulationValue = TextParser.GetFloat(tbPVFixedValue.Text);
 
                 // запись значения симуляционного сигнала в устройство и включение режима симуляции
-                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.PV, simulationValue);
+                ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.FixedValue, simulationValue);
             }
             catch (Exception ex)
             {
@@ -949,14 +970,14 @@ namespace MainApp.Forms
         /// </summary>
         private void bDisablePvSimulation_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.None, 0f);
+            ((SpecialDevice)HartDevice).C229_SetPVSimulationValue(Enums.DeviceVariableCommand.Normal, 0f);
         }
         // 06-04-2014
 
         // 09/06/14 -- Работа с подстроечными резисторами
         private void cbReadTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TrimZero);
+            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TRIMPOT_ZERO);
         }
 
         /// <summary>
@@ -965,12 +986,12 @@ namespace MainApp.Forms
         /// </summary>
         private void cbWriteTrimZeroUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TrimZero, cbTrimZeroActiveUser.IsChecked.GetValueOrDefault() == true);
+            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TRIMPOT_ZERO, cbTrimZeroActiveUser.IsChecked.GetValueOrDefault() == true);
         }
 
         private void cbReadTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TrimSpan);
+            ((SpecialDevice)HartDevice).C246_ReadTrimpot(Enums.TrimPotType.TRIMPOT_SPAN);
         }
 
         /// <summary>
@@ -978,7 +999,7 @@ namespace MainApp.Forms
         /// </summary>
         private void cbWriteTrimSpanUser_Click(object sender, RoutedEventArgs e)
         {
-            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TrimSpan, cbTrimSpanActiveUser.IsChecked.GetValueOrDefault() == true);
+            ((SpecialDevice)HartDevice).C247_WriteTrimpot(Enums.TrimPotType.TRIMPOT_SPAN, cbTrimSpanActiveUser.IsChecked.GetValueOrDefault() == true);
         }
 
 
