@@ -111,14 +111,14 @@ namespace Tests
         [Fact]
         public void WriteMainParams_WritesTheLoraBandWithTheLoraSettings()
         {
-            _gateway.LoraBand = 1;
+            _gateway.LoraBand = 2;
             _gateway.LoraDR = 3;
 
             _gateway.WriteMainParams();
 
             // Band, DR, TX power, P2P channel and confirm from 0x4E.
             Until(() => _slave.Registers[0x52] == 1);
-            Assert.Equal(new ushort[] { 1, 3, 12, 0, 1 }, _slave.Registers[0x4E..0x53]);
+            Assert.Equal(new ushort[] { 2, 3, 12, 0, 1 }, _slave.Registers[0x4E..0x53]);
         }
 
         [Fact]
