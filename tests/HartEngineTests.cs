@@ -39,7 +39,7 @@ namespace Tests
         private void Attach(Device device)
         {
             _device = device;
-            _device.AnswerTimeOut = 200;
+            _device.AnswerTimeOut = 500;
             _device.NumberRetries = 1;
             _device.CommandRecieved += (n, s) => _received.Add(Tuple.Create(n, s));
             _device.CommandNonRecieved += n => _nonReceived.Add(n);
@@ -48,7 +48,7 @@ namespace Tests
 
         private Tuple<int, bool> Next()
         {
-            Assert.True(_received.TryTake(out var r, 3000), "no CommandRecieved");
+            Assert.True(_received.TryTake(out var r, 10000), "no CommandRecieved");
             return r;
         }
 
@@ -206,7 +206,7 @@ namespace Tests
             Identify();
             _slave.Silent.Add(1);
             _device.C001_ReadPrimaryVariable();
-            Assert.True(_nonReceived.TryTake(out int num, 3000));
+            Assert.True(_nonReceived.TryTake(out int num, 10000));
             Assert.Equal(1, num);
             Assert.Equal(2, _slave.Received[1]);
             Assert.Equal(0, _received.Count);

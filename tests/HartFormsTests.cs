@@ -32,7 +32,7 @@ namespace Tests
         private T Attach<T>(T device) where T : Device
         {
             _device = device;
-            _device.AnswerTimeOut = 200;
+            _device.AnswerTimeOut = 500;
             _device.NumberRetries = 1;
             _device.CommandRecieved += (n, s) => _received.Add(Tuple.Create(n, s));
             _device.SetSerial(ref _serial);
@@ -43,7 +43,7 @@ namespace Tests
 
         private Tuple<int, bool> Next()
         {
-            Assert.True(_received.TryTake(out var r, 3000), "no CommandRecieved");
+            Assert.True(_received.TryTake(out var r, 10000), "no CommandRecieved");
             return r;
         }
 

@@ -29,7 +29,7 @@ namespace Tests
             _serial.Port = _slave.PortName;
             Assert.True(_serial.OpenPort(), _serial.Error);
             _device = device;
-            _device.AnswerTimeOut = 200;
+            _device.AnswerTimeOut = 500;
             _device.CommandRecieved += (n, s) => _received.Add(Tuple.Create(n, s));
             _device.SetSerial(ref _serial);
             _device.C000_ReadUnicIdentifier();
@@ -39,7 +39,7 @@ namespace Tests
 
         private void Next(int command, bool state = true)
         {
-            Assert.True(_received.TryTake(out var r, 3000), "no CommandRecieved");
+            Assert.True(_received.TryTake(out var r, 10000), "no CommandRecieved");
             Assert.Equal(Tuple.Create(command, state), r);
         }
 

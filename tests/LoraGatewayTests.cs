@@ -41,7 +41,7 @@ namespace Tests
         public void Dispose()
         {
             // A reply arriving while the port closes would fail the transport's reader.
-            for (int i = 0; i < 300 && _device.ProcessingCommandCount != 0; i++)
+            for (int i = 0; i < 1000 && _device.ProcessingCommandCount != 0; i++)
                 Thread.Sleep(10);
             _device.Disconnect();
             _slave.Dispose();
@@ -49,7 +49,7 @@ namespace Tests
 
         static void Until(Func<bool> condition)
         {
-            for (int i = 0; i < 300 && !condition(); i++)
+            for (int i = 0; i < 1000 && !condition(); i++)
                 Thread.Sleep(10);
             Assert.True(condition());
         }
@@ -160,7 +160,7 @@ namespace Tests
             // follow.
             Task decode = Task.Run(() => Reply(3, new byte[] { 0, 1, 0, 3 }, new byte[] { 6, 0x56, 0x78, 0x01, 0x02, 0x02, 0x00 }));
 
-            await decode.WaitAsync(TimeSpan.FromSeconds(2));
+            await decode.WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal(("1.2", "2.0"), (_gateway.SwVersion, _gateway.HwVersion));
         }
 

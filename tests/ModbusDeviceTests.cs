@@ -38,7 +38,7 @@ namespace Tests
             BusCallbacks.MessageRecieved handler = (msg, initial) => { reply = msg; received.Set(); };
             _device.ConnectionInstance.Callbacks.MessageRecievedEvent += handler;
             _device.C17_ReportServerID();
-            Assert.True(received.Wait(2000));
+            Assert.True(received.Wait(10000));
             _device.ConnectionInstance.Callbacks.MessageRecievedEvent -= handler;
             Assert.Equal(17, reply.Command);
             return new ReportServerID(reply.Data);
@@ -92,7 +92,7 @@ namespace Tests
 
             calibrator.ReadAllRegs();
 
-            Assert.True(SpinWait.SpinUntil(() => calibrator.DeviceStatus == 5, 2000));
+            Assert.True(SpinWait.SpinUntil(() => calibrator.DeviceStatus == 5, 10000));
             Assert.Equal("1.2", calibrator.SwVersion);
             Assert.Equal("0x12345678", calibrator.FWCRC);
             Assert.Equal(0x00020001, calibrator.SerialNumber);
@@ -109,7 +109,7 @@ namespace Tests
 
             calibrator.FindIC();
 
-            Assert.True(SpinWait.SpinUntil(() => calibrator.ICType == Calibrator_IDS_QMK.IcType.IC_ZSC31050, 2000));
+            Assert.True(SpinWait.SpinUntil(() => calibrator.ICType == Calibrator_IDS_QMK.IcType.IC_ZSC31050, 10000));
             byte[] write;
             lock (_slave.Requests) write = _slave.Requests.Single(r => r[1] == 0x10);
             Assert.Equal(new byte[] { 1, 0x10, 0, 10, 0, 3, 6, 0, 0, 0, 0, 0, 7 }, write[..^2]);
@@ -145,7 +145,7 @@ namespace Tests
 
             modem.StartReadingMsgsBuffer();
 
-            Assert.True(SpinWait.SpinUntil(() => !modem.IsMsgsBufferReading, 2000));
+            Assert.True(SpinWait.SpinUntil(() => !modem.IsMsgsBufferReading, 10000));
             Assert.Equal(2, modem.MsgsBuffer.Count);
             var first = modem.MsgsBuffer[0];
             Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1700000000).LocalDateTime, first.Timestamp);

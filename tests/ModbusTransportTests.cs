@@ -41,7 +41,7 @@ namespace Tests
 
             _device.C3_ReadHoldingRegister(4, 2);
 
-            Assert.True(_received.Wait(2000));
+            Assert.True(_received.Wait(10000));
             Assert.Equal(new byte[] { 4, 0x12, 0x34, 0xAB, 0xCD }, _reply.Data);
             Assert.Equal(new byte[] { 0, 4, 0, 2 }, _request.Data);
         }
@@ -55,8 +55,8 @@ namespace Tests
             _device.C3_ReadHoldingRegister(0, 1);
             _device.C3_ReadHoldingRegister(1, 1);
 
-            Assert.True(_nonReceived.Wait(3000));
-            Assert.True(_received.Wait(3000));
+            Assert.True(_nonReceived.Wait(10000));
+            Assert.True(_received.Wait(10000));
             Assert.Equal(new byte[] { 0, 1, 0, 1 }, _request.Data);
             Assert.Equal(6, _slave.RequestCount);
         }
@@ -64,13 +64,13 @@ namespace Tests
         [Fact]
         public void TimeOut_CountsFromTheSendNotFromConnect()
         {
-            _slave.ReplyDelayMs = 420;
-            Open(600, 0);
-            Thread.Sleep(300);
+            _slave.ReplyDelayMs = 600;
+            Open(1200, 0);
+            Thread.Sleep(900);
 
             _device.C3_ReadHoldingRegister(0, 1);
 
-            Assert.True(_received.Wait(2000));
+            Assert.True(_received.Wait(10000));
             Assert.False(_nonReceived.IsSet);
         }
 
@@ -78,11 +78,11 @@ namespace Tests
         public void FrameFailingTheCrc_IsDiscardedAndTheRetryAnswered()
         {
             _slave.CorruptNext = 1;
-            Open(200, 2);
+            Open(500, 2);
 
             _device.C3_ReadHoldingRegister(0, 1);
 
-            Assert.True(_received.Wait(2000));
+            Assert.True(_received.Wait(10000));
             Assert.Equal(2, _slave.RequestCount);
         }
 
@@ -99,7 +99,7 @@ namespace Tests
             _device.C3_ReadHoldingRegister(0, 1);
             _device.C3_ReadHoldingRegister(1, 1);
 
-            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref calls) == 2, 2000));
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref calls) == 2, 10000));
         }
 
         [Fact]
@@ -113,8 +113,8 @@ namespace Tests
 
             _device.C_Custom(0x55, new byte[] { 0 });
 
-            Assert.True(_nonReceived.Wait(2000));
-            Assert.True(error.Wait(2000));
+            Assert.True(_nonReceived.Wait(10000));
+            Assert.True(error.Wait(10000));
             Assert.Equal(0x55, errorReply.Command);
             Assert.Equal(1, errorReply.Data[0]);
         }

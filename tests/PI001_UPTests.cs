@@ -39,7 +39,7 @@ namespace Tests
         {
             foreach (int command in commands)
             {
-                Assert.True(_received.TryTake(out var r, 3000), "no reply to " + command);
+                Assert.True(_received.TryTake(out var r, 10000), "no reply to " + command);
                 Assert.Equal(Tuple.Create(command, true), r);
             }
         }

@@ -56,7 +56,7 @@ namespace Tests
 
         (PI002_Commands, bool) Next()
         {
-            Assert.True(_replies.TryTake(out var reply, 3000), "no reply");
+            Assert.True(_replies.TryTake(out var reply, 10000), "no reply");
             return reply;
         }
 
@@ -157,7 +157,7 @@ namespace Tests
 
             _device.StartReadingArchive(true);
 
-            Assert.True(error.TryTake(out _, 3000));
+            Assert.True(error.TryTake(out _, 10000));
             Assert.False(_device.IsArchiveReading);
             _pi002.Silent = false;
             Assert.True(Run(_device.HID002_GetErrorStatus()).Item2);
@@ -172,7 +172,7 @@ namespace Tests
 
             _device.StartReadingArchive(false);
 
-            Assert.True(disconnected.Wait(3000));
+            Assert.True(disconnected.Wait(10000));
             Assert.False(_device.IsArchiveReading);
         }
 

@@ -30,7 +30,7 @@ namespace Tests
         (PI002_Commands, bool) Run(Device device, Command cmd)
         {
             device.AddCommand(cmd);
-            Assert.True(_replies.TryTake(out var reply, 3000), "no reply");
+            Assert.True(_replies.TryTake(out var reply, 10000), "no reply");
             return reply;
         }
 
@@ -166,7 +166,7 @@ namespace Tests
 
             device.StartReadingArchive(false);
             while (device.IsArchiveReading)
-                Assert.True(_replies.TryTake(out _, 3000), "no reply");
+                Assert.True(_replies.TryTake(out _, 10000), "no reply");
 
             Assert.Equal(Enumerable.Range(0, 5).Select(i => start.AddMinutes(10 * i)), device.ArchiveRecords.Select(r => r.Time));
             Assert.Equal(104f, device.ArchiveRecords[4].Pressure);

@@ -242,9 +242,18 @@ namespace Modbus
         {
             _decodeTimer.Stop();
             SerialPort sp = (SerialPort)sender;
-            byte[] buf = new byte[sp.BytesToRead];
+            byte[] buf;
 
-            sp.Read(buf, 0, buf.Length);
+            try
+            {
+                buf = new byte[sp.BytesToRead];
+                sp.Read(buf, 0, buf.Length);
+            }
+            catch (Exception ex) when (ex is InvalidOperationException || ex is ObjectDisposedException)
+            {
+                // Disconnect closed the port while these bytes came in.
+                return;
+            }
 
             lock (_rcvdBuffer)
                 _rcvdBuffer.AddRange(buf);
