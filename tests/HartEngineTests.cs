@@ -230,22 +230,30 @@ namespace Tests
         }
 
         [Fact]
-        public void CloseInsideCommandRecieved_DropsQueue_AndNextDeviceTakesPort()
+        public void CloseInsideCommandRecieved_DropsQueue_AndNextDeviceTakesPort_WithItsQueuedReadsAnswered()
         {
             // As the connection form does: on a successful command 0 the generic device is closed
-            // from inside its own event and a device class takes over the same open port.
+            // from inside its own event, a device class takes over the same open port with the
+            // identity carried over, sends command 0 again, and its panel queues its first reads
+            // before that reply comes.
             var first = _device;
             var next = new SpecialTestDevice();
             first.CommandRecieved += (n, s) =>
             {
                 first.Close();
                 Attach(next);
+                next.Manufactor = first.Manufactor;
+                next.Device_ID = first.Device_ID;
+                next.UID = first.UID;
                 next.C000_ReadUnicIdentifier();
+                next.C013_ReadTDD();
             };
             first.C000_ReadUnicIdentifier();
             first.C001_ReadPrimaryVariable();
             Assert.Equal(Tuple.Create(0, true), Next());
             Assert.Equal(Tuple.Create(0, true), Next());
+            Assert.Equal(Tuple.Create(13, true), Next());
+            Assert.Equal("PT-101", next.Tag);
             Assert.Equal(0x123456, next.UID);
             Assert.Equal(0, first.ProcessingCommandCount);
             Assert.False(_slave.Received.ContainsKey(1));

@@ -1,8 +1,9 @@
 /*
  * The HART master engine and the universal commands. Request overloads put a Frame on
  * _sendMessages and return true at once. A worker thread, started by SetSerial, sends the frames one
- * by one over the SerialDevice, waits AnswerTimeOut ms for the reply (the wait restarts while bytes
- * keep coming), resends up to NumberRetries times and then raises CommandNonRecieved. A reply's two
+ * by one over the SerialDevice (the long address of commands other than the broadcast 0, 11 and 21
+ * is taken from the device's identity when the frame is sent), waits AnswerTimeOut ms for the reply (the wait
+ * restarts while bytes keep coming), resends up to NumberRetries times and then raises CommandNonRecieved. A reply's two
  * status bytes go to StatusDevice, the rest to the List<byte> overload of its command, found by
  * name on the runtime type: "CS<number>_..." first, else "C<number as 000>_..."; replies to 11 and
  * 21 go to command 0. Then CommandRecieved(number, success) is raised on the worker thread.
@@ -92,6 +93,10 @@ namespace Hart.UniversalCommands
                     Thread.Sleep(10);
                     continue;
                 }
+                // длинный адрес берётся при отправке: кадры, поставленные до ответа на команду 0,
+                // уходят с адресом, который он установил; 0, 11 и 21 идут на широковещательный адрес
+                if (frame.FrameType == Frame.MESSAGE_TYPE.LONG && frame.Command != 0 && frame.Command != 11 && frame.Command != 21)
+                    frame.Adress = GetLongAdress().ToList();
                 Frame reply = null;
                 try
                 {
