@@ -125,9 +125,9 @@ namespace Hart.SpecialCommands
         public SensorChannel[] Sensors { get; } = { new SensorChannel(), new SensorChannel() };
 
         /// <summary>
-        /// Таблицы калибровки АЦП, по номеру Enums.CalibrationType
+        /// Таблицы калибровки АЦП, по номеру Enums.CalibrationType; 7 и 8 - последние таблицы формы PI001_UP_ISO
         /// </summary>
-        public CalibrationADC[] calibrationADC { get; } = { new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC() };
+        public CalibrationADC[] calibrationADC { get; } = { new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC(), new CalibrationADC() };
 
         private CalibrationType _selectedCalibrationADC;
         public CalibrationType SelectedCalibrationADC { get { return _selectedCalibrationADC; } set { _selectedCalibrationADC = value; OnPropertyChanged(); } }
