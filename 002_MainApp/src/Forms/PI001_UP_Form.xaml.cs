@@ -392,12 +392,13 @@ namespace MainApp.Forms
         #endregion
         #region ТОК_НА_СТРОКЕ
         /// <summary>
-        /// Command 15 carries the alarm selection code, so the loop-alarm fields are refreshed
-        /// through the device-info read.
+        /// Command 15 carries the alarm selection code and command 207 the high alarm current, so
+        /// the loop-alarm fields are refreshed through both reads.
         /// </summary>
         private void BReadLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
             ((UniversalDevice)HartDevice).C015_ReadDeviceInfo();
+            ((SpecialDevice)HartDevice).C207_ReadLoopErrorHighValue();
         }
 
         /// <summary>

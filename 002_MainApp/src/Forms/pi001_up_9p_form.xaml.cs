@@ -408,6 +408,7 @@ namespace MainApp.Forms
         private void BReadLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
             ((Hart.UniversalCommands.UniversalDevice)HartDevice).C015_ReadDeviceInfo();
+            ((Hart.SpecialCommands.SpecialDevice)HartDevice).C207_ReadLoopErrorHighValue();
         }
 
         /// <summary>
