@@ -129,7 +129,7 @@ namespace Tests
             _pi002.Variables[(byte)PI002_11Z.VariablesTable.RADIO_FW] = BitConverter.GetBytes((ushort)0xF001);
 
             Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.NUMBER_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, new byte[] { 7 })).Item2);
-            Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.MINS_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes((UInt16)15))).Item2);
+            Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.MINS_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, new byte[] { 15 })).Item2);
             Assert.True(Run(device, device.HID005_Variable(PI002_11Z.VariablesTable.MAX_ALARM_PRESSURE, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes(110.25f))).Item2);
             device.Close();
             // Read back by a fresh device class from the variables the instrument kept.

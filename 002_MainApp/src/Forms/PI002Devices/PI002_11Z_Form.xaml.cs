@@ -236,7 +236,7 @@ namespace MainApp.Forms.PI002Devices
                 alarmSendBits |= (Byte)(cbIsSendBattery.IsChecked == true ? 16 : 0);
                 /* сохранить */
                 _device?.AddCommand(_device?.HID005_Variable(VariablesTable.NUMBER_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, new Byte[1] { (Byte)nor }));
-                _device?.AddCommand(_device?.HID005_Variable(VariablesTable.MINS_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes((UInt16)nre.Value.TotalMinutes)));
+                _device?.AddCommand(_device?.HID005_Variable(VariablesTable.MINS_OF_RECONNECTS, PI002_11Z.VariablesDirection.WRITE, new Byte[1] { (Byte)nre.Value.TotalMinutes }));
                 /* влажность */
                 _device?.AddCommand(_device?.HID005_Variable(VariablesTable.MIN_ALARM_HUMIDITY, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes(hmin)));
                 _device?.AddCommand(_device?.HID005_Variable(VariablesTable.MAX_ALARM_HUMIDITY, PI002_11Z.VariablesDirection.WRITE, BitConverter.GetBytes(hmax)));
