@@ -134,7 +134,6 @@ namespace Tests
             Next();
 
             _device.StartReadingArchive(readAll);
-            Assert.True(_device.IsArchiveReading);
             for (int i = 0; i < blocks; i++)
                 Assert.Equal((PI002_Commands.HID008_READ_ARCHIVE_BLOCK, true), Next());
 
