@@ -41,7 +41,7 @@ namespace MainApp
             AddEventInfo("Запущена проверка обновления ПО");
             string appVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString(); //версия ПО
             string productName = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyProductAttribute>().Product; //идентификатор ПО
-            UpdateChecker.UpdateChecker myUpdate = new UpdateChecker.UpdateChecker("https://updates.example/UpdateCheckerJson/apps.json"); //объект пакета проверки версий на сервере
+            UpdateChecker.UpdateChecker myUpdate = new UpdateChecker.UpdateChecker(AppArgs.UpdateAddress); //объект пакета проверки версий на сервере
             string lastVersion = await myUpdate.GetLastVersion(productName); //получение последней версии ПО с сервера
             AddEventInfo("Актуальная версия ПО - " + lastVersion);
 
