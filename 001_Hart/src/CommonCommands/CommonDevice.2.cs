@@ -342,10 +342,10 @@ namespace Hart.CommonCommands
         {
             var data = new List<byte>();
             data.Add(burstMsg);
-            // Periods go on the wire in units of 1/32 ms, so the division truncates. For example,
-            // 1000 ms is sent as 31 and comes back as 992 ms.
-            data.AddRange(Hart.Converter.SetUInt((uint)updatePeriodMs / 32));
-            data.AddRange(Hart.Converter.SetUInt((uint)maximumUpdatePeriodMs / 32));
+            // Periods go on the wire in units of 1/32 ms, so each value is multiplied by 32. For
+            // example, 1000 ms is sent as 32000.
+            data.AddRange(Hart.Converter.SetUInt((uint)updatePeriodMs * 32));
+            data.AddRange(Hart.Converter.SetUInt((uint)maximumUpdatePeriodMs * 32));
             // The command number is written as the literal 103 rather than taken from CommandByte.
             _sendMessages.Enqueue(new Frame(GetLongAdress(),
                 103, 
@@ -361,10 +361,10 @@ namespace Hart.CommonCommands
             if (data.Count >= 9)
             {
                 BurstMessage = data[0];
-                // Multiplying by 32 undoes the division used when writing. A uint wraps for raw
-                // values above 134,217,727.
-                BurstUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 1) * 32;
-                BurstMaximumUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 5) * 32;
+                // Dividing by 32 undoes the multiplication used when writing, converting 1/32 ms
+                // units back to milliseconds.
+                BurstUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 1) / 32;
+                BurstMaximumUpdatePeriodMs = Converter.GetUint32(data.ToArray(), 5) / 32;
                 return true;
             }
             else
