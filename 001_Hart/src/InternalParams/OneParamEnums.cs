@@ -18,32 +18,32 @@ namespace Hart.InternalParams
         /// </summary>
         public enum Type : byte
         {
-            [Description("Беззнаковое целое")]
+            [Description("Знаковое целое")]
             INT_8,
             /// <summary>
             /// Беззнаковое целое
             /// </summary>
             [Description("Беззнаковое целое")]
             UINT_8,
-            [Description("Беззнаковое целое")]
+            [Description("Знаковое целое")]
             INT_16,
             /// <summary>
             /// Беззнаковое целое
             /// </summary>
             [Description("Беззнаковое целое")]
             UINT_16,
-            [Description("Беззнаковое целое")]
+            [Description("Знаковое целое")]
             INT_32,
             /// <summary>
             /// Беззнаковое целое
             /// </summary>
             [Description("Беззнаковое целое")]
             UINT_32,
-            [Description("Беззнаковое целое")]
+            [Description("Число с плавающей точкой")]
             FLOAT,
             [Description("Беззнаковое целое")]
             POLY,
-            [Description("Беззнаковое целое")]
+            [Description("Число с плавающей точкой двойной точности")]
             DOUBLE,
         }
     }
