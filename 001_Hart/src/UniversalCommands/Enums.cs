@@ -656,7 +656,7 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("4-20/0-5 мА")]
 			SOURCE_420_05 = 16,
 			[DescriptionAttribute("4-20/0-20 мА")]
-			SOURCE_420_020 = 16
+			SOURCE_420_020 = 17
 		}
 
 		/// <summary>
