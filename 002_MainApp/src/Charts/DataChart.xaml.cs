@@ -320,8 +320,8 @@ namespace MainApp.Charts
             SeriesParams.Clear();
 
             DataChartModel.ResetAllAxes();
-            // _positionTier is not reset, so axes added after Clear start at the next tier rather
-            // than at the first.
+            // _positionTier is reset, so axes added after Clear start again at the first tier.
+            _positionTier = 0;
             AddDateTimeAxis();
 
             UpdateChart();
@@ -380,6 +380,10 @@ namespace MainApp.Charts
         private void DTPFrom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             // обнуляем секунды
+            if (!DTPFrom.Value.HasValue)
+            {
+                return;
+            }
             DateTime dt = DTPFrom.Value.Value;
             dt = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
 
@@ -396,6 +400,10 @@ namespace MainApp.Charts
         private void DTPTo_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             // обнуляем секунды
+            if (!DTPTo.Value.HasValue)
+            {
+                return;
+            }
             DateTime dt = DTPTo.Value.Value;
             dt = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
 
@@ -571,7 +579,7 @@ namespace MainApp.Charts
             if (nearestPoint.X != 0.0 || nearestPoint.Y != 0.0)
             {
                 // The same index is used for every series below, so all series must hold the same
-                // number of points and share timestamps; a shorter series throws here.
+                // number of points and share timestamps; a series too short for the index is left blank.
                 var index = points.IndexOf(nearestPoint);
                 var serieses = this.PlotView.ActualModel.Series.Cast<DataPointSeries>();
                 double[] values = new double[this.PlotView.ActualModel.Series.Count];
@@ -579,15 +587,14 @@ namespace MainApp.Charts
                 int i = 0;
 
                 DateTime time2 = new DateTime(1899, 12, 30);
-                // The time is taken from the first series in the model, which may be hidden; it is
-                // the same timestamp only while all series share timestamps.
-                time2 = time2.AddDays(serieses.ElementAt(0).Points[index].X);
+                // The time is taken from the point found in the tracked series.
+                time2 = time2.AddDays(nearestPoint.X);
 
                 // Hidden series keep their slot with a null description, so the indexer returns an
                 // empty string for them and slot i always matches the series order in the model.
                 foreach (var series in serieses)
                 {
-                    if (series.IsVisible)
+                    if (series.IsVisible && index < series.Points.Count)
                     {
                         values[i] = series.Points[index].Y;
                         descriptions[i++] = series.Title;
