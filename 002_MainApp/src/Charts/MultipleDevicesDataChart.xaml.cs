@@ -441,6 +441,7 @@ namespace MainApp.Charts
 
         private void DTPFrom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            if (!((Xceed.Wpf.Toolkit.DateTimePicker)sender).Value.HasValue) return;
             DateTime dt = ((Xceed.Wpf.Toolkit.DateTimePicker)sender).Value.Value;
             dt = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
             DisplayFrom = dt;
@@ -455,6 +456,7 @@ namespace MainApp.Charts
 
         private void DTPTo_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            if (!((Xceed.Wpf.Toolkit.DateTimePicker)sender).Value.HasValue) return;
             DateTime dt = ((Xceed.Wpf.Toolkit.DateTimePicker)sender).Value.Value;
             dt = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
             DisplayTo = dt;
@@ -484,7 +486,7 @@ namespace MainApp.Charts
             // The fit runs on the device's own axes before they are moved into the model.
             UpdateYAxis(si);
 
-            for (int i = 0; i < _lineSeries.Count; i++)
+            for (int i = 0; i < _lineSeries.Count && i < DeviceParams[si].LineSeries.Count; i++)
             {
                 // The device's objects take the shared slots. From here on, visibility and colour
                 // changes act on the selected device's curves.
