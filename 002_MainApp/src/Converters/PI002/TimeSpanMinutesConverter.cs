@@ -20,8 +20,8 @@ namespace MainApp.Converters.PI002
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // This returns a double and keeps fractions, so 1:30:30 gives 90.5, not an int.
-            return ((TimeSpan) value).TotalMinutes;
+            // This returns an int and drops fractions, so 1:30:30 gives 90.
+            return (int) ((TimeSpan) value).TotalMinutes;
         }
 
         #endregion
