@@ -56,13 +56,22 @@ namespace MainApp.Forms
         }
 
         /// <summary>
-        /// SelectedDate.Value throws if no date is picked. The TDD write runs before the message
-        /// write, so the message is never written when the TDD write fails.
+        /// SelectedDate.Value throws if no date is picked, and the catch shows the error. The TDD
+        /// write runs before the message write, so the message is never written when the TDD
+        /// write fails.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
-            ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
-            ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
+            try
+            {
+                ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
+                ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных для записи тега, описания и даты");
+            }
         }
 
         private void BReadCurrentMeasure_Click(object sender, RoutedEventArgs e)
@@ -222,8 +231,8 @@ namespace MainApp.Forms
 
         /// <summary>
         /// The high alarm current is written first and the alarm code second. If the combo has no
-        /// selection, SelectedValue is null, and the resulting exception comes after the C208 write
-        /// has already gone out.
+        /// selection, SelectedValue is null, and the resulting exception comes before the C208 write
+        /// is sent.
         /// </summary>
         private void BWriteLoopAlarmLevel_Click(object sender, RoutedEventArgs e)
         {
@@ -231,8 +240,9 @@ namespace MainApp.Forms
             try
             {
                 value = TextParser.GetFloat(tbAlarmCurrentHighValue.Text);
+                var alarmLevel = Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString());
                 ((SpecialDevice)HartDevice).C208_WriteLoopErrorHighValue(value);
-                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.ToString()));
+                ((CommonDevice)HartDevice).C100_WritePVAlarmCode(alarmLevel);
             }
             catch (Exception ex)
             {
