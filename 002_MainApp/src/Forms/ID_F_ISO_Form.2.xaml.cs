@@ -154,6 +154,11 @@ namespace MainApp.Forms
 
     private void WriteTTD_Click(object sender, RoutedEventArgs e)
     {
+      if (!dpDate.SelectedDate.HasValue)
+      {
+        MessageBox.Show("Выберите дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+        return;
+      }
       ((Hart.UniversalCommands.UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
       ((Hart.UniversalCommands.UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
     }
@@ -193,6 +198,7 @@ namespace MainApp.Forms
         if (cbSqrtCutOff.SelectedIndex == -1) { throw new Exception("Выберите процент отсчечки сигнала для корнеизвлекающей ф-ции"); }
         if (cbSqrtHyst.SelectedIndex == -1) { throw new Exception("Выберите процент гистерезиса сигнала для корнеизвлекающей ф-ции"); }
         if (cbScalingType.SelectedIndex == -1) { throw new Exception("Выберите тип величины масштабирования"); }
+        if (cbTransferFunction.SelectedValue == null) { throw new Exception("Выберите передаточную функцию"); }
 
 				// The range goes out first, followed by damping, transfer function, square-root,
 				// scaling and density settings, all from one click.
@@ -742,7 +748,8 @@ namespace MainApp.Forms
     {
 			if (cbPVUnits.SelectedIndex == -1)
 			{
-				throw new Exception("Выберите величину пересчета измеренного давления");
+				MessageBox.Show("Выберите величину пересчета измеренного давления", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+				return;
       }
 
       // After a unit change the PV, device info and sensor info are read again, so the displayed
