@@ -307,7 +307,7 @@ namespace MainApp.Forms
                         string devType = String.Format("{0} № {1}", device.ArchiveRecords[j].Type, device.ArchiveRecords[j].SerialNumber);
                         // Adds each transmitter only once, in order of first appearance in the
                         // archive.
-                        if (TypeList.Exists(x => x.EndsWith(devType)) == false)
+                        if (TypeList.Exists(x => x == devType) == false)
                         {
                             TypeList.Add(devType);
                             GatewayChart.AddDevice(devType, devType);

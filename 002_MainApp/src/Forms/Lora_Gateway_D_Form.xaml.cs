@@ -378,7 +378,7 @@ namespace MainApp.Forms
 
                         // A label is added the first time it is met, so AddDevice runs once per
                         // label and not once per record.
-                        if (fileterDevicesList.Exists(x => x.EndsWith(devType)) == false)
+                        if (fileterDevicesList.Exists(x => x == devType) == false)
                         {
                             fileterDevicesList.Add(devType);
                             GatewayChart.AddDevice(devType, devType);
