@@ -307,7 +307,7 @@ namespace MainApp.Forms
                         string devType = string.Format("{0} № {1}", device.ArchiveRecords[i].Type, device.ArchiveRecords[i].SerialNumber);
                         // Each key is added to the chart once. Records for the same sensor reuse
                         // that series.
-                        bool isExist = devices.Exists(x => x.EndsWith(devType));
+                        bool isExist = devices.Contains(devType);
                         if (!isExist)
                         {
                             devices.Add(devType);

@@ -301,7 +301,7 @@ namespace MainApp.Forms
                         string devType = string.Format("{0} № {1}", device.ArchiveRecords[i].Type, device.ArchiveRecords[i].SerialNumber);
                         // One chart device per distinct "Type № Serial" pair, added before any
                         // data point refers to it.
-                        if (!ids.Exists(x => x.EndsWith(devType)))
+                        if (!ids.Contains(devType))
                         {
                             ids.Add(devType);
                             Lora_T_Ti_Chart.AddDevice(devType, devType);
