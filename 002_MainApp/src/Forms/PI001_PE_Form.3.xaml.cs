@@ -101,6 +101,11 @@ namespace MainApp.Forms
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
             // A date must be picked, because SelectedDate.Value throws when none is.
+            if (!dpDate.SelectedDate.HasValue)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             _hd.C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             _hd.C017_WriteMessage(tbMessage.Text);
         }
@@ -128,11 +133,11 @@ namespace MainApp.Forms
                 float lower = tbPVLowerValue.Text.GetFloat();
                 float upper = tbPVUpperValue.Text.GetFloat();
                 float dempfer = tbPVDempferValue.Text.GetFloat();
+                var transferFunction = Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
                 
                 _hd.C035_WritePVRangeValue(lower, upper);
                 _hd.C034_WritePVDempferValue(dempfer);
-                _hd.C047_WritePVTransferFunction(
-                    Enums.GetValueFromDescription<Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                _hd.C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
