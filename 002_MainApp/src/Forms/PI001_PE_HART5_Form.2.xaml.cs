@@ -129,6 +129,12 @@ namespace MainApp.Forms
 
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (!dpDate.SelectedDate.HasValue)
+            {
+                MessageBox.Show("Выберите дату");
+                return;
+            }
+
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text,
                     tbDescription.Text,
                     dpDate.SelectedDate.Value);
