@@ -144,6 +144,11 @@ namespace MainApp.Forms
         // write TDD + write message
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (!dpDate.SelectedDate.HasValue)
+            {
+                MessageBox.Show("Выберете дату", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             (this.HartDevice as Hart.UniversalCommands.UniversalDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             (this.HartDevice as Hart.UniversalCommands.UniversalDevice).C017_WriteMessage(tbMessage.Text);
         }
@@ -635,9 +640,9 @@ namespace MainApp.Forms
         /// </summary>
         private void dgInternalParams_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
         {
-            // GetIndex returns the row's position in the grid view. That position matches the
-            // index into Data only while the grid shows Data unsorted and unfiltered.
-            int index = e.Row.GetIndex();
+            // The row's item is looked up in Data itself, so the index stays correct whether or
+            // not the grid view is sorted or filtered.
+            int index = ((System.Collections.IList)(this.HartDevice as Hart.SpecialCommands.SpecialDevice).InternalParams.Data).IndexOf(e.Row.Item);
             if ((this.HartDevice as Hart.SpecialCommands.SpecialDevice).InternalParams.Data[index].IsReadOnly)
             {
                 e.Cancel = true;
