@@ -133,6 +133,12 @@ namespace MainApp.Forms
         {
             // SelectedDate.Value throws when no date is picked, so a date must be chosen before
             // writing.
+            if (!dpDate.SelectedDate.HasValue)
+            {
+                System.Windows.MessageBox.Show("Выберете дату");
+                return;
+            }
+
             HartDevice.C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             HartDevice.C017_WriteMessage(tbMessage.Text);
         }
@@ -162,10 +168,11 @@ namespace MainApp.Forms
                 float PVLowerValue = TextParser.GetFloat(tbPVLowerValue.Text);
                 float PVUpperValue = TextParser.GetFloat(tbPVUpperValue.Text);
                 float PVDempferValue = TextParser.GetFloat(tbPVDempferValue.Text);
+                var transferFunction = Hart.UniversalCommands.Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString());
 
                 HartDevice.C035_WritePVRangeValue(PVLowerValue, PVUpperValue);
                 HartDevice.C034_WritePVDempferValue(PVDempferValue);
-                HartDevice.C047_WritePVTransferFunction(Hart.UniversalCommands.Enums.GetValueFromDescription<Hart.UniversalCommands.Enums.TransferFunction>(cbTransferFunction.SelectedValue.ToString()));
+                HartDevice.C047_WritePVTransferFunction(transferFunction);
             }
             catch (Exception ex)
             {
