@@ -863,6 +863,11 @@ namespace MainApp.Forms
             // revision 4 or later; below that, these handlers do nothing and show no message.
             if ((_hd as UniversalDevice).SwVersion >= 8 && (_hd as UniversalDevice).DeviceRevision >= 4)
             {
+                if (cbReviseSensorType.SelectedIndex == -1)
+                {
+                    MessageBox.Show("Выберите сенсор для линеаризации", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 // SelectedIndex is cast straight to UserCorrectionType, so the combo's items must
                 // follow that enum's order.
                 UserCorrectionType type = (UserCorrectionType)cbReviseSensorType.SelectedIndex;
@@ -877,6 +882,11 @@ namespace MainApp.Forms
             // index cast as the read handler.
             if ((_hd as UniversalDevice).SwVersion >= 8 && (_hd as UniversalDevice).DeviceRevision >= 4)
             {
+                if (cbReviseSensorType.SelectedIndex == -1)
+                {
+                    MessageBox.Show("Выберите сенсор для линеаризации", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 UserCorrectionType type = (UserCorrectionType)cbReviseSensorType.SelectedIndex;
                 (_hd as SpecialDevice).C249_WriteUserCorrectionTable(type);
             }

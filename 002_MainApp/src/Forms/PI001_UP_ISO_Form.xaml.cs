@@ -728,6 +728,11 @@ namespace MainApp.Forms
 
         private void bReadRevise_Click(object sender, RoutedEventArgs e)
         {
+            if (cbReviseSensorType.SelectedIndex == -1)
+            {
+                MessageBox.Show("Выберите сенсор для линеаризации", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             // The combo-box index is cast straight to UserCorrectionType, so the order of its
             // items must match that enum. The table is read first, then its enabled state.
             Enums.UserCorrectionType type = (Enums.UserCorrectionType)cbReviseSensorType.SelectedIndex;
@@ -737,6 +742,11 @@ namespace MainApp.Forms
 
         private void bWriteRevisePoints_Click(object sender, RoutedEventArgs e)
         {
+            if (cbReviseSensorType.SelectedIndex == -1)
+            {
+                MessageBox.Show("Выберите сенсор для линеаризации", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             // The enabled state sent here comes from the correction table's IsEnabled property,
             // which chbReviceEnabled changes through its IsChecked binding. Ticking the box
             // therefore takes effect only when this write runs.

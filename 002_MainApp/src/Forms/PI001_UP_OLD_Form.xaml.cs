@@ -869,6 +869,11 @@ namespace MainApp.Forms
             // higher; other devices ignore the click without a message.
             if (((UniversalDevice)HartDevice).SwVersion >= 8 && ((UniversalDevice)HartDevice).DeviceRevision >= 4)
             {
+                if (cbReviseSensorType.SelectedIndex == -1)
+                {
+                    MessageBox.Show("Выберите сенсор для линеаризации", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 // The combo box index is cast straight to UserCorrectionType, so its item order
                 // must follow the enum.
                 UserCorrectionType sensorType = (UserCorrectionType)cbReviseSensorType.SelectedIndex;
@@ -880,13 +885,18 @@ namespace MainApp.Forms
         {
             if (((UniversalDevice)HartDevice).SwVersion >= 8 && ((UniversalDevice)HartDevice).DeviceRevision >= 4)
             {
+                if (cbReviseSensorType.SelectedIndex == -1)
+                {
+                    MessageBox.Show("Выберите сенсор для линеаризации", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 UserCorrectionType sensorType = (UserCorrectionType)cbReviseSensorType.SelectedIndex;
                 ((SpecialDevice)HartDevice).C249_WriteUserCorrectionTable(sensorType);
             }
         }
 
         /// <summary>
-        /// SetDefault acts on the UserCorrection entry chosen by the combo box index; unlike the
+        /// SetDefault acts on the UserCorrection entry chosen by the combo box index; like the
         /// read and write handlers, this one rejects an empty selection first.
         /// </summary>
         private void bResetDefaultRevisePoints_Click(object sender, RoutedEventArgs e)
