@@ -56,7 +56,12 @@ namespace MainApp.Forms
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
             // A date must be picked first. SelectedDate is nullable, and .Value throws when
-            // nothing is selected. This call is outside any try block.
+            // nothing is selected.
+            if (!dpDate.SelectedDate.HasValue)
+            {
+                MessageBox.Show("Выберите дату");
+                return;
+            }
             HartDevice.C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
             HartDevice.C017_WriteMessage(tbMessage.Text);
         }
@@ -532,6 +537,11 @@ namespace MainApp.Forms
         {
             // The alarm level is written first. The malfunction bit follows only for SwVersion >=
             // 5, the same gate as the read handler and the checkbox visibility.
+            if (cbLoopAlarmLevel.SelectedValue == null)
+            {
+                MessageBox.Show("Выберите уровень аварийного сигнала");
+                return;
+            }
             HartDevice.C100_WritePVAlarmCode(Enums.GetValueFromDescription<Enums.AlarmLevel>(cbLoopAlarmLevel.SelectedValue.
                                             ToString()));
 
