@@ -403,11 +403,10 @@ namespace MainApp.Forms
                 double KVD0_A = TextParser.GetDouble(tbKVDA0.Text);
                 double KVD0_B = TextParser.GetDouble(tbKVDB0.Text);
                 double KVD0_R = TextParser.GetDouble(tbKVDR0.Text);
-                // Sensor 2 fields use the invariant culture, where ',' is the group separator. For
-                // example, "1,5" parses as 15, so decimals must use '.'.
-                double KVD1_A = Convert.ToDouble(tbKVDA1.Text, System.Globalization.CultureInfo.InvariantCulture);
-                double KVD1_B = Convert.ToDouble(tbKVDB1.Text, System.Globalization.CultureInfo.InvariantCulture);
-                double KVD1_R = Convert.ToDouble(tbKVDR1.Text, System.Globalization.CultureInfo.InvariantCulture);
+                // Sensor 2 fields are parsed the same way as the sensor 1 fields.
+                double KVD1_A = TextParser.GetDouble(tbKVDA1.Text);
+                double KVD1_B = TextParser.GetDouble(tbKVDB1.Text);
+                double KVD1_R = TextParser.GetDouble(tbKVDR1.Text);
                 ((SpecialDevice)HartDevice).C217_WriteKVD(1, Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString()), KVD0_A, KVD0_B, KVD0_R);
                 ((SpecialDevice)HartDevice).C217_WriteKVD(2, Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString()), KVD1_A, KVD1_B, KVD1_R);
             }

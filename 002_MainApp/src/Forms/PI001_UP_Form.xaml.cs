@@ -433,9 +433,8 @@ namespace MainApp.Forms
 
         /// <summary>
         /// All six coefficients and both calculation types are read before either write, and
-        /// sensor 1 is written before sensor 2. The first sensor's three values go through
-        /// TextParser, the second sensor's through the invariant culture, whose decimal separator
-        /// is a point, so "0.5" reads as one half whatever the system locale.
+        /// sensor 1 is written before sensor 2. All six values go through TextParser, which takes
+        /// a comma or a point as the decimal separator.
         /// </summary>
         private void BWriteKVDSettings_Click(object sender, RoutedEventArgs e)
         {
@@ -444,9 +443,9 @@ namespace MainApp.Forms
                 double r1 = TextParser.GetDouble(tbKVDA0.Text);
                 double r2 = TextParser.GetDouble(tbKVDB0.Text);
                 double r3 = TextParser.GetDouble(tbKVDR0.Text);
-                double r4 = Convert.ToDouble(tbKVDA1.Text, System.Globalization.CultureInfo.InvariantCulture);
-                double r5 = Convert.ToDouble(tbKVDB1.Text, System.Globalization.CultureInfo.InvariantCulture);
-                double r6 = Convert.ToDouble(tbKVDR1.Text, System.Globalization.CultureInfo.InvariantCulture);
+                double r4 = TextParser.GetDouble(tbKVDA1.Text);
+                double r5 = TextParser.GetDouble(tbKVDB1.Text);
+                double r6 = TextParser.GetDouble(tbKVDR1.Text);
                 SensorCalcType calcType0 = Hart.UniversalCommands.Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString());
                 SensorCalcType calcType1 = Hart.UniversalCommands.Enums.GetValueFromDescription<SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString());
                 ((SpecialDevice)HartDevice).C217_WriteKVD(1, calcType0, r1, r2, r3);
