@@ -107,6 +107,11 @@ namespace MainApp.Forms
 
         private void WriteTTD_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                System.Windows.MessageBox.Show("Выберете дату");
+                return;
+            }
             (HartDevice as Hart.UniversalCommands.UniversalDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, (System.DateTime)dpDate.SelectedDate);
             (HartDevice as Hart.UniversalCommands.UniversalDevice).C017_WriteMessage(tbMessage.Text);
         }
