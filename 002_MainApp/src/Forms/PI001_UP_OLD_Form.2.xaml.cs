@@ -143,13 +143,21 @@ namespace MainApp.Forms
 
         /// <summary>
         /// SelectedDate is nullable, so with no date picked .Value throws InvalidOperationException
-        /// before anything is sent, and no try block surrounds it. The message is written only
+        /// before anything is sent, and the catch below reports it. The message is written only
         /// after the tag write returns.
         /// </summary>
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
-            ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
-            ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
+            try
+            {
+                ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, dpDate.SelectedDate.Value);
+                ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                Log.Add(Log.LOG_LEVEL_e.ERROR, "Ошибка подготовки данных для записи тега");
+            }
         }
 
         /// <summary>
