@@ -159,6 +159,11 @@ namespace MainApp.Forms
         private void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
             //запись описателя
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберите дату");
+                return;
+            }
             ((UniversalCommands.UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, (DateTime)dpDate.SelectedDate);
             //запись сообщения
             ((UniversalCommands.UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
@@ -403,7 +408,7 @@ namespace MainApp.Forms
         /// </summary>
         private void BReadSensorSettings_Click(object sender, RoutedEventArgs e)
         {
-            ((HartDevices.PI001_PS_HART5)(object)HartDevice).C219_ReadInputType();
+            ((HartDevices.PI001_UP_OLD_HART5)(object)HartDevice).C219_ReadInputType();
         }
 
         /// <summary>
