@@ -79,8 +79,12 @@ namespace MainApp.Forms
                     {
                         if (name == (byte)Enums.PI002Type.PI002_0)
                         {
-                            // Replacing the device here leaves the handlers on the previous
-                            // instance attached, so both can raise events into this form.
+                            // The previous instance is detached and closed before the swap, so
+                            // only the new one raises events into this form.
+                            ((HIDDevice.Device)PI002Device).CommandRecieved -= CommandRecieved;
+                            ((HIDDevice.Device)PI002Device).ErrorMessage -= ErrorMessage;
+                            ((HIDDevice.Device)PI002Device).DeviceDisconnected -= DeviceDisconnected;
+                            ((HIDDevice.Device)PI002Device).Close();
                             PI002Device = Activator.CreateInstance(Type.GetType(type.FullName));
 
                             ((HIDDevice.Device)PI002Device).CommandRecieved += CommandRecieved;
@@ -114,6 +118,10 @@ namespace MainApp.Forms
                     {
                         if (name == (byte)((Parameters)PI002Device).PI002Type)
                         {
+                            ((HIDDevice.Device)PI002Device).CommandRecieved -= CommandRecieved;
+                            ((HIDDevice.Device)PI002Device).ErrorMessage -= ErrorMessage;
+                            ((HIDDevice.Device)PI002Device).DeviceDisconnected -= DeviceDisconnected;
+                            ((HIDDevice.Device)PI002Device).Close();
                             PI002Device = Activator.CreateInstance(Type.GetType(type.FullName));
 
                             ((HIDDevice.Device)PI002Device).CommandRecieved += CommandRecieved;
