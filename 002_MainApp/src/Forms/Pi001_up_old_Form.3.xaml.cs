@@ -123,6 +123,12 @@ namespace MainApp.Forms
 		/// </summary>
 		private void WriteTTD_Click(object sender, RoutedEventArgs e)
 		{
+			if (!dpDate.SelectedDate.HasValue)
+			{
+				MessageBox.Show("Выберете дату");
+				return;
+			}
+
 			((Hart.UniversalCommands.UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text,
 				dpDate.SelectedDate.Value);
 			((Hart.UniversalCommands.UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
