@@ -457,9 +457,9 @@ namespace MainApp.Forms
                 KVDB0 = TextParser.GetDouble(tbKVDB0.Text);
                 KVDR0 = TextParser.GetDouble(tbKVDR0.Text);
 
-                KVDA1 = Convert.ToDouble(tbKVDA1.Text, CultureInfo.InvariantCulture);
-                KVDB1 = Convert.ToDouble(tbKVDB1.Text, CultureInfo.InvariantCulture);
-                KVDR1 = Convert.ToDouble(tbKVDR1.Text, CultureInfo.InvariantCulture);
+                KVDA1 = TextParser.GetDouble(tbKVDA1.Text);
+                KVDB1 = TextParser.GetDouble(tbKVDB1.Text);
+                KVDR1 = TextParser.GetDouble(tbKVDR1.Text);
 
                 var calcType0 = Enums.GetValueFromDescription<Enums.SensorCalcType>(cbSensorCalcType0.SelectedValue.ToString());
                 var calcType1 = Enums.GetValueFromDescription<Enums.SensorCalcType>(cbSensorCalcType1.SelectedValue.ToString());
