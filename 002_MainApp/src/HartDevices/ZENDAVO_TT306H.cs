@@ -897,7 +897,7 @@ namespace MainApp.HartDevices
             // Bytes 0 to 4 hold the sensor, type, wiring, CJ type and status. Floats follow at 9
             // (CJ fixed value), 13 (R0 correction), 17 (upper limit), 21 (low limit) and 25
             // (minimum span). Bytes 5 to 8 are not read.
-            if (data.Count >= 30)
+            if (data.Count >= 29)
             {
                 // Sensor 0 is sensor 1 and 1 is sensor 2. Other numbers change nothing but still
                 // return true.
