@@ -376,7 +376,7 @@ namespace MainApp.ModbusDevices
 
         public void ReadMainParams()
         {
-            ReadRegs(DeviceRegsId.REG_LORA_BAND, 6);
+            ReadRegs(DeviceRegsId.REG_LORA_BAND, 7);
         }
 
         public void WriteMainParams()
