@@ -32,9 +32,10 @@ namespace MainApp.ModbusDevices
             get => _device;
             set
             {
+                if (_device != null)
+                    _device.ConnectionInstance.Callbacks.MessageRecievedEvent -= CommandRecieve;
                 _device = value;
-                // Every assignment adds another handler, and the previous device's handler stays.
-                // Assigning after the Device constructor makes each reply be handled twice.
+                // The handler moves from the previous device to the new one, so each reply is handled once.
                 _device.ConnectionInstance.Callbacks.MessageRecievedEvent += CommandRecieve;
             }
         }
@@ -72,20 +73,20 @@ namespace MainApp.ModbusDevices
 
             { new RegInfo( 0x00,   1,      1) }, //ID устройства
             { new RegInfo( 0x01,   3,      1) }, //скорость порта 
-            { new RegInfo( 0x07,   10,     1) }, //четность порта 
-            { new RegInfo( 0x08,   11,     1) }, //стоп биты порта 
+            { new RegInfo( 0x02,   10,     1) }, //четность порта 
+            { new RegInfo( 0x03,   11,     1) }, //стоп биты порта 
 
-            { new RegInfo( 0x01,   0x1F,   1) }, //температура модуля 
-            { new RegInfo( 0x0E,   0x21,   1) }, //перезагрузка
-            { new RegInfo( 0x03,   0x22,   1) }, //Тип датчика
-            { new RegInfo( 0x02,   0x23,   1) }, //температура первого канала 
-            { new RegInfo( 0x05,   0x25,   2) }, //температура второго канала
+            { new RegInfo( 0x04,   0x1F,   1) }, //температура модуля 
+            { new RegInfo( 0x05,   0x21,   1) }, //перезагрузка
+            { new RegInfo( 0x06,   0x22,   1) }, //Тип датчика
+            { new RegInfo( 0x07,   0x23,   1) }, //температура первого канала 
+            { new RegInfo( 0x08,   0x25,   2) }, //температура второго канала
 
-            { new RegInfo( 0x0B,   0x3C,   1) }, //частота опроса датчиков 
-            { new RegInfo( 0x0C,   0x50,   1) }, //поправка по частоте 
-            { new RegInfo( 0x06,   220,    1) }, //верхняя граница детектора в единичную сигнализацию
-            { new RegInfo( 0x0F,   400,    1) }, //нижняя граница детектора в единичную сигнализацию
-            { new RegInfo( 0x0D,   600,    1) }, //граница срабатывания Р-001 
+            { new RegInfo( 0x0D,   0x3C,   1) }, //частота опроса датчиков 
+            { new RegInfo( 0x0E,   0x50,   1) }, //поправка по частоте 
+            { new RegInfo( 0x0B,   220,    1) }, //верхняя граница детектора в единичную сигнализацию
+            { new RegInfo( 0x0C,   400,    1) }, //нижняя граница детектора в единичную сигнализацию
+            { new RegInfo( 0x0E,   600,    1) }, //граница срабатывания Р-001 
             { new RegInfo( 0x09,   680,    2) }, //температура Р-001 
             { new RegInfo( 0x0A,   760,    2) }, //канд для остальных температур 
             { new RegInfo( 0x10,   820,    2) }, //канд для 010 
@@ -253,12 +254,24 @@ namespace MainApp.ModbusDevices
             _device.C16_WriteRegisters(regInfo.StartAddress, values);
         }
         /// <summary>
-        /// With the last entry at 820, size 2, this asks for 822 registers starting at 0.
+        /// Reads from the first entry to the end of the last one, in requests of at most 125
+        /// registers that each start and end on entry boundaries.
         /// </summary>
         public void ReadAllRegs()
         {
-            RegInfo last = _regInfo.Last();
-            _device.C3_ReadHoldingRegister(0, (UInt16)(last.StartAddress + last.Size));
+            int idx = 0;
+            while (idx < _regInfo.Count)
+            {
+                var start = _regInfo[idx].StartAddress;
+                int end = _regInfo[idx].StartAddress + _regInfo[idx].Size;
+                idx++;
+                while (idx < _regInfo.Count && _regInfo[idx].StartAddress + _regInfo[idx].Size - start <= 125)
+                {
+                    end = _regInfo[idx].StartAddress + _regInfo[idx].Size;
+                    idx++;
+                }
+                _device.C3_ReadHoldingRegister(start, (UInt16)(end - start));
+            }
         }
 
         /// <summary>
@@ -280,9 +293,8 @@ namespace MainApp.ModbusDevices
                 regValues[i] = (UInt16)((data[num] << 8) + data[num + 1]);
             }
 
-            // Parsing stops at the first address with no table entry, and later registers are
-            // dropped. A read from 0 is decoded only for addresses 0 and 1, because address 2 has
-            // no entry.
+            // An address with no table entry is skipped one register at a time, and parsing
+            // continues with the next address.
             for (int i = 0, start = startAddress; i < regValues.Length;)
             {
                 RegInfo regInfo = _regInfo.Find(item => item.StartAddress == start);
@@ -342,7 +354,8 @@ namespace MainApp.ModbusDevices
                 else
                 {
                     System.Diagnostics.Debug.WriteLine($"Данные с адресом {start} не обрабатываются в{System.Reflection.MethodInfo.GetCurrentMethod().Name}");
-                    break;
+                    start++;
+                    i++;
                 }
             }
         }
