@@ -284,15 +284,18 @@ namespace MainApp.ModbusDevices
         }
 
         /// <summary>
-        /// Requests one block from address 0 to the end of the last list entry. With the 1.0 list
-        /// that entry is at 820 with size 2, so 822 words are requested. This only covers every
-        /// register while the last entry has the highest address.
+        /// Requests blocks of at most 125 words, the most one function 3 read carries, from address
+        /// 0 to the end of the last list entry. With the 1.0 list that entry is at 820 with size 2,
+        /// so 822 words are requested in seven reads. This only covers every register while the
+        /// last entry has the highest address.
         /// </summary>
         public void ReadAllRegs()
         {
             var lastReg = _regInfo.Last();
 
-            _device.C3_ReadHoldingRegister(0, (ushort)(lastReg.StartAddress + lastReg.Size));
+            int total = lastReg.StartAddress + lastReg.Size;
+            for (int start = 0; start < total; start += 125)
+                _device.C3_ReadHoldingRegister((ushort)start, (ushort)Math.Min(125, total - start));
         }
 
         /// <summary>
