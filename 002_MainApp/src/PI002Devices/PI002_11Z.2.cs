@@ -939,9 +939,9 @@ namespace MainApp.PI002Devices
                         break;
                     }
                 case VariablesTable.IS_CHECK_SENSOR_CONNECTION:
-                    // Only bit 0 of the low byte is read. The other byte of this register does not
+                    // Only bit 0 of the high byte is read. The other byte of this register does not
                     // affect the property.
-                    base.IsCheckSensorConnection = ((msg.Data[1] & 1) != 0);
+                    base.IsCheckSensorConnection = ((msg.Data[2] & 1) != 0);
                     break;
                 case VariablesTable.SERIAL_NUMBER:
                     // Four bytes starting at Data[1], in machine byte order.
