@@ -47,6 +47,8 @@ namespace Modbus
         {
             // Connect exists only on ConnectionOverSerial, and the constructor always creates that
             // type.
+            _connection.Callbacks.CommandsQueueCountEvent -= CommandQueueCount;
+            _connection.Callbacks.CommandsQueueCountEvent += CommandQueueCount;
             return (_connection as ConnectionOverSerial).Connect();
         }
 
