@@ -15,9 +15,9 @@ namespace PolynomApproximation
         {
             Array.Clear(_result, 0, _result.Length);
             int    info;
-            // With fewer points than the requested count, the fit uses Count+1 functions. This is
-            // still no more than degree, so it fits in _result.
-            var start_degree = etalon.Count + 1;
+            // With fewer points than the requested count, the fit uses Count functions. This is
+            // less than degree, so it fits in _result.
+            var start_degree = etalon.Count;
             var    x = new double[real.Count];
             var    y = new double[etalon.Count];
             double[] norder;
