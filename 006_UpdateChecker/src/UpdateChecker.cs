@@ -75,6 +75,10 @@ namespace UpdateChecker
             { 
                 return ""; 
             }
+            finally
+            {
+                httpClient.Dispose();
+            }
             
             return version;
         }
