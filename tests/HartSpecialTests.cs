@@ -117,6 +117,10 @@ namespace Tests
             Assert.True(device.IsCanChangeSensor);
             Assert.Equal(PI001_PE.TYPE.K, device.BodyType);
             Assert.Equal("ПИ-001/УПЕ", device.DeviceTypeText);
+            _slave.OutputType = 17;
+            device.C210_ReadDeviceAdditionalInfo();
+            Next(210);
+            Assert.Equal(OutputType.SOURCE_420_020, device.OutputType);
 
             device.C215_WriteSensorSettings(SensorType.Transmitter_EcnoFP5051, SensorConnectionScheme._2_wire_LinearAndSquareRoot, SensorMathType.Avg);
             Next(215);
