@@ -339,6 +339,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ZENDAVO_TT306H_SensorParams_ReadFromTheWholeReply()
+        {
+            var slave = new HartZendavoSlave(tt306: true) { DeviceType = 0xE635 };
+            // sensor, type code, wires, CJ type, status, 4 bytes, then CJ value, R0 correction,
+            // upper and lower limits and minimum span: 29 bytes
+            slave.Commands[132] = d => HartSlave.Concat(new byte[] { d[0], 8, 3, 1, 0, 0, 0, 0, 0 },
+                HartSlave.Float(25f), HartSlave.Float(0f), HartSlave.Float(850f), HartSlave.Float(-200f), HartSlave.Float(10f));
+            var device = Connect(new ZENDAVO_TT306H(), slave);
+
+            device.CS132_ReadSensorParams(0);
+            Next(132);
+            Assert.Equal(5, device.Sensor1Type);
+            Assert.Equal(1, device.Sensor1Connection);
+            Assert.Equal(850f, device.Sensor1UpperLimit);
+            Assert.Equal(10f, device.Sensor1MinSpan);
+        }
+
+        [Fact]
         public void ZENDAVO_TT306H_CurrentReversal()
         {
             var slave = new HartZendavoSlave(tt306: true) { DeviceType = 0xE635 };
