@@ -136,6 +136,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Modem_MainParamsReadIncludesTheSlipFlag()
+        {
+            _slave.DeviceId = Lora_PI002_USB_Modem.ClassModbusDeviceType;
+            var modem = new Lora_PI002_USB_Modem { BasicDevice = _device, ReportServerID = Identify() };
+            _slave.Registers[20] = 0;   // REG_IS_SLIP_ENABLED, off
+
+            modem.ReadMainParams();
+
+            Assert.True(SpinWait.SpinUntil(() => !modem.IsSlipEnabled, 10000));
+        }
+
+        [Fact]
         public void Modem_ReadsThePacketBufferUntilTheEnd()
         {
             _slave.DeviceId = Lora_PI002_USB_Modem.ClassModbusDeviceType;
