@@ -117,6 +117,10 @@ namespace Tests
             Assert.True(device.IsCanChangeSensor);
             Assert.Equal(PI001_PE.TYPE.K, device.BodyType);
             Assert.Equal("ПИ-001/УПЕ", device.DeviceTypeText);
+            _slave.OutputType = 17;
+            device.C210_ReadDeviceAdditionalInfo();
+            Next(210);
+            Assert.Equal(OutputType.SOURCE_420_020, device.OutputType);
 
             device.C215_WriteSensorSettings(SensorType.Transmitter_EcnoFP5051, SensorConnectionScheme._2_wire_LinearAndSquareRoot, SensorMathType.Avg);
             Next(215);
@@ -332,6 +336,24 @@ namespace Tests
             Next(234); Next(235);
             Assert.Equal(20.5f, table.Points.Single().X);
             Assert.Equal(20f, table.Points.Single().Y);
+        }
+
+        [Fact]
+        public void ZENDAVO_TT306H_SensorParams_ReadFromTheWholeReply()
+        {
+            var slave = new HartZendavoSlave(tt306: true) { DeviceType = 0xE635 };
+            // sensor, type code, wires, CJ type, status, 4 bytes, then CJ value, R0 correction,
+            // upper and lower limits and minimum span: 29 bytes
+            slave.Commands[132] = d => HartSlave.Concat(new byte[] { d[0], 8, 3, 1, 0, 0, 0, 0, 0 },
+                HartSlave.Float(25f), HartSlave.Float(0f), HartSlave.Float(850f), HartSlave.Float(-200f), HartSlave.Float(10f));
+            var device = Connect(new ZENDAVO_TT306H(), slave);
+
+            device.CS132_ReadSensorParams(0);
+            Next(132);
+            Assert.Equal(5, device.Sensor1Type);
+            Assert.Equal(1, device.Sensor1Connection);
+            Assert.Equal(850f, device.Sensor1UpperLimit);
+            Assert.Equal(10f, device.Sensor1MinSpan);
         }
 
         [Fact]
