@@ -1,413 +1,327 @@
-using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using static MainApp.LEDControl.LEDControl;
 
 namespace MainApp.LEDControl
 {
-    public partial class LEDControlsStatusErrorPI002_4 : UserControl, INotifyPropertyChanged
+    /// <summary>
+    /// Логика взаимодействия для LEDControlsStatusErrorPI002.xaml
+    /// </summary>
+    public partial class LEDControlsStatusErrorPI002 : UserControl, INotifyPropertyChanged
     {
         /// <summary>
-        /// Backing fields for one light per bit of the 16-bit status word. The digit in each name
-        /// is the bit position, so _led6State follows mask 0x40 and _led15State follows 0x8000. All
-        /// sixteen are kept, but this layout binds lights only to bits 6 to 10, 12, 13 and 15.
+        /// Status holds the device error word as decimal text. Its empty default decodes to 0, so
+        /// all sixteen LEDs start off. Every change to the property, from code or from a binding,
+        /// runs the SetValue callback below.
         /// </summary>
-        protected LEDControl.LEDState _led0State;
-        protected LEDControl.LEDState _led1State;
-        protected LEDControl.LEDState _led2State;
-        protected LEDControl.LEDState _led3State;
-        protected LEDControl.LEDState _led4State;
-        protected LEDControl.LEDState _led5State;
-        protected LEDControl.LEDState _led6State;
-        protected LEDControl.LEDState _led7State;
-        protected LEDControl.LEDState _led8State;
-        protected LEDControl.LEDState _led9State;
-        protected LEDControl.LEDState _led10State;
-        protected LEDControl.LEDState _led11State;
-        protected LEDControl.LEDState _led12State;
-        protected LEDControl.LEDState _led13State;
-        protected LEDControl.LEDState _led14State;
-        protected LEDControl.LEDState _led15State;
+        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(string), typeof(LEDControlsStatusErrorPI002), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.AffectsRender, SetValue));
+
         /// <summary>
-        /// Each LEDnState setter raises PropertyChanged only when the state really changes. Feeding
-        /// the same status word twice leaves the bound lights untouched.
+        /// One backing field per bit: _ledNState holds bit N of the error word. The XAML places
+        /// led0 leftmost, so in this panel bit 0 appears on the left.
         /// </summary>
-        public LEDControl.LEDState LED0State
+        protected LEDState _led0State;
+        protected LEDState _led1State;
+        protected LEDState _led2State;
+        protected LEDState _led3State;
+        protected LEDState _led4State;
+        protected LEDState _led5State;
+        protected LEDState _led6State;
+        protected LEDState _led7State;
+        protected LEDState _led8State;
+        protected LEDState _led9State;
+        protected LEDState _led10State;
+        protected LEDState _led11State;
+        protected LEDState _led12State;
+        protected LEDState _led13State;
+        protected LEDState _led14State;
+        protected LEDState _led15State;
+
+        /// <summary>
+        /// Each LEDnState setter raises PropertyChanged only when the state really changes, so
+        /// decoding the same word again sends no notifications.
+        /// </summary>
+        public LEDState LED0State
         {
-            get
-            {
-                return _led0State;
-            }
+            get => _led0State;
             set
             {
                 if (_led0State != value)
                 {
                     _led0State = value;
-                    // This string must match the property name exactly, because the XAML bindings
-                    // find LEDnState by this name.
-                    RaisePropertyChanged("LED0State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED1State
+        public LEDState LED1State
         {
-            get
-            {
-                return _led1State;
-            }
+            get => _led1State;
             set
             {
                 if (_led1State != value)
                 {
                     _led1State = value;
-                    RaisePropertyChanged("LED1State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED2State
+        public LEDState LED2State
         {
-            get
-            {
-                return _led2State;
-            }
+            get => _led2State;
             set
             {
                 if (_led2State != value)
                 {
                     _led2State = value;
-                    RaisePropertyChanged("LED2State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED3State
+        public LEDState LED3State
         {
-            get
-            {
-                return _led3State;
-            }
+            get => _led3State;
             set
             {
                 if (_led3State != value)
                 {
                     _led3State = value;
-                    RaisePropertyChanged("LED3State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED4State
+        public LEDState LED4State
         {
-            get
-            {
-                return _led4State;
-            }
+            get => _led4State;
             set
             {
                 if (_led4State != value)
                 {
                     _led4State = value;
-                    RaisePropertyChanged("LED4State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED5State
+        public LEDState LED5State
         {
-            get
-            {
-                return _led5State;
-            }
+            get => _led5State;
             set
             {
                 if (_led5State != value)
                 {
                     _led5State = value;
-                    RaisePropertyChanged("LED5State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED6State
+        public LEDState LED6State
         {
-            get
-            {
-                return _led6State;
-            }
+            get => _led6State;
             set
             {
                 if (_led6State != value)
                 {
                     _led6State = value;
-                    RaisePropertyChanged("LED6State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED7State
+        public LEDState LED7State
         {
-            get
-            {
-                return _led7State;
-            }
+            get => _led7State;
             set
             {
                 if (_led7State != value)
                 {
                     _led7State = value;
-                    RaisePropertyChanged("LED7State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED8State
+        public LEDState LED8State
         {
-            get
-            {
-                return _led8State;
-            }
+            get => _led8State;
             set
             {
                 if (_led8State != value)
                 {
                     _led8State = value;
-                    RaisePropertyChanged("LED8State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED9State
+        public LEDState LED9State
         {
-            get
-            {
-                return _led9State;
-            }
+            get => _led9State;
             set
             {
                 if (_led9State != value)
                 {
                     _led9State = value;
-                    RaisePropertyChanged("LED9State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED10State
+        public LEDState LED10State
         {
-            get
-            {
-                return _led10State;
-            }
+            get => _led10State;
             set
             {
                 if (_led10State != value)
                 {
                     _led10State = value;
-                    RaisePropertyChanged("LED10State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED11State
+        public LEDState LED11State
         {
-            get
-            {
-                return _led11State;
-            }
+            get => _led11State;
             set
             {
                 if (_led11State != value)
                 {
                     _led11State = value;
-                    RaisePropertyChanged("LED11State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED12State
+        public LEDState LED12State
         {
-            get
-            {
-                return _led12State;
-            }
+            get => _led12State;
             set
             {
                 if (_led12State != value)
                 {
                     _led12State = value;
-                    RaisePropertyChanged("LED12State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED13State
+        public LEDState LED13State
         {
-            get
-            {
-                return _led13State;
-            }
+            get => _led13State;
             set
             {
                 if (_led13State != value)
                 {
                     _led13State = value;
-                    RaisePropertyChanged("LED13State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED14State
+        public LEDState LED14State
         {
-            get
-            {
-                return _led14State;
-            }
+            get => _led14State;
             set
             {
                 if (_led14State != value)
                 {
                     _led14State = value;
-                    RaisePropertyChanged("LED14State");
+                    RaisePropertyChanged();
                 }
             }
         }
-
-        public LEDControl.LEDState LED15State
+        public LEDState LED15State
         {
-            get
-            {
-                return _led15State;
-            }
+            get => _led15State;
             set
             {
                 if (_led15State != value)
                 {
                     _led15State = value;
-                    RaisePropertyChanged("LED15State");
+                    RaisePropertyChanged();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Bindings write StatusProperty directly and never pass through this setter, so the
+        /// callback handles them. Code that assigns Status decodes here as well, so both paths must
+        /// keep the same bit-to-LED mapping.
+        /// </summary>
+        public string Status
+        {
+            get => (string)GetValue(StatusProperty);
+            set
+            {
+                SetValue(StatusProperty, value);
+                // Null or empty text means all LEDs off. Any other text must be a decimal integer
+                // in Int32 range, or Convert.ToInt32 throws FormatException or OverflowException.
+                int raw = string.IsNullOrEmpty(value) ? 0 : System.Convert.ToInt32(value);
+                // Bit N lights LED N. Example: "5" is 0b101, so LED0 and LED2 turn on and the rest
+                // turn off. Only the low 16 bits are read, so "65536" lights nothing, and "-1"
+                // lights all sixteen because all of its two's-complement bits are set.
+                LED0State = (raw & 1) != 0 ? LEDState.On : LEDState.Off;
+                LED1State = (raw & 2) != 0 ? LEDState.On : LEDState.Off;
+                LED2State = (raw & 4) != 0 ? LEDState.On : LEDState.Off;
+                LED3State = (raw & 8) != 0 ? LEDState.On : LEDState.Off;
+                LED4State = (raw & 16) != 0 ? LEDState.On : LEDState.Off;
+                LED5State = (raw & 32) != 0 ? LEDState.On : LEDState.Off;
+                LED6State = (raw & 64) != 0 ? LEDState.On : LEDState.Off;
+                LED7State = (raw & 128) != 0 ? LEDState.On : LEDState.Off;
+                LED8State = (raw & 256) != 0 ? LEDState.On : LEDState.Off;
+                LED9State = (raw & 512) != 0 ? LEDState.On : LEDState.Off;
+                LED10State = (raw & 1024) != 0 ? LEDState.On : LEDState.Off;
+                LED11State = (raw & 2048) != 0 ? LEDState.On : LEDState.Off;
+                LED12State = (raw & 4096) != 0 ? LEDState.On : LEDState.Off;
+                LED13State = (raw & 8192) != 0 ? LEDState.On : LEDState.Off;
+                LED14State = (raw & 16384) != 0 ? LEDState.On : LEDState.Off;
+                LED15State = (raw & 32768) != 0 ? LEDState.On : LEDState.Off;
             }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>
-        /// [CallerMemberName] fills the name only when the caller leaves it out. Every setter here
-        /// passes it explicitly.
+        /// CallerMemberName supplies the calling property's name, for example "LED3State", so
+        /// listeners see exactly which LED changed.
         /// </summary>
         private void RaisePropertyChanged([CallerMemberName] string name = "")
         {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-            }
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
         /// <summary>
-        /// Change callback for StatusProperty. WPF bindings, styles and direct
-        /// DependencyObject.SetValue calls change Status without running the CLR setter below, so
-        /// this callback is what keeps the lights in step with the value. It shares its name with
-        /// DependencyObject.SetValue, but calls are resolved by argument types: the setter's
-        /// (DependencyProperty, object) call still reaches the instance method.
+        /// WPF invokes this property-changed callback only when the effective Status value changes.
+        /// It shares its name with DependencyObject.SetValue but takes different parameters, so the
+        /// call in the Status setter still resolves to the inherited method.
         /// </summary>
         private static void SetValue(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            LEDControlsStatusErrorPI002_4 control = (LEDControlsStatusErrorPI002_4)d;
-            // Status is registered as a string, so ToString returns the stored text as it is.
-            string text = e.NewValue.ToString();
-            int num = 0;
-            // An empty string, which is also the registered default, counts as zero and turns
-            // every light off.
-            if (text != "")
+            LEDControlsStatusErrorPI002 ledControl = (LEDControlsStatusErrorPI002)d;
+            // Unlike the setter, this path treats only the empty string as zero. A non-numeric
+            // value throws from Convert.ToInt32.
+            string value = e.NewValue.ToString();
+            int raw = 0;
+            if (value != "")
             {
-                // Text that is not a decimal integer makes Convert.ToInt32 throw FormatException,
-                // and text outside Int32 range throws OverflowException. The throw happens before
-                // any assignment, so all lights keep their previous states.
-                num = Convert.ToInt32(text);
+                raw = System.Convert.ToInt32(value);
             }
-            // Each bit drives one light: set means Critical, clear means OFF. For example, "4160"
-            // is 0x1040, so only LED12State and LED6State become Critical. Bits above 15 are
-            // ignored. A negative value such as "-1" has all low sixteen bits set and lights every
-            // one.
-            control.LED0State = ((num & 1) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED1State = ((num & 2) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED2State = ((num & 4) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED3State = ((num & 8) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED4State = ((num & 0x10) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED5State = ((num & 0x20) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED6State = ((num & 0x40) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED7State = ((num & 0x80) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED8State = ((num & 0x100) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED9State = ((num & 0x200) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED10State = ((num & 0x400) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED11State = ((num & 0x800) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED12State = ((num & 0x1000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED13State = ((num & 0x2000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED14State = ((num & 0x4000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            control.LED15State = ((num & 0x8000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
+            // This uses the same mapping as the Status setter: mask 2^N drives LED N, for N from 0
+            // to 15.
+            ledControl.LED0State = (raw & 1) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED1State = (raw & 2) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED2State = (raw & 4) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED3State = (raw & 8) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED4State = (raw & 16) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED5State = (raw & 32) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED6State = (raw & 64) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED7State = (raw & 128) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED8State = (raw & 256) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED9State = (raw & 512) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED10State = (raw & 1024) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED11State = (raw & 2048) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED12State = (raw & 4096) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED13State = (raw & 8192) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED14State = (raw & 16384) != 0 ? LEDState.On : LEDState.Off;
+            ledControl.LED15State = (raw & 32768) != 0 ? LEDState.On : LEDState.Off;
         }
 
-        /// <summary>
-        /// Registered as a string with an empty default. AffectsRender requests a new render on
-        /// every change, and each change also runs the SetValue callback.
-        /// </summary>
-        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(string), typeof(LEDControlsStatusErrorPI002_4), new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(SetValue)));
-
-        public string Status
+        public LEDControlsStatusErrorPI002()
         {
-            get
-            {
-                return (string)GetValue(StatusProperty);
-            }
-            set
-            {
-                // When the new value differs from the old one, storing it fires the change
-                // callback first. The lights are therefore already set from this same value before
-                // the lines below run, and the equality checks in the LEDnState setters stop the
-                // second pass from raising notifications again.
-                SetValue(StatusProperty, value);
-                int num = 0;
-                // Empty-string and parse rules are the same as in the callback.
-                if (value != "")
-                {
-                    num = Convert.ToInt32(value);
-                }
-                LED0State = ((num & 1) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED1State = ((num & 2) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED2State = ((num & 4) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED3State = ((num & 8) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED4State = ((num & 0x10) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED5State = ((num & 0x20) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED6State = ((num & 0x40) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED7State = ((num & 0x80) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED8State = ((num & 0x100) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED9State = ((num & 0x200) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED10State = ((num & 0x400) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED11State = ((num & 0x800) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED12State = ((num & 0x1000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED13State = ((num & 0x2000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED14State = ((num & 0x4000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-                LED15State = ((num & 0x8000) != 0) ? LEDControl.LEDState.Critical : LEDControl.LEDState.OFF;
-            }
-        }
-
-        public LEDControlsStatusErrorPI002_4()
-        {
-            // The named lights are created here from the XAML. Setting their tooltips only works
-            // after this call.
             InitializeComponent();
-            // Each cast value is the bit mask of the light it labels: 32768 is 0x8000 for led15,
-            // and 64 is 0x40 for led6. A new light needs an x:Name in the XAML, so its field
-            // exists here, and a tooltip line with its own mask.
-            led15.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)32768);
-            led13.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)8192);
-            led12.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)4096);
-            led10.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)1024);
-            led9.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)512);
-            led8.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)256);
-            led7.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)128);
-            led6.ToolTip = HIDDevice.Params.Enums.GetDescription((HIDDevice.Params.Enums.ErrorStatusFlags)64);
         }
     }
 }
