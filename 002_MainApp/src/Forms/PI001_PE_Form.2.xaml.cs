@@ -150,11 +150,15 @@ namespace MainApp.Forms
 		}
 
 		/// <summary>
-		/// The date picker must hold a date, because SelectedDate.Value throws
-		/// InvalidOperationException when it is empty; this handler has no try block.
+		/// With no date picked the user is asked for one, and nothing is sent.
 		/// </summary>
 		private void WriteTTD_Click(object sender, RoutedEventArgs e)
 		{
+			if (dpDate.SelectedDate == null)
+			{
+				MessageBox.Show("Выберете дату");
+				return;
+			}
 			(HartDevice as UniversalDevice).C018_WriteTDD(this.tbTag.Text, this.tbDescription.Text, this.dpDate.SelectedDate.Value);
 			(HartDevice as UniversalDevice).C017_WriteMessage(this.tbMessage.Text);
 		}

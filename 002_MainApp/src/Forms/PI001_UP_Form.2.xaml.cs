@@ -101,11 +101,15 @@ namespace MainApp.Forms
             ((UniversalDevice)HartDevice).C012_ReadMessage();
         }
         /// <summary>
-        /// A date must be picked. Casting an empty SelectedDate throws InvalidOperationException,
-        /// and this handler has no catch.
+        /// With no date picked the user is asked for one, and nothing is sent.
         /// </summary>
         void WriteTTD_Click(object sender, RoutedEventArgs e)
         {
+            if (dpDate.SelectedDate == null)
+            {
+                MessageBox.Show("Выберете дату");
+                return;
+            }
             ((UniversalDevice)HartDevice).C018_WriteTDD(tbTag.Text, tbDescription.Text, (DateTime)dpDate.SelectedDate);
             ((UniversalDevice)HartDevice).C017_WriteMessage(tbMessage.Text);
         }
