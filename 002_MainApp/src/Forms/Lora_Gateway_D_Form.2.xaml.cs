@@ -485,7 +485,14 @@ namespace MainApp.Forms
                         );
                     }
                 }
-                SaveArchiveToCSV(SaveArchiveFileDialog.FileName, dataTable);
+                try
+                {
+                    SaveArchiveToCSV(SaveArchiveFileDialog.FileName, dataTable);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

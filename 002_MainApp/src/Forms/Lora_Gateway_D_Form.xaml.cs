@@ -547,7 +547,14 @@ namespace MainApp.Forms
                             (item as Lora_Gateway_D.ArchiveRecord).Percent.ToString("N3"), (item as Lora_Gateway_D.ArchiveRecord).Current.ToString("N3"));
                     }
                 }
-                SaveArchiveToCSV(dialog.FileName, tableExport);
+                try
+                {
+                    SaveArchiveToCSV(dialog.FileName, tableExport);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

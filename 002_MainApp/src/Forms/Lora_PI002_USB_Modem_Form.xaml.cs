@@ -235,7 +235,14 @@ namespace MainApp.Forms
                     });
                 }
                 // If the dialog is cancelled, nothing is written.
-                SavBufferToCSV(dlg.FileName, table);
+                try
+                {
+                    SavBufferToCSV(dlg.FileName, table);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

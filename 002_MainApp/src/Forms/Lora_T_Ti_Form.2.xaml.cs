@@ -408,7 +408,14 @@ namespace MainApp.Forms
                         ((Lora_T_Ti.ArchiveRecord)item).Battery.ToString(),
                         ((Lora_T_Ti.ArchiveRecord)item).ErrorFlags.ToString());
                 }
-                SaveArchiveToCSV(saveFileDlg.FileName, tab);
+                try
+                {
+                    SaveArchiveToCSV(saveFileDlg.FileName, tab);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

@@ -408,7 +408,14 @@ namespace MainApp.Forms
                         ((Lora_T_Ti.ArchiveRecord)item).ErrorFlags.ToString());
                 }
 
-                SaveArchiveToCSV(saveFileDialog.FileName, tbl);
+                try
+                {
+                    SaveArchiveToCSV(saveFileDialog.FileName, tbl);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 

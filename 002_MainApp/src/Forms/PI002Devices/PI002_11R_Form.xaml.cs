@@ -420,7 +420,14 @@ namespace MainApp.Forms.PI002Devices
                         ((ArchiveRecord)it).Pressure.ToString("N2")
                     );
 
-                SaveArchiveToCSV(dlg.FileName, dt);
+                try
+                {
+                    SaveArchiveToCSV(dlg.FileName, dt);
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
             }
         }
 

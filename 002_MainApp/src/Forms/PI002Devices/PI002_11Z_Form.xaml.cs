@@ -459,7 +459,14 @@ namespace MainApp.Forms.PI002Devices
                             ar.Pressure.ToString("N2"));
                 }
                 /* save to */
-                SaveArchiveToCSV(saveFileDialog.FileName, tbl);
+                try
+                {
+                    SaveArchiveToCSV(saveFileDialog.FileName, tbl);
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
             }
         }
 

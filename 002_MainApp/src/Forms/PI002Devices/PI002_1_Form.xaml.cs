@@ -403,7 +403,14 @@ namespace MainApp.Forms.PI002Devices
                                        record.Pressure.ToString("N2"));
                 }
 
-                SaveArchiveToCSV(sfd.FileName, saveTable);
+                try
+                {
+                    SaveArchiveToCSV(sfd.FileName, saveTable);
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
             }
         }
 

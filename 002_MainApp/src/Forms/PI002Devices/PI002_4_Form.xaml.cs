@@ -243,7 +243,14 @@ namespace MainApp.Forms.PI002Devices
                     // sort, with the same formats as the grid columns.
                     tblArchiveData.Rows.Add(ar.Time.ToString(@"dd.MM.yyyy HH:mm:ss"), ar.TemperatureADC.ToString("N2"));
                 }
-                SaveArchiveToCSV(sfd.FileName, tblArchiveData);
+                try
+                {
+                    SaveArchiveToCSV(sfd.FileName, tblArchiveData);
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
             }
         }
 

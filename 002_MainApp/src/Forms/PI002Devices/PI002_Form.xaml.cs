@@ -242,7 +242,14 @@ namespace MainApp.Forms.PI002Devices
                     // on screen. N2 uses the current culture, which may put a comma in the number.
                     table.Rows.Add(new object[] { item.Time.ToString("dd.MM.yyyy HH:mm:ss"), item.TemperatureADC.ToString("N2") });
                 }
-                SaveArchiveToCSV(saveFileDialog.FileName, table);
+                try
+                {
+                    SaveArchiveToCSV(saveFileDialog.FileName, table);
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
             }
         }
 
