@@ -432,6 +432,12 @@ namespace MainApp.Charts
                     min = pointsInRange[0].Y; max = pointsInRange[0].Y;
                     min = pointsInRange.Min(p => p.Y < min ? p.Y : min);
                     max = pointsInRange.Max(p => p.Y > max ? p.Y : max);
+                    // A flat curve gets one unit either side, so its axis keeps a range.
+                    if (max == min)
+                    {
+                        min -= 1;
+                        max += 1;
+                    }
 
                     ((LinearAxis)_linearAxes[i]).Minimum = min;
                     ((LinearAxis)_linearAxes[i]).Maximum = max;

@@ -152,6 +152,12 @@ namespace MainApp.Charts
         // Добавление кривой на график
         public void AddSeries(string LongName, string ShortName, string Key, OxyColor ChartColor, double Minimum, double Maximum)
         {
+            // A flat range gets one unit either side, so the axis keeps a range.
+            if (Maximum == Minimum)
+            {
+                Minimum -= 1;
+                Maximum += 1;
+            }
             // The WPF Color kept here drives the ColorPicker binding. UpdateSeriesColor converts
             // it back to OxyColor.
             SeriesParams.Add(new DataChartSeriesParams(
@@ -519,6 +525,12 @@ namespace MainApp.Charts
                     max = points[0].Y;
                     min = points.Min(p => p.Y < min ? p.Y : min);
                     max = points.Max(p => p.Y > max ? p.Y : max);
+                    // A flat curve gets one unit either side, so its axis keeps a range.
+                    if (max == min)
+                    {
+                        min -= 1;
+                        max += 1;
+                    }
                     DeviceParams[deviceIdx].LinearAxes[i].Minimum = min;
                     DeviceParams[deviceIdx].LinearAxes[i].Maximum = max;
                     // The same half-range margin applies as in AddSeries. For values between 2 and
