@@ -660,8 +660,8 @@ namespace Hart.UniversalCommands
 		}
 
 		/// <summary>
-		/// Codes 0 to 5 are transfer curves. 240 and 241 are the inverted forms, and 250 to 253 are
-		/// the shared sentinel codes.
+		/// Codes 0 to 5 are transfer curves, 230 is the discrete (switch) output. 240 and 241 are the
+		/// inverted forms, and 250 to 253 are the shared sentinel codes.
 		/// </summary>
 		public enum TransferFunction : byte
 		{
@@ -678,7 +678,7 @@ namespace Hart.UniversalCommands
 			[DescriptionAttribute("Квадратичная")]
 			Square = 5,
 			[DescriptionAttribute("Дискретная")]
-			Discrete = 5,
+			Discrete = 230,
 			[DescriptionAttribute("Обратная линейная")]
 			InvertLinear = 240,
 			[DescriptionAttribute("Обратная корнеизвлекающая")]
