@@ -38,7 +38,7 @@ namespace Hart
             for (int i = 0; i < message.Length; i++)
             {
                 // Characters outside the alphabet, after upper-casing, become spaces.
-                if (!alphabet.Contains((byte) message[i]))
+                if (message[i] > 0x7F || !alphabet.Contains((byte) message[i]))
                 {
                     message[i] = ' ';
                 }

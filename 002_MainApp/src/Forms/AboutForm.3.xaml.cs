@@ -30,11 +30,11 @@ namespace MainApp.Forms
         {
             if (e.Uri.IsAbsoluteUri)
             {
-                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             }
             else
             {
-                Process.Start(new ProcessStartInfo(e.Uri.ToString()));
+                Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
             }
             e.Handled = true;
         }
